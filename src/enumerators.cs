@@ -1,0 +1,93 @@
+public enum building
+{
+	steel_factory,
+	hydro_plant,
+	uranium_plant,
+	ship_dock,
+	shield_generator,
+	outpost,
+	missle_turret,
+	laser_turret,
+	neutron_bomb,
+	antimatter_gun,
+	nano_drones
+}
+public enum drone
+{
+	emp,
+	splitter
+}
+public enum gameStatusScreens
+{
+	quit = -2,
+	starting_screen,
+	main_menu,
+	are_you_sure_to_start_new_game,
+	show_map,
+	entering_level,
+	show_settings,
+	level_started,
+	are_you_sure_to_replay_level,
+	completed_game,
+	enter_hall_of_fame,
+	show_credits,
+	cp_logo,
+	research_summary,
+	shop_summary
+}
+public enum planetType
+{
+	Gas_Giant,
+	Terrestial,
+	Liquid_Water,
+	Brown_Dwarf,
+	Asteroid,
+	Iron_C,
+	Frozen_C
+}
+public enum ship
+{
+	light_rocket_ship,
+	heavy_rocket_ship,
+	scavenger,
+	laser_ship,
+	transporter,
+	nuclear_bomb,
+	remote_bio_lab,
+	module_carrier,
+	enemy_warfighter,
+	enemy_bomber,
+	destroyer,
+	squadron_light_rocket_ship,
+	squadron_heavy_rocket_ship,
+	squadron_laser_ship,
+	squadron_enemy_warfighter,
+	squadron_enemy_bomber
+}
+public enum weapon
+{
+	rocket_projectiles,
+	laser,
+	neutron_bomb,
+	positron_gun,
+	atmosphere_destroyer,
+	ion_pulsar
+}
+public enum weaponPresets
+{
+	light_rockets,
+	heavy_rockets,
+	light_laser,
+	heavy_laser_turret,
+	neutron_bomb_turret,
+	positron_gun_turret,
+	atmosphere_destroyer,
+	light_ion_pulsar,
+	heavy_ion_pulsar,
+	heavy_rocket_turret,
+	defender_ion_pulsar,
+	sq_light_rockets,
+	sq_heavy_rockets,
+	sq_heavy_laser,
+	destroyer_bomb
+}
