@@ -100,7 +100,7 @@ public class levelLog : MonoBehaviour
 		currFadeTime = -1;
 	}
 	
-	public void addToLog(string str, Texture tex, bool immediately)
+	public void addToLog(string str, Texture tex, bool immediately = false)
 	{
 		bool success = false;
 		

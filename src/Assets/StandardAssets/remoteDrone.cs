@@ -63,7 +63,7 @@ public class remoteDrone : MonoBehaviour
 				Instantiate(basePS, gameObject.transform.position, gameObject.transform.rotation);
 				statInfo sInfo = targetGO.GetComponent<statInfo>();
 				if (sInfo) {
-					if (dType == drone.shieldDestr) {
+					if (dType == drone.emp) {
 						if (shieldDestrPercentage > 0) {
 							sInfo.addShieldDamage(shieldDestrPercentage, gameObject.transform.position);
 						}

@@ -728,7 +728,7 @@ public class bodyControl : MonoBehaviour {
 			                        int tmpNumm=0;
 			                        for(int i=0;i<bInfo.bodyDockedShips.Length;i++)
 			                        {
-			                                if(bInfo.bodyDockedShips[i] && bInfo.bodyDockedShips[i].shipType==ship.scout)
+			                                if(bInfo.bodyDockedShips[i] && bInfo.bodyDockedShips[i].shipType==ship.light_rocket_ship)
 			                                {
 			                                        tmpNumm++;
 			                                }
@@ -1854,7 +1854,7 @@ public class bodyControl : MonoBehaviour {
 									                {
 									                        if(tut.currItemInd==7 || tut.currItemInd==8)
 									                        {
-									                                if(bInfo.bTiles[currentTileSelected].baseB.sTemplates[i].sType==ship.scout && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
+									                                if(bInfo.bTiles[currentTileSelected].baseB.sTemplates[i].sType==ship.light_rocket_ship && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
 									                                {
 									                                        GUI.DrawTexture(tmpR,tut.pointerTex);
 									                                }
@@ -2014,7 +2014,7 @@ public class bodyControl : MonoBehaviour {
 						Rect planetDescription=planetInfoTextInfo;
 						planetDescription.y+=0.055f*fullScrnRect.height;
 				
-						if(bInfo.pType==planetType.Gas_rich)
+						if(bInfo.pType==planetType.Gas_Giant)
 						{
 						        globalContent.text="Gas giant";
 						}

@@ -74,7 +74,7 @@ public class bodyWeapon : MonoBehaviour {
 
 		Transform boneBarr = null;
 		
-		if(wTemplate.weaponType == weapon.rockets) {
+		if(wTemplate.weaponType == weapon.rocket_projectiles) {
 			weaponAudioSource = GetComponent<AudioSource>();
 			weaponProj = new projectile[wTemplate.maxNumProjectiles];
 			bool freezeMe = true;
@@ -500,10 +500,10 @@ public class bodyWeapon : MonoBehaviour {
 			for(int i=0; i<weaponBomb.Length; i++) {
 				if(weaponBomb[i].damageDone>0.0f) {
 
-					if(allFriendly!=null) {
-						for(int j=0; j<allFriendly.Length; j++) {
-							if(allFriendly[j]!=null) {
-								checkBombReach(allFriendly[j], i);
+					if(allEnemies!=null) {
+						for(int j=0; j<allEnemies.Length; j++) {
+							if(allEnemies[j]!=null) {
+								checkBombReach(allEnemies[j], i);
 							}
 						}
 					}

@@ -1,0 +1,59 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace PlanetsDefense
+{
+	// The start: plays the host's part for Planets Defense on the console.
+	// dotnet run --project example [-- --prefs FILE] [--seed N]; then one command a line on stdin.
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+
+			string prefsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".planets_defense_prefs");
+			int seed = Environment.TickCount;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--prefs" && i + 1 < args.Length)
+				{
+					prefsFile = args[++i];
+				}
+				else if (args[i] == "--seed" && i + 1 < args.Length)
+				{
+					if (!int.TryParse(args[++i], NumberStyles.Integer, CultureInfo.InvariantCulture, out seed))
+					{
+						Console.Error.WriteLine("--seed needs a whole number");
+						return 2;
+					}
+				}
+				else
+				{
+					Console.Error.WriteLine("usage: PlanetsDefense [--prefs FILE] [--seed N]");
+					return 2;
+				}
+			}
+
+			Game game = new Game(prefsFile, seed);
+			Console.WriteLine(game.Screen());
+			string line;
+			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0)
+				{
+					continue;
+				}
+				if (line == "quit")
+				{
+					break;
+				}
+				Console.WriteLine(game.Do(line));
+			}
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,39 @@
+// Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject go;
+		internal bool awoken, started;
+
+		public GameObject gameObject { get { return go; } }
+		public Transform transform { get { return go == null ? null : go.transform; } }
+		public Renderer renderer { get { return go == null ? null : go.GetComponent<Renderer>(); } }
+		public Animation animation { get { return go == null ? null : go.GetComponent<Animation>(); } }
+
+		// A component's name is its GameObject's name.
+		public override string name
+		{
+			get { return go == null ? base.name : go.name; }
+			set { if (go == null) base.name = value; else go.name = value; }
+		}
+
+		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
+		public Component GetComponent(string type) { return go.GetComponent(type); }
+		public Component GetComponent(Type type) { return go.GetComponent(type); }
+		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
+	}
+
+	public class Behaviour : Component
+	{
+		public bool enabled { get; set; } = true;
+	}
+
+	// Base of the game's scripts. Awake, Start, Update, OnGUI and OnDestroy are called by name (see Host).
+	public class MonoBehaviour : Behaviour
+	{
+	}
+}
