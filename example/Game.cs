@@ -15,10 +15,16 @@ namespace PlanetsDefense
 		// After a command the game runs on while the camera is fading (a screen change), at most this long.
 		const int MaxSettleFrames = 2 * FramesPerSecond;
 
-		public Game(string prefsFile, int seed)
+		public Game(string prefsFile, int seed) : this(prefsFile, seed, RuntimePlatform.LinuxPlayer)
+		{
+		}
+
+		// platform: what Application.platform says (IPhonePlayer and Android take the game's touch paths).
+		public Game(string prefsFile, int seed, RuntimePlatform platform)
 		{
 			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			Host.Reset();
+			Host.Platform = platform;
 			Host.PrefsFile = prefsFile;
 			Host.Seed(seed);
 			MenuScene.Register();
@@ -77,13 +83,23 @@ namespace PlanetsDefense
 					break;
 				}
 				case "screen":
+					break;
 				case "quit":
+					End();
 					break;
 				default:
 					error = "unknown command: " + verb + " (click TEXT | click X Y | tap NAME | hold TARGET SECONDS | key KEYCODE | scroll AMOUNT | type TEXT | wait SECONDS | screen | quit)";
 					break;
 			}
+			if (Host.QuitRequested) End();
 			return error == null ? Screen() : error + "\n" + Screen();
+		}
+
+		// The player leaves (quit, end of input, or the game called Application.Quit): like a Unity player on quit,
+		// the PlayerPrefs are written to disk.
+		public void End()
+		{
+			PlayerPrefs.Save();
 		}
 
 		// One line per widget drawn in the last frame and per enabled GUITexture, then the scene and the game time.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace PlanetsDefense
@@ -18,16 +19,17 @@ namespace PlanetsDefense
 		// Distance of the main camera from the plane of the system.
 		public const float CameraDistance = 32f;
 
-		// A planet view: the camera stands at "root" above the tiles and looks at "cam_lookat".
-		public const float ViewCameraHeight = 4.5f;
+		// A planet view: the camera stands at "root" above the tiles and looks at "cam_lookat". The view is small
+		// (the views of all bodies lie in the plane of the system), so no other body's tiles come into sight.
+		public const float ViewCameraHeight = 0.9f;
 		public const float ViewCameraFov = 60f;
 
 		// The tiles of every planet view ("01_b1".."01_b8"): two rows of four, in the view's plane, offsets
-		// from the planet. Seen from the view camera (field of view 60, 4.5 above) they lie between the
-		// resource boxes at the top and the building buttons at the bottom, 172 and 148 pixels apart.
+		// from the planet. Seen from the view camera they lie between the resource boxes at the top and the
+		// building buttons at the bottom, 172 and 148 pixels apart (GUI x 221 .. 739, y 197 and 345).
 		public static readonly Vector2[] TileOffsets = {
-			new Vector2(2.1f, 1.0f), new Vector2(0.7f, 1.0f), new Vector2(-0.7f, 1.0f), new Vector2(-2.1f, 1.0f),
-			new Vector2(2.1f, -0.2f), new Vector2(0.7f, -0.2f), new Vector2(-0.7f, -0.2f), new Vector2(-2.1f, -0.2f)
+			new Vector2(0.42f, 0.2f), new Vector2(0.14f, 0.2f), new Vector2(-0.14f, 0.2f), new Vector2(-0.42f, 0.2f),
+			new Vector2(0.42f, -0.04f), new Vector2(0.14f, -0.04f), new Vector2(-0.14f, -0.04f), new Vector2(-0.42f, -0.04f)
 		};
 
 		// Tiles of the player's planet open from the start (the others come with module carriers).
@@ -55,12 +57,12 @@ namespace PlanetsDefense
 			return "level" + level.ToString("00");
 		}
 
-		// levelAi.levelDifficulty of a level: 1 for the first two, growing to 65 for level 25
-		// (the galaxy map shows difficulty / 65 as a percentage).
+		// levelAi.levelDifficulty of a level: grows with the level number, 3 .. 65, the value the galaxy map
+		// (MenuScene, mapNeighborhood.levelDifficulty) shows as difficulty / 65 for the same chunk.
 		public static int Difficulty(int level)
 		{
 			int n = Math.Max(1, Math.Min(LevelCount, level));
-			return 1 + (int)((n - 1) * (n + 8) * 64f / (24f * 33f));
+			return (int)Math.Round(n * 2.6);
 		}
 
 		public static building[] DiscoverBuildings(int level)
@@ -160,7 +162,10 @@ namespace PlanetsDefense
 			camGO.transform.position = new Vector3(earthPos.x, earthPos.y, CameraDistance);
 			camGO.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 
+			// tagged as the main camera too: while a planet view is open it is the enabled one, the camera the
+			// player looks through (Camera.mainCamera; the scripts ask for it only when the level starts)
 			GameObject viewGO = new GameObject("viewCamera");
+			viewGO.tag = "MainCamera";
 			Camera viewCam = viewGO.AddComponent<Camera>();
 			viewCam.fieldOfView = ViewCameraFov;
 			viewCam.enabled = false;
@@ -180,6 +185,25 @@ namespace PlanetsDefense
 			background.transform.position = new Vector3(0f, 0f, -40f);
 			background.transform.localScale = new Vector3(120f, 120f, 1f);
 
+			// the AI object, before the bodies: every Start of its scripts (bodyControl, levelLog) must come before
+			// the bodies' (bodyInfo.Start logs "Reinforcements arrived!" and reads bodyControl's sounds and icons);
+			// its levelAi.Awake finds the bodies and the enemy bases' statInfo, all made before any Awake runs
+			GameObject ai = new GameObject("AI");
+			levelAi lAi = Add<levelAi>(ai);
+			lAi.levelId = level;
+			lAi.levelDifficulty = Difficulty(level);
+			lAi.discoverBuildings = DiscoverBuildings(level);
+			lAi.discoverShips = DiscoverShips(level);
+			lAi.maxNumEnemies = 10 + 2 * level;
+			lAi.maxNumPlayerShips = 50;
+			bodyControl bc = Add<bodyControl>(ai);
+			bc.mySkin = Skins.Make();
+			Add<levelLog>(ai);
+			if (level == 1)
+			{
+				Add<tutorial>(ai);
+			}
+
 			// the bodies: Earth first (the player's planet)
 			AddPlanet(EarthBody, 1, EarthOpenTiles);
 			for (int i = 0; i < NeutralPlanetCount(level); i++)
@@ -194,28 +218,11 @@ namespace PlanetsDefense
 			{
 				AddAsteroid(Asteroids[i], i == 0);
 			}
-			// enemy bases before the AI: levelAi.Awake needs their statInfo (all Awakes run in creation order)
 			for (int i = 0; i < EnemyBaseCount(level); i++)
 			{
 				AddEnemyBase(EnemyBases[i], i % 2 == 0 ? "enemy_sp" : "enemy_rsp");
 			}
 
-			// the AI object
-			GameObject ai = new GameObject("AI");
-			levelAi lAi = ai.AddComponent<levelAi>();
-			lAi.levelId = level;
-			lAi.levelDifficulty = Difficulty(level);
-			lAi.discoverBuildings = DiscoverBuildings(level);
-			lAi.discoverShips = DiscoverShips(level);
-			lAi.maxNumEnemies = 10 + 2 * level;
-			lAi.maxNumPlayerShips = 50;
-			bodyControl bc = ai.AddComponent<bodyControl>();
-			bc.mySkin = Skins.Make();
-			ai.AddComponent<levelLog>();
-			if (level == 1)
-			{
-				ai.AddComponent<tutorial>();
-			}
 		}
 
 		static GameObject AddPlanet(Body b, int owner, int openTiles)
@@ -226,7 +233,7 @@ namespace PlanetsDefense
 			go.transform.localScale = new Vector3(b.scale, b.scale, b.scale);
 			AddMesh(Child(go, "mesh"), "planet");
 
-			bodyInfo bi = go.AddComponent<bodyInfo>();
+			bodyInfo bi = Add<bodyInfo>(go);
 			bi.bodyType = 0;
 			bi.bodyOwner = owner;
 			bi.discoveredTiles = new bool[TileOffsets.Length];
@@ -247,7 +254,7 @@ namespace PlanetsDefense
 			go.transform.localScale = new Vector3(b.scale, b.scale, b.scale);
 			AddMesh(Child(go, "mesh"), "asteroid");
 
-			bodyInfo bi = go.AddComponent<bodyInfo>();
+			bodyInfo bi = Add<bodyInfo>(go);
 			bi.bodyType = 2;
 			bi.bodyOwner = 0;
 			bi.starSource = energySource;
@@ -265,18 +272,18 @@ namespace PlanetsDefense
 			// levelAi reads the base's own renderer: material "enemy_s..." or "enemy_r..." picks its icon
 			AddMesh(go, material);
 
-			bodyInfo bi = go.AddComponent<bodyInfo>();
+			bodyInfo bi = Add<bodyInfo>(go);
 			bi.bodyType = 1;
 			bi.bodyOwner = -1;
-			go.AddComponent<statInfo>();
+			Add<statInfo>(go);
 			AddOrbit(go, b);
-			go.AddComponent<autoUndock>();
+			Add<autoUndock>(go);
 			return go;
 		}
 
 		static void AddOrbit(GameObject go, Body b)
 		{
-			bodyMovement bm = go.AddComponent<bodyMovement>();
+			bodyMovement bm = Add<bodyMovement>(go);
 			bm.isStatic = true;
 			// 0 would mean "pick a random start"; the layout wants its own angle
 			bm.startingOrbit = Math.Max(1, (int)Math.Round(b.angle) % 360);
@@ -315,26 +322,26 @@ namespace PlanetsDefense
 			Host.RegisterResource("proj_rocket_pref", () => {
 				GameObject go = Prefab("proj_rocket_pref", "rocket");
 				go.AddComponent<AudioSource>();
-				go.AddComponent<timeTrailFX>();
-				go.AddComponent<projectile>();
+				Add<timeTrailFX>(go);
+				Add<projectile>(go);
 				return go;
 			});
 			Host.RegisterResource("proj_bomb_pref", () => {
 				GameObject go = Prefab("proj_bomb_pref", "bomb");
 				go.AddComponent<AudioSource>();
-				go.AddComponent<bomb>();
+				Add<bomb>(go);
 				return go;
 			});
 			Host.RegisterResource("ion_pulse_pref", () => {
 				GameObject go = Prefab("ion_pulse_pref", "ion_pulse");
 				go.AddComponent<AudioSource>();
-				go.AddComponent<ion_pulsar>();
+				Add<ion_pulsar>(go);
 				return go;
 			});
 			Host.RegisterResource("drone_esp_pref", () => {
 				GameObject go = Prefab("drone_esp_pref", "drone");
 				go.AddComponent<LensFlare>();
-				go.AddComponent<remoteDrone>();
+				Add<remoteDrone>(go);
 				return go;
 			});
 
@@ -355,7 +362,7 @@ namespace PlanetsDefense
 			Host.RegisterResource("planet_destr_pref", () => {
 				GameObject go = new GameObject("planet_destr_pref");
 				AddMesh(Child(go, "mesh"), "planet_destroyed");
-				go.AddComponent<bodyMovement>();
+				Add<bodyMovement>(go);
 				return go;
 			});
 
@@ -365,11 +372,11 @@ namespace PlanetsDefense
 				go.tag = "debris";
 				go.transform.localScale = new Vector3(0.15f, 0.15f, 0.15f);
 				AddMesh(Child(go, "mesh"), "asteroid");
-				bodyInfo bi = go.AddComponent<bodyInfo>();
+				bodyInfo bi = Add<bodyInfo>(go);
 				bi.bodyType = 2;
 				bi.bodyOwner = 0;
 				bi.isStatic = false;
-				go.AddComponent<debrisMovement>();
+				Add<debrisMovement>(go);
 				return go;
 			});
 
@@ -396,7 +403,7 @@ namespace PlanetsDefense
 			}
 			Child(view, "root", new Vector3(0f, 0f, ViewCameraHeight));
 			Child(view, "cam_lookat", Vector3.zero);
-			Child(view, "lightpos", new Vector3(2f, 2f, 3f));
+			Child(view, "lightpos", new Vector3(0.4f, 0.4f, 0.6f));
 			return view;
 		}
 
@@ -414,7 +421,7 @@ namespace PlanetsDefense
 			go.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
 			go.AddComponent<LensFlare>();   // the ship's indicator (shipInfo.setupShipType colours it)
 			go.AddComponent<AudioSource>();
-			go.AddComponent<timeTrailFX>();
+			Add<timeTrailFX>(go);
 			return go;
 		}
 
@@ -424,9 +431,45 @@ namespace PlanetsDefense
 			go.AddComponent<ParticleSystem>();
 			if (oneShot)
 			{
-				go.AddComponent<selfDestructTimer>();
+				Add<selfDestructTimer>(go);
 			}
 			return go;
+		}
+
+		// Adds a game script as a scene (or prefab) holds it: Unity's serialization gives every serialized field
+		// of a scene object a value, so a public array the scene leaves alone is empty (never null) and a public
+		// string is "". The scripts count on it (bodyInfo.bTiles of an enemy base, levelAi.gameSavedResources ...).
+		static T Add<T>(GameObject go) where T : MonoBehaviour
+		{
+			T c = go.AddComponent<T>();
+			Serialized(c);
+			return c;
+		}
+
+		static void Serialized(object c)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || f.GetValue(c) != null) continue;
+					if (f.FieldType == typeof(string))
+					{
+						f.SetValue(c, "");
+					}
+					else if (f.FieldType.IsArray && f.FieldType.GetArrayRank() == 1 && IsSerializedElement(f.FieldType.GetElementType()))
+					{
+						f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+					}
+				}
+			}
+		}
+
+		// what Unity serializes in an array: plain values, enums, strings, engine structs, references to engine objects
+		static bool IsSerializedElement(Type e)
+		{
+			return e.IsPrimitive || e.IsEnum || e == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(e)
+				|| (e.IsValueType && e.Namespace == "UnityEngine");
 		}
 
 		// a GameObject with a mesh of its own

@@ -168,7 +168,8 @@ namespace PlanetsDefense
 					col = b < 6 ? b : b - 6;
 					perRow = b < 6 ? 6 : 5;
 				}
-				gs.researchDonePos[i] = new Vector2(0.5f + (col - 0.5f * (perRow - 1)) * 0.15f, 0.25f + 0.17f * row);
+				float spacing = i < 9 ? 0.15f : 0.12f;
+				gs.researchDonePos[i] = new Vector2(0.5f + (col - 0.5f * (perRow - 1)) * spacing, 0.28f + 0.155f * row);
 			}
 
 			// upgrade shop: two rows of five, far enough apart for the shop's tap test (0.08 of the screen width

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace PlanetsDefense
 {
 	// The start: plays the host's part for Planets Defense on the console.
-	// dotnet run --project example [-- --prefs FILE] [--seed N]; then one command a line on stdin.
+	// dotnet run --project example [-- --prefs FILE] [--seed N] [--platform NAME]; then one command a line on stdin.
 	public static class Program
 	{
 		public static int Main(string[] args)
@@ -16,6 +16,7 @@ namespace PlanetsDefense
 
 			string prefsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".planets_defense_prefs");
 			int seed = Environment.TickCount;
+			RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--prefs" && i + 1 < args.Length)
@@ -30,14 +31,22 @@ namespace PlanetsDefense
 						return 2;
 					}
 				}
+				else if (args[i] == "--platform" && i + 1 < args.Length)
+				{
+					if (!Enum.TryParse(args[++i], true, out platform) || !Enum.IsDefined(typeof(RuntimePlatform), platform))
+					{
+						Console.Error.WriteLine("--platform is one of " + string.Join(", ", Enum.GetNames(typeof(RuntimePlatform))));
+						return 2;
+					}
+				}
 				else
 				{
-					Console.Error.WriteLine("usage: PlanetsDefense [--prefs FILE] [--seed N]");
+					Console.Error.WriteLine("usage: PlanetsDefense [--prefs FILE] [--seed N] [--platform IPhonePlayer|Android|LinuxPlayer]");
 					return 2;
 				}
 			}
 
-			Game game = new Game(prefsFile, seed);
+			Game game = new Game(prefsFile, seed, platform);
 			Console.WriteLine(game.Screen());
 			string line;
 			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
@@ -53,6 +62,7 @@ namespace PlanetsDefense
 				}
 				Console.WriteLine(game.Do(line));
 			}
+			game.End();
 			return 0;
 		}
 	}

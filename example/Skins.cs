@@ -12,7 +12,7 @@ namespace PlanetsDefense
 			"menu_horiz", "plain_text", "plain_right_pad", "plain_bold", "plain_middle_up_text",
 			"planet_box", "side_button", "textarea_large", "upgrade_box", "log_label", "score_label",
 			"score_hall", "button_clean", "no_pad",
-			"box", "label", "textfield", "button", "toggle", "horizontalslider", "horizontalsliderthumb"
+			"box", "label", "textfield", "horizontalsliderthumb"
 		};
 
 		public static GUISkin Make()

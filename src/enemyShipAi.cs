@@ -1,7 +1,8 @@
 using UnityEngine;
 
-// enemy ship (added by levelAi.spawnShip): every few seconds, a ship that orbits a body the player does not own,
-// or has lost its target, is sent to the player's planet nearest to it; while it travels it is left alone
+// enemy ship (added by levelAi.spawnShip): every few seconds, a ship that orbits a body the player does not own
+// (but not an enemy base, where levelAi calls its ships to defend it), or has lost its target,
+// is sent to the player's planet nearest to it; while it travels it is left alone
 public class enemyShipAi : MonoBehaviour {
 	private float checkTime=4f;
 	private float checkTimer;
@@ -38,8 +39,8 @@ public class enemyShipAi : MonoBehaviour {
 				return; //travelling
 			}
 			bodyInfo bInfo=target.GetComponent<bodyInfo>();
-			if(bInfo && bInfo.bodyOwner==1){
-				return; //already at a player's body
+			if(bInfo && bInfo.bodyOwner==1 || target.tag=="enemy"){
+				return; //already at a player's body, or called home to defend an enemy base
 			}
 		}
 		

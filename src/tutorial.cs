@@ -56,8 +56,8 @@ public class tutorial : MonoBehaviour {
 		float scrnWidth=cam.GetScreenWidth();
 		float scrnHeight=cam.GetScreenHeight();
 
-		//under the level log line, centred
-		boxRect=new Rect(0f,0.11f*scrnHeight,0.43f*scrnWidth,0.13f*scrnHeight);
+		//centred, under the level log line and the planet view's resources bar
+		boxRect=new Rect(0f,0.215f*scrnHeight,0.43f*scrnWidth,0.13f*scrnHeight);
 		boxRect.x=0.5f*scrnWidth-0.5f*boxRect.width;
 
 		okRect=new Rect(0f,0f,0.1f*scrnWidth,0.05f*scrnHeight);

@@ -33,10 +33,5 @@ namespace UnityEngine
 		}
 
 		public void Stop() { playing = false; }
-
-		void Awake()
-		{
-			if (playOnAwake && clip != null) Play();
-		}
 	}
 }

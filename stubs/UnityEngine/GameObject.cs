@@ -26,6 +26,14 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
+		// What a scene or prefab file gives a script: its public arrays are empty, never null.
+		static void SerializedDefaults(Component c)
+		{
+			if (!(c is MonoBehaviour)) return;
+			foreach (System.Reflection.FieldInfo f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+				if (f.FieldType.IsArray && !f.IsInitOnly && f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+		}
+
 		internal void Attach(Component c)
 		{
 			c.go = this;
@@ -37,6 +45,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(typeof(T), true);
 			Attach(c);
+			if (Host.AssetMode || Host.SceneBuilding) SerializedDefaults(c);
 			Host.AwakeOrDefer(c);
 			return (T)c;
 		}

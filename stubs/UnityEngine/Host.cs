@@ -47,6 +47,7 @@ namespace UnityEngine
 		internal static string pendingLevel;
 
 		internal static bool AssetMode { get { return assetDepth > 0; } }
+		internal static bool SceneBuilding { get { return sceneBuilding; } }
 
 		// Live GameObjects of the current scene, in creation order.
 		public static IEnumerable<GameObject> SceneObjects { get { return LiveSceneObjects(); } }

@@ -58,12 +58,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Vector3 s = new Vector3(1f, 1f, 1f);
-				for (Transform t = transform; t != null; t = t.parent)
-				{
-					Vector3 l = t.localScale;
-					s = new Vector3(s.x * l.x, s.y * l.y, s.z * l.z);
-				}
+				Vector3 s = transform.lossyScale;
 				return new Bounds(transform.position, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
 			}
 		}
