@@ -108,7 +108,7 @@ namespace PlanetsDefense
 			StringBuilder sb = new StringBuilder();
 			foreach (Widget w in Host.Widgets)
 			{
-				sb.Append(w.Kind).Append(" \"").Append(Escape(w.Text)).Append("\" ").Append(RectText(w.Rect)).Append('\n');
+				sb.Append(w.Kind).Append(" \"").Append(Escape(w.Text)).Append("\" ").Append(RectText(w.Rect)).Append(w.On ? " on\n" : "\n");
 			}
 			foreach (GUITexture gt in GUITextures())
 			{

@@ -452,7 +452,7 @@ namespace PlanetsDefense
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || f.GetValue(c) != null) continue;
+					if (f.IsInitOnly || f.IsLiteral || f.GetValue(c) != null) continue;
 					if (f.FieldType == typeof(string))
 					{
 						f.SetValue(c, "");

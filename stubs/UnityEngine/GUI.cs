@@ -103,8 +103,8 @@ namespace UnityEngine
 		public static bool Button(Rect position, GUIContent content) { Record("Button", TextOf(content), position); return Clicked(position); }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { Record("Button", NameOf(image), position); return Clicked(position); }
 
-		public static bool Toggle(Rect position, bool value, string text) { Record("Toggle", text, position); return Clicked(position) ? !value : value; }
-		public static bool Toggle(Rect position, bool value, Texture image) { Record("Toggle", NameOf(image), position); return Clicked(position) ? !value : value; }
+		public static bool Toggle(Rect position, bool value, string text) { Record("Toggle", text, position); Host.Widgets[Host.Widgets.Count - 1].On = value; return Clicked(position) ? !value : value; }
+		public static bool Toggle(Rect position, bool value, Texture image) { Record("Toggle", NameOf(image), position); Host.Widgets[Host.Widgets.Count - 1].On = value; return Clicked(position) ? !value : value; }
 
 		// While the button is held inside the rect, the value follows the pointer's x.
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)

@@ -11,6 +11,7 @@ namespace UnityEngine
 		public string Kind;
 		public string Text;
 		public Rect Rect;   // GUI coordinates: origin top-left, y down
+		public bool On;     // a Toggle's state as drawn
 	}
 
 	public static class Host
