@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace PlanetsDefense
@@ -106,6 +104,8 @@ namespace PlanetsDefense
 
 		// bodyInfo picks the planet type from size and distance: < 0.6 iron core inside r 5 else frozen core;
 		// 0.6..1 terrestial; 1..2 liquid-water inside r 7 else gas giant; > 2 brown dwarf.
+		// Laid out so that, seen from the camera on Earth, every body is on the screen and bodies are at least
+		// ~70 pixels apart (the tap range of a body).
 		static readonly Body EarthBody = new Body("Earth", 4.0f, 30f, 1.2f);
 
 		static readonly Body[] NeutralPlanets = {
@@ -113,27 +113,27 @@ namespace PlanetsDefense
 			new Body("Mars", 6.0f, 250f, 0.8f),
 			new Body("Jupiter", 8.5f, 100f, 1.6f),
 			new Body("Neptune", 6.6f, 320f, 1.3f),
-			new Body("Pluto", 11.0f, 200f, 0.45f),
+			new Body("Pluto", 11.0f, 185f, 0.45f),
 			new Body("Saturn", 11.5f, 140f, 1.8f),
-			new Body("Titan", 13.5f, 285f, 2.3f)
+			new Body("Titan", 13.0f, 345f, 2.3f)
 		};
 
 		static readonly Body[] EnemyPlanets = {
 			new Body("Vulcan", 7.5f, 60f, 1.0f),
-			new Body("Nemesis", 12.5f, 170f, 0.9f)
+			new Body("Nemesis", 11.5f, 165f, 0.9f)
 		};
 
 		static readonly Body[] EnemyBases = {
 			new Body("Enemy base 1", 9.5f, 20f, 0.8f),
-			new Body("Enemy base 2", 13.0f, 235f, 0.8f),
+			new Body("Enemy base 2", 11.0f, 215f, 0.8f),
 			new Body("Enemy base 3", 10.5f, 330f, 0.8f),
-			new Body("Enemy base 4", 14.0f, 110f, 0.8f)
+			new Body("Enemy base 4", 10.0f, 125f, 0.8f)
 		};
 
 		static readonly Body[] Asteroids = {
 			new Body("Asteroid 1", 5.2f, 80f, 0.3f),
 			new Body("Asteroid 2", 5.2f, 200f, 0.3f),
-			new Body("Asteroid 3", 9.8f, 295f, 0.25f),
+			new Body("Asteroid 3", 6.5f, 2f, 0.25f),
 			new Body("Asteroid 4", 8.0f, 170f, 0.3f),
 			new Body("Asteroid 5", 12.0f, 45f, 0.25f),
 			new Body("Asteroid 6", 3.2f, 270f, 0.2f)
@@ -189,19 +189,19 @@ namespace PlanetsDefense
 			// the bodies' (bodyInfo.Start logs "Reinforcements arrived!" and reads bodyControl's sounds and icons);
 			// its levelAi.Awake finds the bodies and the enemy bases' statInfo, all made before any Awake runs
 			GameObject ai = new GameObject("AI");
-			levelAi lAi = Add<levelAi>(ai);
+			levelAi lAi = ai.AddComponent<levelAi>();
 			lAi.levelId = level;
 			lAi.levelDifficulty = Difficulty(level);
 			lAi.discoverBuildings = DiscoverBuildings(level);
 			lAi.discoverShips = DiscoverShips(level);
 			lAi.maxNumEnemies = 10 + 2 * level;
 			lAi.maxNumPlayerShips = 50;
-			bodyControl bc = Add<bodyControl>(ai);
+			bodyControl bc = ai.AddComponent<bodyControl>();
 			bc.mySkin = Skins.Make();
-			Add<levelLog>(ai);
+			ai.AddComponent<levelLog>();
 			if (level == 1)
 			{
-				Add<tutorial>(ai);
+				ai.AddComponent<tutorial>();
 			}
 
 			// the bodies: Earth first (the player's planet)
@@ -233,7 +233,7 @@ namespace PlanetsDefense
 			go.transform.localScale = new Vector3(b.scale, b.scale, b.scale);
 			AddMesh(Child(go, "mesh"), "planet");
 
-			bodyInfo bi = Add<bodyInfo>(go);
+			bodyInfo bi = go.AddComponent<bodyInfo>();
 			bi.bodyType = 0;
 			bi.bodyOwner = owner;
 			bi.discoveredTiles = new bool[TileOffsets.Length];
@@ -254,7 +254,7 @@ namespace PlanetsDefense
 			go.transform.localScale = new Vector3(b.scale, b.scale, b.scale);
 			AddMesh(Child(go, "mesh"), "asteroid");
 
-			bodyInfo bi = Add<bodyInfo>(go);
+			bodyInfo bi = go.AddComponent<bodyInfo>();
 			bi.bodyType = 2;
 			bi.bodyOwner = 0;
 			bi.starSource = energySource;
@@ -272,18 +272,18 @@ namespace PlanetsDefense
 			// levelAi reads the base's own renderer: material "enemy_s..." or "enemy_r..." picks its icon
 			AddMesh(go, material);
 
-			bodyInfo bi = Add<bodyInfo>(go);
+			bodyInfo bi = go.AddComponent<bodyInfo>();
 			bi.bodyType = 1;
 			bi.bodyOwner = -1;
-			Add<statInfo>(go);
+			go.AddComponent<statInfo>();
 			AddOrbit(go, b);
-			Add<autoUndock>(go);
+			go.AddComponent<autoUndock>();
 			return go;
 		}
 
 		static void AddOrbit(GameObject go, Body b)
 		{
-			bodyMovement bm = Add<bodyMovement>(go);
+			bodyMovement bm = go.AddComponent<bodyMovement>();
 			bm.isStatic = true;
 			// 0 would mean "pick a random start"; the layout wants its own angle
 			bm.startingOrbit = Math.Max(1, (int)Math.Round(b.angle) % 360);
@@ -322,26 +322,26 @@ namespace PlanetsDefense
 			Host.RegisterResource("proj_rocket_pref", () => {
 				GameObject go = Prefab("proj_rocket_pref", "rocket");
 				go.AddComponent<AudioSource>();
-				Add<timeTrailFX>(go);
-				Add<projectile>(go);
+				go.AddComponent<timeTrailFX>();
+				go.AddComponent<projectile>();
 				return go;
 			});
 			Host.RegisterResource("proj_bomb_pref", () => {
 				GameObject go = Prefab("proj_bomb_pref", "bomb");
 				go.AddComponent<AudioSource>();
-				Add<bomb>(go);
+				go.AddComponent<bomb>();
 				return go;
 			});
 			Host.RegisterResource("ion_pulse_pref", () => {
 				GameObject go = Prefab("ion_pulse_pref", "ion_pulse");
 				go.AddComponent<AudioSource>();
-				Add<ion_pulsar>(go);
+				go.AddComponent<ion_pulsar>();
 				return go;
 			});
 			Host.RegisterResource("drone_esp_pref", () => {
 				GameObject go = Prefab("drone_esp_pref", "drone");
 				go.AddComponent<LensFlare>();
-				Add<remoteDrone>(go);
+				go.AddComponent<remoteDrone>();
 				return go;
 			});
 
@@ -362,7 +362,7 @@ namespace PlanetsDefense
 			Host.RegisterResource("planet_destr_pref", () => {
 				GameObject go = new GameObject("planet_destr_pref");
 				AddMesh(Child(go, "mesh"), "planet_destroyed");
-				Add<bodyMovement>(go);
+				go.AddComponent<bodyMovement>();
 				return go;
 			});
 
@@ -372,11 +372,11 @@ namespace PlanetsDefense
 				go.tag = "debris";
 				go.transform.localScale = new Vector3(0.15f, 0.15f, 0.15f);
 				AddMesh(Child(go, "mesh"), "asteroid");
-				bodyInfo bi = Add<bodyInfo>(go);
+				bodyInfo bi = go.AddComponent<bodyInfo>();
 				bi.bodyType = 2;
 				bi.bodyOwner = 0;
 				bi.isStatic = false;
-				Add<debrisMovement>(go);
+				go.AddComponent<debrisMovement>();
 				return go;
 			});
 
@@ -421,7 +421,7 @@ namespace PlanetsDefense
 			go.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
 			go.AddComponent<LensFlare>();   // the ship's indicator (shipInfo.setupShipType colours it)
 			go.AddComponent<AudioSource>();
-			Add<timeTrailFX>(go);
+			go.AddComponent<timeTrailFX>();
 			return go;
 		}
 
@@ -431,45 +431,9 @@ namespace PlanetsDefense
 			go.AddComponent<ParticleSystem>();
 			if (oneShot)
 			{
-				Add<selfDestructTimer>(go);
+				go.AddComponent<selfDestructTimer>();
 			}
 			return go;
-		}
-
-		// Adds a game script as a scene (or prefab) holds it: Unity's serialization gives every serialized field
-		// of a scene object a value, so a public array the scene leaves alone is empty (never null) and a public
-		// string is "". The scripts count on it (bodyInfo.bTiles of an enemy base, levelAi.gameSavedResources ...).
-		static T Add<T>(GameObject go) where T : MonoBehaviour
-		{
-			T c = go.AddComponent<T>();
-			Serialized(c);
-			return c;
-		}
-
-		static void Serialized(object c)
-		{
-			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-				{
-					if (f.IsInitOnly || f.IsLiteral || f.GetValue(c) != null) continue;
-					if (f.FieldType == typeof(string))
-					{
-						f.SetValue(c, "");
-					}
-					else if (f.FieldType.IsArray && f.FieldType.GetArrayRank() == 1 && IsSerializedElement(f.FieldType.GetElementType()))
-					{
-						f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-					}
-				}
-			}
-		}
-
-		// what Unity serializes in an array: plain values, enums, strings, engine structs, references to engine objects
-		static bool IsSerializedElement(Type e)
-		{
-			return e.IsPrimitive || e.IsEnum || e == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(e)
-				|| (e.IsValueType && e.Namespace == "UnityEngine");
 		}
 
 		// a GameObject with a mesh of its own

@@ -105,6 +105,7 @@ public class LevelTests : IDisposable
 		Assert.False(Has(later, "Texture", ""), later);
 		Vector3 cam = Cam("Main Camera").transform.position, earth = GameObject.Find("Earth").transform.position;
 		Assert.True(Mathf.Abs(cam.x - earth.x) < 0.2f && Mathf.Abs(cam.y - earth.y) < 0.2f, cam + " " + earth);
+		Assert.Equal(25f, Cam("Main Camera").fieldOfView, 3);   // zoomed in on it
 	}
 
 	[Fact]
@@ -233,10 +234,10 @@ public class LevelTests : IDisposable
 		Camera cam = Cam("Main Camera");
 		float fov = cam.fieldOfView;
 		Do("scroll 1");
+		Do("scroll 1");
+		Assert.Equal(fov + 2f, cam.fieldOfView, 3);
+		Do("scroll -1");
 		Assert.Equal(fov + 1f, cam.fieldOfView, 3);
-		Do("scroll -1");
-		Do("scroll -1");
-		Assert.Equal(fov - 1f, cam.fieldOfView, 3);
 
 		Do("tap Vulcan");
 		Do("wait 4");

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: GameObject (name, tag, components, scene membership, Find).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -26,12 +27,20 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
-		// What a scene or prefab file gives a script: its public arrays are empty, never null.
+		// What a scene or prefab file gives a script: Unity's serialization leaves no public string null (it is "")
+		// and no public array of serialized elements null (it is empty).
 		static void SerializedDefaults(Component c)
 		{
 			if (!(c is MonoBehaviour)) return;
-			foreach (System.Reflection.FieldInfo f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
-				if (f.FieldType.IsArray && !f.IsInitOnly && f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (f.IsInitOnly || f.GetValue(c) != null) continue;
+				Type e = f.FieldType.IsArray && f.FieldType.GetArrayRank() == 1 ? f.FieldType.GetElementType() : null;
+				if (f.FieldType == typeof(string)) f.SetValue(c, "");
+				else if (e != null && (e.IsPrimitive || e.IsEnum || e == typeof(string) || typeof(Object).IsAssignableFrom(e)
+					|| (e.IsValueType && e.Namespace == "UnityEngine")))
+					f.SetValue(c, Array.CreateInstance(e, 0));
+			}
 		}
 
 		internal void Attach(Component c)

@@ -585,7 +585,7 @@ public class bodyControl : MonoBehaviour {
 		if(cameraStatus==0)
 		{
 		        currTouchZoom-=10*Time.deltaTime;
-		        if(Mathf.Abs(currTouchZoom)<=22.5f)
+		        if(Mathf.Abs(currTouchZoom)>=22.5f)
 		        {
 		                cameraStatus=-1;
 		        }
