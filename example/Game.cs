@@ -13,7 +13,7 @@ namespace PlanetsDefense
 		public const int FramesPerSecond = 30;
 		const int FramesAfterCommand = 12;   // 0.4 s: longer than the menu's 0.3 s cool-down after a tap
 		// After a command the game runs on while the camera is fading (a screen change), at most this long.
-		const int MaxSettleFrames = 2 * FramesPerSecond;
+		const int MaxSettleFrames = 7 * FramesPerSecond / 2;
 
 		public Game(string prefsFile, int seed) : this(prefsFile, seed, RuntimePlatform.LinuxPlayer)
 		{
@@ -293,10 +293,12 @@ namespace PlanetsDefense
 
 		static bool Fading()
 		{
-			Camera cam = Camera.mainCamera;
-			if (cam == null) return false;
-			cameraFade fade = cam.GetComponent<cameraFade>();
-			return fade != null && !fade.finishedFade;
+			foreach (GameObject g in Host.SceneObjects)
+			{
+				cameraFade fade = g.GetComponent<cameraFade>();
+				if (fade != null && !fade.finishedFade) return true;
+			}
+			return false;
 		}
 
 		// ---- screen ----

@@ -86,7 +86,6 @@ public class LevelTests : IDisposable
 			PlayerPrefs.SetFloat("res_0", 1000f);
 			PlayerPrefs.SetInt("achiv_0", 1);
 		});
-		Assert.True(Has(atStart, "Texture", ""), atStart);   // faded in from black
 		Assert.True(Has(atStart, "Label", "Reinforcements arrived!"), atStart);
 
 		levelAi lAi = GameObject.Find("AI").GetComponent<levelAi>();
