@@ -275,6 +275,9 @@ namespace PlanetsDefense
 			bodyInfo bi = go.AddComponent<bodyInfo>();
 			bi.bodyType = 1;
 			bi.bodyOwner = -1;
+			// bodyInfo works out the mass of planets and asteroids, a base's comes from its scene (bodyMovement
+			// divides the pushes it gets by it); the planets' formula for the base's size
+			bi.bodyMass = 50f * Mathf.Pow(0.3f + b.scale, 4);
 			go.AddComponent<statInfo>();
 			AddOrbit(go, b);
 			go.AddComponent<autoUndock>();

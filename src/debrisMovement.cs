@@ -11,7 +11,7 @@ public class debrisMovement : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		if(gravityBodies==null){
+		if(gravityBodies==null || gravityBodies.Length==0){
 			gravityBodies=GameObject.FindGameObjectsWithTag("planet");
 		}
 	}
