@@ -243,17 +243,18 @@ namespace UnityEngine
 		{
 			c.destroyed = true;
 			MonoBehaviour b = c as MonoBehaviour;
-			if (b != null) behaviours.Remove(b);
+			if ((object)b != null) behaviours.Remove(b);
 		}
 
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		// Keyed by the type itself: a key string built for every call of every message was most of a frame's cost.
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		// Calls a parameterless message method by name, public or private, declared anywhere up the class chain.
 		// As in Unity, an exception in one script is logged and the frame goes on.
 		static void Send(Component c, string message)
 		{
 			Type type = c.GetType();
-			string key = type.AssemblyQualifiedName + "." + message;
+			(Type, string) key = (type, message);
 			MethodInfo m;
 			if (!methods.TryGetValue(key, out m))
 			{
