@@ -17,9 +17,11 @@ public class debrisMovement : MonoBehaviour {
 	}
 	
 	public void addFakeForce(float force,Vector3 dir){
-		fakeForce+=force;
-		fakeForceDir+=dir;
+		//pushes add by their strength: one that has faded out no longer steers the next
+		dir.Normalize();
+		fakeForceDir=fakeForce*fakeForceDir+force*dir;
 		fakeForceDir.Normalize();
+		fakeForce+=force;
 	}
 	
 	// Update is called once per frame

@@ -292,4 +292,70 @@ public class CombatTests : IDisposable
 		Do("wait 2");
 		Assert.Equal(0f, exploding.damageDone);
 	}
+
+	// levelAi.setExplosion with explosionMarker and debrisMovement (issue 7): an explosion damages the units in its
+	// range, while levelAi's pool of markers is full a further one is dropped, and it pushes debris away from it.
+	[Fact]
+	public void Explosion_DamagesUnitsInRange_PoolOfMarkers_PushesDebrisAway()
+	{
+		Level2(1, 0);
+		Do("wait 4");   // levelAi's list of the enemies
+		levelAi ai = Find("AI").GetComponent<levelAi>();
+		statInfo enemyBase = Base();
+		Vector3 at = enemyBase.transform.position;
+		float hp = enemyBase.getHpF();
+		ai.setExplosion(at + new Vector3(3f, 0f, 0f), 1f, 10f, true);   // out of its range
+		Assert.Equal(hp, enemyBase.getHpF());
+		ai.setExplosion(at, 1f, 10f, true);
+		Assert.Equal(hp - 10f, enemyBase.getHpF(), 2);
+		for (int i = 0; i < ai.explosionMarkers.Length; i++) ai.setExplosion(at + new Vector3(5f, 0f, 0f), 1f, 1f, false);
+		ai.setExplosion(at, 1f, 10f, false);                             // every marker is on: dropped
+		Assert.Equal(hp - 10f, enemyBase.getHpF(), 2);
+		Do("wait 1.5");                                                  // they have lasted
+		ai.setExplosion(at, 1f, 10f, false);
+		Assert.Equal(hp - 20f, enemyBase.getHpF(), 2);
+
+		ai.setExplosion(at, 1f, 1e6f, true);                             // the base blows up into debris
+		Do("wait 3");                                                    // the debris is listed, its first push faded
+		GameObject[] debris = Host.SceneObjects.Where(o => o.name == "debris_piece(Clone)").ToArray();
+		Assert.Equal(5, debris.Length);
+		Vector3[] before = debris.Select(d => d.transform.position).ToArray();
+		Vector3 blast = before[0] + new Vector3(0.3f, 0f, 0f);
+		ai.setExplosion(blast, 0.5f, 2f, true);
+		Do("wait 1");
+		for (int i = 0; i < debris.Length; i++)
+		{
+			Vector3 away = before[i] - blast, moved = debris[i].transform.position - before[i];
+			if (away.sqrMagnitude < 2f)   // in the blast (squared distance < magnitude)
+				Assert.True(Vector3.Dot(moved, away.normalized) > 0.1f, "piece " + i + " moved " + moved + " from " + away);
+			else
+				Assert.True(moved.magnitude < 0.1f, "piece " + i + " out of the blast moved " + moved);
+		}
+	}
+
+	// enemyShipAi (issue 9): hard, this seed: a ship of the first wave is sent to Mars (neutral) and docks there, then
+	// goes on to Earth; called home to defend its base (under attack at levelAi's 8 s check) it stays there.
+	[Fact]
+	public void EnemyShipAi_FromANeutralPlanetOnToThePlayer_CalledHomeStays()
+	{
+		Level2(6, 1);
+		GameObject mars = Find("Mars"), earth = Find("Earth"), home = Find("Enemy base 1");
+		bodyMovement m = null;
+		WaitUntil(() => (m = EnemyShips().Select(s => s.GetComponent<bodyMovement>()).FirstOrDefault(b => b.parentBody == mars)) != null,
+			70, "a ship of the wave sent to Mars");
+		WaitUntil(() => m.parentStatus == 1, 5, "on its way");
+		WaitUntil(() => m.parentStatus == 0, 40, "docked at Mars", 0.2f);
+		Assert.Equal(mars, m.parentBody);
+		WaitUntil(() => m.parentBody == earth, 5, "sent on to Earth");
+		Assert.Equal(1, m.parentStatus);
+		WaitUntil(() => m.parentStatus == 0, 40, "docked at Earth");
+
+		WaitUntil(() => { Base().addDamage(0.01f, Vector3.zero); return m.parentBody == home; }, 10, "called home");
+		WaitUntil(() => m.parentStatus == 0, 40, "docked at its base");
+		for (int i = 0; i < 12; i++)
+		{
+			Do("wait 1");
+			Assert.True(m.parentBody == home && m.parentStatus == 0, "left its base " + i + " s after docking");
+		}
+	}
 }

@@ -80,6 +80,30 @@ public class MenuTests : IDisposable
 		Assert.Contains("Button \"Hall of fame\"", menu);
 	}
 
+	// cameraFade (issue 3): the menu comes in with a fade from white; a click during it is refused, after it taken.
+	[Fact]
+	public void M1_Fade_ClickDuringTheFadeRefused_AfterItTaken()
+	{
+		Game game = new Game(prefs, 7);
+		Widget newGame = null;
+		while (newGame == null && Time.time < 12f)
+		{
+			Host.RunFrame();
+			newGame = Host.Widgets.FirstOrDefault(w => w.Kind == "Button" && w.Text == "New game");
+		}
+		Assert.NotNull(newGame);
+		Assert.False(Camera.mainCamera.GetComponent<cameraFade>().finishedFade);   // the menu is fading in
+		// pressed and released on the button (one frame each), as Game's click does, while the fade runs
+		Rect r = newGame.Rect;
+		Input.hostMousePosition = new Vector3(r.x + 0.5f * r.width, Host.ScreenHeight - (r.y + 0.5f * r.height), 0f);
+		Input.hostMouseButton = true;
+		Host.RunFrame();
+		Input.hostMouseButton = false;
+		Host.RunFrame();
+		Assert.Contains("Button \"New game\"", game.Do("wait 2"));
+		Assert.Contains("Choose your next battle:", game.Do("click New game"));
+	}
+
 	[Fact]
 	public void M2_NewGame_ConfirmsOnlyWithProgress()
 	{

@@ -200,6 +200,42 @@ public class ShipTests : IDisposable
 		Assert.Empty(Host.Errors);
 	}
 
+	// timeTrailFX (issue 8): with graphics quality on, a sent ship's destination pointer flies ahead and leaves a trail.
+	[Fact]
+	public void L10_DestinationPointer_TrailAlongItsWay_StopsGrowingWhenItArrives()
+	{
+		AtShipDock(("gfxQuality", 0));   // 0: the settings' graphics "quality"
+		Order("icon_sh_lr", 1);
+		Do("wait 8");
+		LeaveView();
+		Do("tap Earth");
+		Do("click 1");
+		Vector3 start = Body("Earth").bodyDockedShips.First(d => d != null).transform.position;
+		timeTrailFX pointer = Host.SceneObjects.Where(o => o.name == "New Game Object")
+			.Select(o => o.GetComponent<timeTrailFX>()).Single(t => t != null);
+		Do("tap Mercury");
+		// under way: the newest point at the pointer, the oldest where the ship was, all on the line between
+		LineRenderer line = pointer.GetComponent<LineRenderer>();
+		Assert.True(pointer.enabled && line.positionCount > 2, "points: " + line.positionCount);
+		Vector3 head = pointer.transform.position, first = line.GetPosition(line.positionCount - 1);
+		Vector3 way = (head - first).normalized;
+		Assert.Equal(head, line.GetPosition(0));
+		Assert.True((first - start).magnitude < 0.5f && (head - first).magnitude > 1f, "from " + first + " to " + head);
+		for (int i = 0; i < line.positionCount; i++)
+		{
+			Vector3 p = line.GetPosition(i) - first;
+			Assert.True((p - Vector3.Dot(p, way) * way).magnitude < 0.1f, "point " + i + " off the way");
+		}
+		WaitUntil(() => !pointer.enabled, 3, "the pointer arrived");
+		int points = line.positionCount;
+		Vector3 end = line.GetPosition(0);
+		Assert.True(points > 10 && (end - GameObject.Find("Mercury").transform.position).magnitude < 2f, points + " points, end " + end);
+		Do("wait 2");
+		Assert.Equal(points, line.positionCount);
+		Assert.Equal(end, line.GetPosition(0));
+		Assert.Empty(Host.Errors);
+	}
+
 	[Fact]
 	public void L11_TransferResources_LoadedThenUnloadedWhereItDocks()
 	{
