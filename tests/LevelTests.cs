@@ -46,7 +46,7 @@ public class LevelTests : IDisposable
 	}
 
 	// Saved progress (levels 1..n-1 won, just back from a level): the menu opens on the galaxy map; chunk n, Start.
-	string LevelFromMap(int n, Action morePrefs = null)
+	string LevelFromMap(int n, Action morePrefs = null, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 	{
 		Host.Reset();
 		Host.PrefsFile = prefs;
@@ -55,7 +55,7 @@ public class LevelTests : IDisposable
 		PlayerPrefs.SetInt("exitedFromLevel", n - 1);
 		if (morePrefs != null) morePrefs();
 		PlayerPrefs.Save();
-		g = new Game(prefs, 2);
+		g = new Game(prefs, 2, platform);
 		Do("wait 8");
 		Do("tap chunk" + n.ToString("00"));
 		string atStart = Do("click Start");
@@ -248,6 +248,20 @@ public class LevelTests : IDisposable
 		s = Do("wait 1");
 		Assert.False(Has(s, "Texture", ""), s);  // ... and back, in the planet view
 		Assert.True(Cam("viewCamera").enabled && !cam.enabled);
+	}
+
+	[Fact]
+	public void L19_TouchDrag_PansTheCameraOnPhones()
+	{
+		LevelFromMap(2, null, RuntimePlatform.IPhonePlayer);
+		Do("wait 3");
+		Transform cam = Cam("Main Camera").transform;
+		Vector3 before = cam.position;
+		Input.hostTouches = new[] { new Touch { phase = TouchPhase.Moved, position = new Vector2(480, 320), deltaPosition = new Vector2(40, 0) } };
+		for (int i = 0; i < 15; i++) Host.RunFrame();
+		Input.hostTouches = new Touch[0];
+		Do("wait 1");   // no target to follow back to
+		Assert.True(Mathf.Abs(cam.position.x - before.x) > 0.5f && Mathf.Abs(cam.position.y - before.y) < 0.01f, before + " " + cam.position);
 	}
 
 	[Fact]
