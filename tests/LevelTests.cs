@@ -251,7 +251,7 @@ public class LevelTests : IDisposable
 	}
 
 	[Fact]
-	public void L19_TouchDrag_PansTheCameraOnPhones()
+	public void L19_TouchDragPans_PinchZooms_OnPhones()
 	{
 		LevelFromMap(2, null, RuntimePlatform.IPhonePlayer);
 		Do("wait 3");
@@ -262,6 +262,17 @@ public class LevelTests : IDisposable
 		Input.hostTouches = new Touch[0];
 		Do("wait 1");   // no target to follow back to
 		Assert.True(Mathf.Abs(cam.position.x - before.x) > 0.5f && Mathf.Abs(cam.position.y - before.y) < 0.01f, before + " " + cam.position);
+
+		float fov = Cam("Main Camera").fieldOfView;   // a pinch: two fingers move closer, the view zooms out
+		for (int i = 0; i < 10; i++)
+		{
+			Input.hostTouches = new[] {
+				new Touch { phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, position = new Vector2(300 + 10 * i, 320) },
+				new Touch { phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, position = new Vector2(660 - 10 * i, 320) } };
+			Host.RunFrame();
+		}
+		Input.hostTouches = new Touch[0];
+		Assert.True(Cam("Main Camera").fieldOfView > fov + 1f, fov + " " + Cam("Main Camera").fieldOfView);
 	}
 
 	[Fact]
