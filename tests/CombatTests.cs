@@ -9,26 +9,8 @@ using Xunit;
 // Combat and the end of a level, jobs L13-L17 (shared/jobs.md), and the rules of statInfo and the neutron bomb
 // (issues 5, 6): started as the program starts them (new Game, typed commands), in level 2 reached from the galaxy
 // map with level 1 won, resources carried over and every building discovered (the saved progress).
-public class CombatTests : IDisposable
+public class CombatTests : GameTest
 {
-	readonly string prefs = Path.Combine(Path.GetTempPath(), "pd_combat_" + Guid.NewGuid().ToString("N"));
-	Game g;
-
-	public void Dispose()
-	{
-		Host.Reset();
-		File.Delete(prefs);
-	}
-
-	// A command as typed; it must find what it names on the screen, and no script may throw.
-	string Do(string command)
-	{
-		string screen = g.Do(command);
-		Assert.False(screen.StartsWith("nothing on the screen") || screen.StartsWith("no object"), command + " -> " + screen);
-		Assert.True(Host.Errors.Count == 0, command + " -> " + (Host.Errors.Count > 0 ? Host.Errors[0].ToString() : ""));
-		return screen;
-	}
-
 	// Level 2 started from the galaxy map. difficulty: the settings' -1 easy, 0 normal, 1 hard; more: shop upgrades.
 	void Level2(int seed, int difficulty, params string[] more)
 	{

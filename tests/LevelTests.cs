@@ -6,31 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // Level scenes, jobs L1-L7, L19, L20 (shared/jobs.md): started as the program starts them (new Game, typed commands).
-public class LevelTests : IDisposable
+public class LevelTests : GameTest
 {
-	readonly string prefs = Path.Combine(Path.GetTempPath(), "pd_levels_" + Guid.NewGuid().ToString("N"));
-	Game g;
-
-	public void Dispose()
-	{
-		Host.Reset();
-		File.Delete(prefs);
-	}
-
-	// A command as typed; it must find what it names on the screen.
-	string Do(string command)
-	{
-		string screen = g.Do(command);
-		Assert.False(screen.StartsWith("nothing on the screen") || screen.StartsWith("no object"), command + " -> " + screen);
-		Assert.True(Host.Errors.Count == 0, command + " -> " + (Host.Errors.Count > 0 ? Host.Errors[0].ToString() : ""));
-		return screen;
-	}
-
-	static bool Has(string screen, string kind, string text)
-	{
-		return screen.Contains(kind + " \"" + text.Replace("\n", "\\n") + "\"");
-	}
-
 	// New game from the main menu: chunk 1 of the galaxy map, its two pages, Start: level01 with the tutorial.
 	void NewGameLevel01()
 	{

@@ -8,30 +8,8 @@ using Xunit;
 
 // Ships, jobs L8-L12 (shared/jobs.md): started as the program starts them (new Game, typed commands), in level 2
 // reached from the galaxy map with level 1 won and the ships of earlier levels discovered (the saved progress).
-public class ShipTests : IDisposable
+public class ShipTests : GameTest
 {
-	readonly string prefs = Path.Combine(Path.GetTempPath(), "pd_ships_" + Guid.NewGuid().ToString("N"));
-	Game g;
-
-	public void Dispose()
-	{
-		Host.Reset();
-		File.Delete(prefs);
-	}
-
-	// A command as typed; it must find what it names on the screen.
-	string Do(string command)
-	{
-		string screen = g.Do(command);
-		Assert.False(screen.StartsWith("nothing on the screen") || screen.StartsWith("no object"), command + " -> " + screen);
-		return screen;
-	}
-
-	static bool Has(string screen, string kind, string text)
-	{
-		return screen.Contains(kind + " \"" + text.Replace("\n", "\\n") + "\"");
-	}
-
 	// Waits (at most maxSeconds) until the screen shows the widget; a level log message may end in " | Nx".
 	string WaitFor(string kind, string text, float maxSeconds)
 	{
