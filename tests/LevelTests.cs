@@ -269,12 +269,18 @@ public class LevelTests : GameTest
 		}
 		Assert.True(Has(s, "Label", "Not enough resources! | 2x"), s);
 
+		Do("wait 3.5");   // past a status tick (every 8 s), which flushes the queue
 		Do("tap 01_b1");
 		Do("click icon_b_steelfactory");
 		Do("click ok");
-		s = Do("wait 6");
+		Do("tap 01_b3");
+		Do("click icon_b_shipdock");
+		Do("click ok");
+		// the message queued behind "Building: Steel factory ..." comes up once that one has held the log about 5 s;
+		// the score after the first build
+		s = Do("wait 4");
 		levelAi lAi = GameObject.Find("AI").GetComponent<levelAi>();
-		Assert.True(Has(s, "Label", lAi.getFinalScore(false)), s);   // the score after the build
+		Assert.True(Has(s, "Label", "Building: Ship dock lvl [1] ") && Has(s, "Label", lAi.getFinalScore(false)), s);
 
 		s = Do("wait 30");
 		Assert.DoesNotContain("Label \"", s);   // everything faded

@@ -139,10 +139,10 @@ public class ShipTests : GameTest
 	[Fact]
 	public void L10_SendShips_TapOrHoldThenDestination_Cancel_NuclearBombIntoSpace()
 	{
-		AtShipDock();
+		AtShipDock(("achiv_0", 1));   // two light rocket ships wait at Earth: the transporters' icon comes second
 		Order("icon_sh_pd", 1);
 		WaitForLog("Nuclear bomb completed.", 26);
-		Order("icon_sh_lr", 3);
+		Order("icon_sh_tr", 3);
 		LeaveView();
 
 		// the bomb: tapped, then a tap in empty space; it flies there and blows up, leaving debris
@@ -153,10 +153,10 @@ public class ShipTests : GameTest
 		Do("wait 8");
 		Assert.True(bomb == null);
 		Assert.NotEmpty(Host.SceneObjects.Where(o => o.name.StartsWith("debris_piece")));
-		Do("wait 10");   // meanwhile the three light rocket ships are built
+		Do("wait 10");   // meanwhile the three transporters are built
 
 		// a tap on the icon selects all three; cancel keeps them
-		WaitUntil(() => Docked("Earth", ship.light_rocket_ship) == 3, 6, "3 light rocket ships docked at Earth");
+		WaitUntil(() => Docked("Earth", ship.transporter) == 3, 6, "3 transporters docked at Earth");
 		string s = Do("tap Earth");
 		Assert.True(Has(s, "Button", "3"), s);
 		s = Do("click 3");
@@ -164,17 +164,18 @@ public class ShipTests : GameTest
 		s = Do("click cancel");
 		Assert.False(Has(s, "Box", "select\ndestination"), s);
 
-		// a hold selects several: 1x, "+" 2x, ok, then the destination
+		// a hold selects several (the dialog's cancel, opened under the finger, takes no release): 1x, "+" 2x, ok, destination
 		Do("tap Earth");
+		Do("wait 1");   // the camera settles on Earth: the icon lies under the dialog's cancel
 		s = Do("hold 3 0.6");
-		Assert.True(Has(s, "Label", "Select Light rocket ship, 1x"), s);
+		Assert.True(Has(s, "Label", "Select Transporter, 1x"), s);
 		s = Do("hold plus 0.3");
-		Assert.True(Has(s, "Label", "Select Light rocket ship, 2x"), s);
+		Assert.True(Has(s, "Label", "Select Transporter, 2x"), s);
 		s = Do("click ok");
 		Assert.True(Has(s, "Box", "select\ndestination"), s);
 		Do("tap Mercury");
-		WaitUntil(() => Docked("Mercury", ship.light_rocket_ship) == 2, 20, "2 light rocket ships docked at Mercury");
-		Assert.Equal(1, Docked("Earth", ship.light_rocket_ship));
+		WaitUntil(() => Docked("Mercury", ship.transporter) == 2, 20, "2 transporters docked at Mercury");
+		Assert.Equal(1, Docked("Earth", ship.transporter));
 		Assert.Empty(Host.Errors);
 	}
 

@@ -69,7 +69,37 @@ namespace UnityEngine
 		public static GUISkin skin { get; set; }
 		public static int depth { get; set; }
 
-		static int clickTakenFrame = -1;
+		// OnGUI runs once per event of the frame: each event (the mouse's or the keyboard's, then Repaint) comes
+		// after a Layout pass. Widgets are recorded in Repaint; a press makes the control under it hot, and a button
+		// answers the release only if it is that control. A control's id: the script, and its place in the script's OnGUI.
+		internal enum Pass { Layout, MouseDown, MouseDrag, MouseUp, KeyDown, Repaint }
+		internal static Pass pass;
+		static bool used;
+		static long script, control, hot = -1;
+
+		internal static List<Pass> Events()
+		{
+			List<Pass> events = new List<Pass>();
+			if (Input.GetMouseButtonDown(0)) events.Add(Pass.MouseDown);
+			else if (Input.releasedThisFrame) events.Add(Pass.MouseUp);
+			else if (Input.GetMouseButton(0) && Input.moved) events.Add(Pass.MouseDrag);
+			if (!string.IsNullOrEmpty(Input.hostTypedText)) events.Add(Pass.KeyDown);
+			events.Add(Pass.Repaint);
+			return events;
+		}
+
+		internal static void BeginPass(Pass p)
+		{
+			pass = p;
+			used = false;
+			if (p == Pass.MouseDown) hot = -1;
+		}
+
+		internal static void BeginScript(Object owner)
+		{
+			script = (long)owner.GetInstanceID() << 20;
+			control = 0;
+		}
 
 		// The pointer in GUI coordinates (origin top-left).
 		static Vector2 Pointer
@@ -77,17 +107,24 @@ namespace UnityEngine
 			get { return new Vector2(Input.hostMousePosition.x, Host.ScreenHeight - Input.hostMousePosition.y); }
 		}
 
-		// A click = button released this frame with the pointer inside; the first widget drawn there takes it.
-		static bool Clicked(Rect r)
+		// A mouse control: becomes hot when the press begins inside it (the first one drawn there takes the press);
+		// true for the hot control in the events that concern it (the release, for a button).
+		static bool Hot(Rect r, Pass answers)
 		{
-			if (!Input.releasedThisFrame || clickTakenFrame == Input.frame || !r.Contains(Pointer)) return false;
-			clickTakenFrame = Input.frame;
-			return true;
+			long id = script + control++;
+			if (pass == Pass.MouseDown && !used && r.Contains(Pointer))
+			{
+				used = true;
+				hot = id;
+			}
+			return hot == id && (pass == answers || (answers == Pass.MouseDrag && pass == Pass.MouseDown));
 		}
 
-		static void Record(string kind, string text, Rect r)
+		static bool Clicked(Rect r) { return Hot(r, Pass.MouseUp) && r.Contains(Pointer); }
+
+		static void Record(string kind, string text, Rect r, bool on = false)
 		{
-			Host.Widgets.Add(new Widget { Kind = kind, Text = text ?? "", Rect = r });
+			if (pass == Pass.Repaint) Host.Widgets.Add(new Widget { Kind = kind, Text = text ?? "", Rect = r, On = on });
 		}
 
 		static string NameOf(Texture t) { return t != null ? t.name : ""; }
@@ -100,18 +137,17 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text) { Record("Button", text, position); return Clicked(position); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
-		public static bool Button(Rect position, GUIContent content) { Record("Button", TextOf(content), position); return Clicked(position); }
-		public static bool Button(Rect position, Texture image, GUIStyle style) { Record("Button", NameOf(image), position); return Clicked(position); }
+		public static bool Button(Rect position, GUIContent content) { return Button(position, TextOf(content)); }
+		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, NameOf(image)); }
 
-		public static bool Toggle(Rect position, bool value, string text) { Record("Toggle", text, position); Host.Widgets[Host.Widgets.Count - 1].On = value; return Clicked(position) ? !value : value; }
-		public static bool Toggle(Rect position, bool value, Texture image) { Record("Toggle", NameOf(image), position); Host.Widgets[Host.Widgets.Count - 1].On = value; return Clicked(position) ? !value : value; }
+		public static bool Toggle(Rect position, bool value, string text) { Record("Toggle", text, position, value); return Clicked(position) ? !value : value; }
+		public static bool Toggle(Rect position, bool value, Texture image) { return Toggle(position, value, NameOf(image)); }
 
-		// While the button is held inside the rect, the value follows the pointer's x.
+		// Pressed inside the rect, the value follows the pointer's x while the press lasts.
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
-			Vector2 p = Pointer;
-			if (Input.GetMouseButton(0) && position.Contains(p) && position.width > 0f)
-				value = leftValue + (rightValue - leftValue) * Mathf.Clamp((p.x - position.x) / position.width, 0f, 1f);
+			if (Hot(position, Pass.MouseDrag) && position.width > 0f)
+				value = leftValue + (rightValue - leftValue) * Mathf.Clamp((Pointer.x - position.x) / position.width, 0f, 1f);
 			Record("Slider", value.ToString("0.##", CultureInfo.InvariantCulture), position);
 			return value;
 		}
@@ -120,11 +156,12 @@ namespace UnityEngine
 		public static string TextField(Rect position, string text)
 		{
 			string s = text ?? "";
-			foreach (char ch in Input.hostTypedText ?? "")
-			{
-				if (ch == '\b') { if (s.Length > 0) s = s.Substring(0, s.Length - 1); }
-				else s += ch;
-			}
+			if (pass == Pass.KeyDown)
+				foreach (char ch in Input.hostTypedText ?? "")
+				{
+					if (ch == '\b') { if (s.Length > 0) s = s.Substring(0, s.Length - 1); }
+					else s += ch;
+				}
 			Record("TextField", s, position);
 			return s;
 		}

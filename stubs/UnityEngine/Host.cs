@@ -161,7 +161,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		// One frame: Start (once, before the first Update), Update, OnGUI, then the end of the frame.
+		// One frame: Start (once, before the first Update), Update, OnGUI per GUI event, then the end of the frame.
 		public static void RunFrame()
 		{
 			Input.NewFrame();
@@ -174,7 +174,11 @@ namespace UnityEngine
 				}
 			foreach (MonoBehaviour b in behaviours.ToArray()) if (Ready(b) && b.started) Send(b, "Update");
 			Widgets.Clear();
-			foreach (MonoBehaviour b in behaviours.ToArray()) if (Ready(b) && b.started) Send(b, "OnGUI");
+			foreach (GUI.Pass e in GUI.Events())
+			{
+				OnGUI(GUI.Pass.Layout);
+				OnGUI(e);
+			}
 			ProcessDestroys();
 			if (pendingLevel != null)
 			{
@@ -184,6 +188,17 @@ namespace UnityEngine
 				else Debug.Log("Level '" + level + "' couldn't be loaded: it is not registered.");
 			}
 			Input.EndFrame();
+		}
+
+		static void OnGUI(GUI.Pass pass)
+		{
+			GUI.BeginPass(pass);
+			foreach (MonoBehaviour b in behaviours.ToArray())
+				if (Ready(b) && b.started)
+				{
+					GUI.BeginScript(b);
+					Send(b, "OnGUI");
+				}
 		}
 
 		static bool Ready(MonoBehaviour b) { return !b.destroyed && b.awoken && b.enabled; }

@@ -25,13 +25,15 @@ namespace UnityEngine
 		public static string hostTypedText = "";     // one frame; '\b' deletes a char in a TextField
 
 		static bool held, heldLastFrame;
-		internal static int frame;                   // counts NewFrame calls (GUI uses it for one click per frame)
+		static Vector3 lastMousePosition;
+		internal static bool moved;                  // the pointer moved since the last frame
 
 		internal static void NewFrame()
 		{
 			heldLastFrame = held;
 			held = hostMouseButton;
-			frame++;
+			moved = hostMousePosition.x != lastMousePosition.x || hostMousePosition.y != lastMousePosition.y;
+			lastMousePosition = hostMousePosition;
 		}
 
 		internal static void EndFrame()
@@ -48,7 +50,8 @@ namespace UnityEngine
 			hostScroll = 0f;
 			hostTouches = new Touch[0];
 			hostTypedText = "";
-			held = heldLastFrame = false;
+			held = heldLastFrame = moved = false;
+			lastMousePosition = Vector3.zero;
 		}
 
 		internal static bool releasedThisFrame { get { return heldLastFrame && !held; } }
