@@ -14,6 +14,12 @@ namespace PlanetsDefense
 		const int FramesAfterCommand = 12;   // 0.4 s: longer than the menu's 0.3 s cool-down after a tap
 		// After a command the game runs on while the camera is fading (a screen change), at most this long.
 		const int MaxSettleFrames = 7 * FramesPerSecond / 2;
+		const int DragFrames = 10;   // a drag or pinch moves the fingers over this many frames
+
+		// Clips played (each name once) and pages opened since the last command; what each sound source had played.
+		readonly List<string> sounds = new List<string>();
+		int urlsShown;
+		Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
 
 		public Game(string prefsFile, int seed) : this(prefsFile, seed, RuntimePlatform.LinuxPlayer)
 		{
@@ -41,6 +47,8 @@ namespace PlanetsDefense
 			string verb = sp < 0 ? command : command.Substring(0, sp);
 			string arg = sp < 0 ? "" : command.Substring(sp + 1).Trim();
 			string error = null;
+			sounds.Clear();
+			urlsShown = Host.OpenedUrls.Count;
 			switch (verb)
 			{
 				case "click":
@@ -52,6 +60,12 @@ namespace PlanetsDefense
 				case "hold":
 					error = Hold(arg);
 					break;
+				case "drag":
+				case "pinch":
+					error = Drag(verb, arg);
+					break;
+				case "look":
+					return Look(arg);
 				case "key":
 					error = Key(arg);
 					break;
@@ -88,7 +102,7 @@ namespace PlanetsDefense
 					End();
 					break;
 				default:
-					error = "unknown command: " + verb + " (click TEXT | click X Y | tap NAME | hold TARGET SECONDS | key KEYCODE | scroll AMOUNT | type TEXT | wait SECONDS | screen | quit)";
+					error = "unknown command: " + verb + " (click TEXT | click X Y | tap NAME | hold TARGET SECONDS | drag X1 Y1 X2 Y2 | pinch X1 Y1 X2 Y2 X3 Y3 X4 Y4 | look NAME | key KEYCODE | scroll AMOUNT | type TEXT | wait SECONDS | screen | quit)";
 					break;
 			}
 			if (Host.QuitRequested) End();
@@ -102,7 +116,8 @@ namespace PlanetsDefense
 			PlayerPrefs.Save();
 		}
 
-		// One line per widget drawn in the last frame and per enabled GUITexture, then the scene and the game time.
+		// One line per widget drawn in the last frame and per enabled GUITexture, the sounds played and the pages
+		// opened since the last command, then the scene and the game time.
 		public string Screen()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -115,6 +130,8 @@ namespace PlanetsDefense
 				sb.Append("GUITexture \"").Append(Escape(gt.texture != null ? gt.texture.name : "")).Append("\" ")
 					.Append(RectText(ScreenRect(gt))).Append('\n');
 			}
+			if (sounds.Count > 0) sb.Append("sounds ").Append(string.Join(" ", sounds)).Append('\n');
+			for (int i = urlsShown; i < Host.OpenedUrls.Count; i++) sb.Append("url ").Append(Host.OpenedUrls[i]).Append('\n');
 			sb.Append("scene ").Append(Host.SceneName).Append(" time ").Append(Time.time.ToString("0.00", CultureInfo.InvariantCulture));
 			return sb.ToString();
 		}
@@ -134,7 +151,7 @@ namespace PlanetsDefense
 			{
 				return "nothing on the screen reads \"" + arg + "\"";
 			}
-			Press(p, 1);
+			Press(new[] { p }, new[] { p }, 1);
 			return null;
 		}
 
@@ -143,7 +160,7 @@ namespace PlanetsDefense
 			Vector2 p;
 			string error = ObjectPoint(name, out p);
 			if (error != null) return error;
-			Press(p, 1);
+			Press(new[] { p }, new[] { p }, 1);
 			return null;
 		}
 
@@ -162,7 +179,27 @@ namespace PlanetsDefense
 				string error = ObjectPoint(target, out p);
 				if (error != null) return "nothing on the screen reads \"" + target + "\" and " + error;
 			}
-			Press(p, Math.Max(1, (int)Math.Round(seconds * FramesPerSecond)));
+			Press(new[] { p }, new[] { p }, Math.Max(1, (int)Math.Round(seconds * FramesPerSecond)));
+			return null;
+		}
+
+		// drag X1 Y1 X2 Y2 (one finger) or pinch X1 Y1 X2 Y2 X3 Y3 X4 Y4 (two): pressed at the first points, moved to the last.
+		string Drag(string verb, string arg)
+		{
+			int fingers = verb == "drag" ? 1 : 2;
+			string[] parts = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			float[] v = new float[4 * fingers];
+			for (int i = 0; i < v.Length; i++)
+			{
+				if (parts.Length != v.Length || !TryNumber(parts[i], out v[i])) return verb + " needs " + v.Length + " coordinates";
+			}
+			Vector2[] from = new Vector2[fingers], to = new Vector2[fingers];
+			for (int f = 0; f < fingers; f++)
+			{
+				from[f] = new Vector2(v[2 * f], v[2 * f + 1]);
+				to[f] = new Vector2(v[2 * (f + fingers)], v[2 * (f + fingers) + 1]);
+			}
+			Press(from, to, DragFrames);
 			return null;
 		}
 
@@ -180,33 +217,38 @@ namespace PlanetsDefense
 			return null;
 		}
 
-		// Button held at a point (GUI coordinates) for some frames, released the next frame, then the game settles.
-		// On touch platforms the same press is also a touch.
-		void Press(Vector2 guiPoint, int heldFrames)
+		// Fingers pressed at points (GUI coordinates) and held for some frames while they move evenly to the points `to`,
+		// lifted the next frame, then the game settles. The mouse button follows the first finger; on touch platforms
+		// the fingers are also touches (Began, Moved by deltaPosition or Stationary, Ended).
+		void Press(Vector2[] from, Vector2[] to, int heldFrames)
 		{
-			Vector2 screen = new Vector2(guiPoint.x, Host.ScreenHeight - guiPoint.y);
-			Input.hostMousePosition = new Vector3(screen.x, screen.y, 0f);
 			bool touch = Host.Platform == RuntimePlatform.IPhonePlayer || Host.Platform == RuntimePlatform.Android;
-			Input.hostMouseButton = true;
-			for (int i = 0; i < heldFrames && !Host.QuitRequested; i++)
+			for (int i = 0; i <= heldFrames && !Host.QuitRequested; i++)
 			{
-				if (touch) SetTouch(i == 0 ? TouchPhase.Began : TouchPhase.Stationary, screen);
+				Touch[] touches = new Touch[from.Length];
+				for (int f = 0; f < from.Length; f++)
+				{
+					Vector2 at = At(from[f], to[f], i, heldFrames), before = At(from[f], to[f], i - 1, heldFrames);
+					touches[f].position = at;
+					touches[f].deltaPosition = new Vector2(at.x - before.x, at.y - before.y);
+					touches[f].phase = i == 0 ? TouchPhase.Began : i == heldFrames ? TouchPhase.Ended
+						: at.x != before.x || at.y != before.y ? TouchPhase.Moved : TouchPhase.Stationary;
+				}
+				Input.hostMousePosition = touches[0].position;
+				Input.hostMouseButton = i < heldFrames;
+				if (touch) Input.hostTouches = touches;
 				RunFrame();
 			}
 			Input.hostMouseButton = false;
-			if (touch) SetTouch(TouchPhase.Ended, screen);
-			RunFrame();
 			Input.hostTouches = new Touch[0];
 			Settle();
 		}
 
-		static void SetTouch(TouchPhase phase, Vector2 position)
+		// A finger at frame i of n moving evenly from one GUI point to another, in screen pixels (origin bottom-left).
+		static Vector2 At(Vector2 from, Vector2 to, int i, int n)
 		{
-			Touch t = new Touch();
-			t.phase = phase;
-			t.position = position;
-			t.deltaPosition = Vector2.zero;
-			Input.hostTouches = new[] { t };
+			float t = n > 1 ? i / (n - 1f) : 0f;
+			return new Vector2(Mathf.Lerp(from.x, to.x, t), Host.ScreenHeight - Mathf.Lerp(from.y, to.y, t));
 		}
 
 		// The centre of a widget of the last frame by its text (or texture name), else of an enabled GUITexture by
@@ -247,16 +289,17 @@ namespace PlanetsDefense
 		static string ObjectPoint(string name, out Vector2 p)
 		{
 			p = Vector2.zero;
-			GameObject target = null;
 			foreach (GameObject g in Host.SceneObjects)
 			{
-				if (g.name == name)
-				{
-					target = g;
-					break;
-				}
+				if (g.name == name) return ObjectPoint(g, out p);
 			}
-			if (target == null) return "no object named \"" + name + "\" in the scene";
+			return "no object named \"" + name + "\" in the scene";
+		}
+
+		static string ObjectPoint(GameObject target, out Vector2 p)
+		{
+			p = Vector2.zero;
+			string name = target.name;
 			Camera cam = Camera.mainCamera;
 			if (cam == null) return "no main camera to see \"" + name + "\" through";
 			Vector3 s = cam.WorldToScreenPoint(target.transform.position);
@@ -265,27 +308,64 @@ namespace PlanetsDefense
 			return null;
 		}
 
-		// ---- frames ----
-
-		static void RunFrame()
+		// One line per scene object of that name: its screen point, whether its renderer is enabled, and its material's
+		// colour (the first of _Color, _TintColor, _EmisColor set).
+		static string Look(string name)
 		{
-			if (!Host.QuitRequested) Host.RunFrame();
+			StringBuilder sb = new StringBuilder();
+			foreach (GameObject g in Host.SceneObjects)
+			{
+				if (g.name != name) continue;
+				Vector2 p;
+				string error = ObjectPoint(g, out p);
+				Renderer r = g.renderer;
+				Material m = r != null ? r.sharedMaterial : null;
+				Color c = default(Color);
+				foreach (string property in new[] { "_Color", "_TintColor", "_EmisColor" })
+				{
+					if (m != null && c.Equals(default(Color))) c = m.GetColor(property);
+				}
+				sb.Append(sb.Length > 0 ? "\n" : "").Append(error ?? "object \"" + Escape(name) + "\" (" + N(p.x) + "," + N(p.y) + ") "
+					+ (r != null && r.enabled ? "shown" : "hidden") + string.Format(" color {0:0.00} {1:0.00} {2:0.00} {3:0.00}", c.r, c.g, c.b, c.a));
+			}
+			return sb.Length > 0 ? sb.ToString() : "no object named \"" + name + "\" in the scene";
 		}
 
-		static void Frames(int n)
+		// ---- frames ----
+
+		// One frame; then the clips the scene's sound sources played in it are noted.
+		void RunFrame()
 		{
-			for (int i = 0; i < n && !Host.QuitRequested; i++) Host.RunFrame();
+			if (Host.QuitRequested) return;
+			Host.RunFrame();
+			Dictionary<AudioSource, int> now = new Dictionary<AudioSource, int>();
+			foreach (GameObject g in Host.SceneObjects)
+			{
+				foreach (AudioSource a in g.GetComponents<AudioSource>())
+				{
+					int seen;
+					heard.TryGetValue(a, out seen);
+					for (int i = seen; i < a.hostPlayed.Count; i++) if (!sounds.Contains(a.hostPlayed[i])) sounds.Add(a.hostPlayed[i]);
+					now[a] = a.hostPlayed.Count;
+				}
+			}
+			heard = now;
+		}
+
+		void Frames(int n)
+		{
+			for (int i = 0; i < n && !Host.QuitRequested; i++) RunFrame();
 		}
 
 		// A few frames, then on while the screen is fading from one view to the next; once more if a new scene
 		// was loaded meanwhile, so the screen shows it.
-		static void Settle()
+		void Settle()
 		{
 			string scene = Host.SceneName;
 			for (int pass = 0; pass < 2; pass++)
 			{
 				Frames(FramesAfterCommand);
-				for (int i = 0; i < MaxSettleFrames && !Host.QuitRequested && Fading(); i++) Host.RunFrame();
+				for (int i = 0; i < MaxSettleFrames && !Host.QuitRequested && Fading(); i++) RunFrame();
 				if (Host.SceneName == scene) break;
 				scene = Host.SceneName;
 			}

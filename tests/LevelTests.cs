@@ -234,21 +234,12 @@ public class LevelTests : GameTest
 		Do("wait 3");
 		Transform cam = Cam("Main Camera").transform;
 		Vector3 before = cam.position;
-		Input.hostTouches = new[] { new Touch { phase = TouchPhase.Moved, position = new Vector2(480, 320), deltaPosition = new Vector2(40, 0) } };
-		for (int i = 0; i < 15; i++) Host.RunFrame();
-		Input.hostTouches = new Touch[0];
+		Do("drag 200 320 800 320");
 		Do("wait 1");   // no target to follow back to
 		Assert.True(Mathf.Abs(cam.position.x - before.x) > 0.5f && Mathf.Abs(cam.position.y - before.y) < 0.01f, before + " " + cam.position);
 
 		float fov = Cam("Main Camera").fieldOfView;   // a pinch: two fingers move closer, the view zooms out
-		for (int i = 0; i < 10; i++)
-		{
-			Input.hostTouches = new[] {
-				new Touch { phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, position = new Vector2(300 + 10 * i, 320) },
-				new Touch { phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, position = new Vector2(660 - 10 * i, 320) } };
-			Host.RunFrame();
-		}
-		Input.hostTouches = new Touch[0];
+		Do("pinch 300 320 660 320 400 320 560 320");
 		Assert.True(Cam("Main Camera").fieldOfView > fov + 1f, fov + " " + Cam("Main Camera").fieldOfView);
 	}
 

@@ -49,13 +49,6 @@ public class MenuTests : IDisposable
 			&& g.transform.parent.name == "galaxy_map_base(Clone)").renderer;
 	}
 
-	// Sounds played by the menu's gui sound source (gameSetup's first AudioSource).
-	static string[] GuiSounds()
-	{
-		GameObject setup = GameObject.Find("gameSetup");
-		return setup.GetComponents<AudioSource>()[0].hostPlayed.ToArray();
-	}
-
 	static string MusicPlayed()
 	{
 		GameObject setup = GameObject.Find("gameSetup");
@@ -158,7 +151,7 @@ public class MenuTests : IDisposable
 		Assert.Contains("Choose your next battle:", game.Do("click cancel"));
 		string err = game.Do("tap chunk13");
 		Assert.DoesNotContain("Level difficulty", err);
-		Assert.Equal("gui_error", GuiSounds().Last());
+		Assert.Contains("\nsounds gui_error\n", err);
 		Assert.Contains("Button \"New game\"", game.Do("key Escape"));
 
 		Saved(("galaxy_map1", 1));
@@ -212,8 +205,7 @@ public class MenuTests : IDisposable
 		Assert.Equal(0, PlayerPrefs.GetInt("starNum"));
 
 		game.Do("click upgrade_turret_damage");
-		game.Do("click Upgrade");
-		Assert.Equal("gui_error", GuiSounds().Last());
+		Assert.Contains("\nsounds gui_error\n", game.Do("click Upgrade"));
 		Assert.Equal(0, PlayerPrefs.GetInt("shop_7"));
 		Assert.Contains("Already upgraded!", game.Do("click upgrade_hulls"));
 		game.Do("click Cancel");
@@ -303,17 +295,14 @@ public class MenuTests : IDisposable
 	public void M12_ExitQuits_RateOpensTheStoreOnlyOnPhones()
 	{
 		Game game = AtMenu();
-		game.Do("click Rate app");
-		Assert.Empty(Host.OpenedUrls);
+		Assert.DoesNotContain("\nurl ", game.Do("click Rate app"));
 		Assert.False(Host.QuitRequested);
 		game.Do("click Exit");
 		Assert.True(Host.QuitRequested);
 
 		game = AtMenu(RuntimePlatform.IPhonePlayer);
-		game.Do("click Rate app");
-		Assert.StartsWith("itms-apps://", Assert.Single(Host.OpenedUrls));
+		Assert.Single(game.Do("click Rate app").Split('\n'), l => l.StartsWith("url itms-apps://"));
 		game = AtMenu(RuntimePlatform.Android);
-		game.Do("click Rate app");
-		Assert.StartsWith("market://", Assert.Single(Host.OpenedUrls));
+		Assert.Single(game.Do("click Rate app").Split('\n'), l => l.StartsWith("url market://"));
 	}
 }
