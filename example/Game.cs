@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -16,10 +17,8 @@ namespace PlanetsDefense
 		const int MaxSettleFrames = 7 * FramesPerSecond / 2;
 		const int DragFrames = 10;   // a drag or pinch moves the fingers over this many frames
 
-		// Clips played (each name once) and pages opened since the last command; what each sound source had played.
-		readonly List<string> sounds = new List<string>();
-		int urlsShown;
-		Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
+		// The clips played and pages opened before the last command.
+		int soundsShown, urlsShown;
 
 		public Game(string prefsFile, int seed) : this(prefsFile, seed, RuntimePlatform.LinuxPlayer)
 		{
@@ -47,7 +46,7 @@ namespace PlanetsDefense
 			string verb = sp < 0 ? command : command.Substring(0, sp);
 			string arg = sp < 0 ? "" : command.Substring(sp + 1).Trim();
 			string error = null;
-			sounds.Clear();
+			soundsShown = Host.Played.Count;
 			urlsShown = Host.OpenedUrls.Count;
 			switch (verb)
 			{
@@ -130,7 +129,7 @@ namespace PlanetsDefense
 				sb.Append("GUITexture \"").Append(Escape(gt.texture != null ? gt.texture.name : "")).Append("\" ")
 					.Append(RectText(ScreenRect(gt))).Append('\n');
 			}
-			if (sounds.Count > 0) sb.Append("sounds ").Append(string.Join(" ", sounds)).Append('\n');
+			if (Host.Played.Count > soundsShown) sb.Append("sounds ").Append(string.Join(" ", Host.Played.Skip(soundsShown).Distinct())).Append('\n');
 			for (int i = urlsShown; i < Host.OpenedUrls.Count; i++) sb.Append("url ").Append(Host.OpenedUrls[i]).Append('\n');
 			sb.Append("scene ").Append(Host.SceneName).Append(" time ").Append(Time.time.ToString("0.00", CultureInfo.InvariantCulture));
 			return sb.ToString();
@@ -333,33 +332,19 @@ namespace PlanetsDefense
 
 		// ---- frames ----
 
-		// One frame; then the clips the scene's sound sources played in it are noted.
-		void RunFrame()
+		static void RunFrame()
 		{
-			if (Host.QuitRequested) return;
-			Host.RunFrame();
-			Dictionary<AudioSource, int> now = new Dictionary<AudioSource, int>();
-			foreach (GameObject g in Host.SceneObjects)
-			{
-				foreach (AudioSource a in g.GetComponents<AudioSource>())
-				{
-					int seen;
-					heard.TryGetValue(a, out seen);
-					for (int i = seen; i < a.hostPlayed.Count; i++) if (!sounds.Contains(a.hostPlayed[i])) sounds.Add(a.hostPlayed[i]);
-					now[a] = a.hostPlayed.Count;
-				}
-			}
-			heard = now;
+			if (!Host.QuitRequested) Host.RunFrame();
 		}
 
-		void Frames(int n)
+		static void Frames(int n)
 		{
 			for (int i = 0; i < n && !Host.QuitRequested; i++) RunFrame();
 		}
 
 		// A few frames, then on while the screen is fading from one view to the next; once more if a new scene
 		// was loaded meanwhile, so the screen shows it.
-		void Settle()
+		static void Settle()
 		{
 			string scene = Host.SceneName;
 			for (int pass = 0; pass < 2; pass++)

@@ -49,12 +49,6 @@ public class MenuTests : IDisposable
 			&& g.transform.parent.name == "galaxy_map_base(Clone)").renderer;
 	}
 
-	static string MusicPlayed()
-	{
-		GameObject setup = GameObject.Find("gameSetup");
-		return string.Join(",", setup.GetComponents<AudioSource>()[1].hostPlayed);
-	}
-
 	[Fact]
 	public void M1_StartUp_LogoThenStartingScreenThenMenu()
 	{
@@ -221,7 +215,7 @@ public class MenuTests : IDisposable
 	public void M8_Settings_SavedAndReadAtTheNextStart()
 	{
 		Game game = AtMenu();
-		Assert.NotEqual("", MusicPlayed());
+		Assert.Contains("tidal_circuit", Host.Played);
 		string settings = game.Do("click Settings");
 		string musicOff = Lines(settings).Where(l => l.StartsWith("Toggle \"off\"")).ElementAt(1);
 		string[] r = musicOff.Substring(musicOff.IndexOf('(') + 1).TrimEnd(')').Split(',');
@@ -238,7 +232,7 @@ public class MenuTests : IDisposable
 		game.Do("quit");
 
 		game = AtMenu();
-		Assert.Equal("", MusicPlayed());
+		Assert.DoesNotContain("tidal_circuit", Host.Played);
 		Assert.Contains("View pan speed: 2.0", game.Do("click Settings"));
 		Assert.Equal(1, PlayerPrefs.GetInt("gameDifficulty"));
 		game.Do("click on");     // sounds on

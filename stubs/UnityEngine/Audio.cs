@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: AudioSource (keeps what was played; a clip plays for its length).
-using System.Collections.Generic;
+// Stand-in for the Unity engine: AudioSource (what was played goes to Host.Played; a clip plays for its length).
 
 namespace UnityEngine
 {
@@ -9,10 +8,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public bool playOnAwake { get; set; } = true;
 
-		// Host/test side: names of the clips played (Play and PlayOneShot), oldest first.
-		public IReadOnlyList<string> hostPlayed { get { return played; } }
-		List<string> played = new List<string>();   // replaced, never edited, so a clone never shares it
-
 		bool playing;
 		float startedAt, playLength;
 
@@ -21,7 +16,7 @@ namespace UnityEngine
 		public void Play()
 		{
 			if (clip == null) return;
-			played = new List<string>(played) { clip.name };
+			Host.Played.Add(clip.name);
 			playing = true;
 			startedAt = Time.time;
 			playLength = clip.length;
@@ -29,7 +24,7 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip)
 		{
-			if (clip != null) played = new List<string>(played) { clip.name };
+			if (clip != null) Host.Played.Add(clip.name);
 		}
 
 		public void Stop() { playing = false; }

@@ -20,6 +20,7 @@ namespace UnityEngine
 		public static string SceneName;
 		public static bool QuitRequested;
 		public static List<string> OpenedUrls = new List<string>();
+		public static List<string> Played = new List<string>();   // clip names, oldest first
 		public static List<Widget> Widgets = new List<Widget>();
 		public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
 
@@ -305,6 +306,7 @@ namespace UnityEngine
 			pendingLevel = null;
 			QuitRequested = false;
 			OpenedUrls.Clear();
+			Played.Clear();
 			Widgets.Clear();
 			Errors.Clear();
 			ScreenWidth = 960;
