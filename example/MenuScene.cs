@@ -5,7 +5,7 @@ namespace PlanetsDefense
 {
 	// The "mainmenu" scene, built in code with what gameSetup reads: the Main Camera (with cameraFade), the object
 	// carrying gameSetup and its serialized fields, the galaxy map of 25 chunks (galaxy_map_base) and the two level
-	// icons; plus the resources the menu loads by name (the galaxy_map_base copy, fxLevelUp).
+	// icons; plus the galaxy_map_base copy the menu loads by name (fxLevelUp comes with the level prefabs).
 	public static class MenuScene
 	{
 		public const int MapSize = 5;   // the galaxy map is a plain 5 x 5 grid; chunk n (1-based) is row (n-1)/5, column (n-1)%5
@@ -91,12 +91,6 @@ namespace PlanetsDefense
 			Host.RegisterScene("mainmenu", Build);
 			// the copy of the map that gameSetup colours and makes tappable (it gets the MeshColliders)
 			Host.RegisterResource("galaxy_map_base", () => MakeMap(false));
-			Host.RegisterResource("fxLevelUp", () => {
-				GameObject fx = new GameObject("fxLevelUp");
-				fx.AddComponent<ParticleSystem>();
-				fx.AddComponent<selfDestructTimer>();
-				return fx;
-			});
 		}
 
 		public static string ChunkName(int n)

@@ -4,8 +4,6 @@ using UnityEngine;
 public class statInfo : MonoBehaviour {
 	//0 building, 1 ship or planet halo, 2 nuclear bomb, 3 enemy base, 4 enemy ship
 	private int sType = 1;
-	//1 player, -1 enemy, 0 neutral
-	private int sOwner = -1;
 
 	//hull
 	private float hp = 1.0f;
@@ -52,7 +50,6 @@ public class statInfo : MonoBehaviour {
 
 	public void setType(int type, int owner = -1) {
 		sType = type;
-		sOwner = owner;
 	}
 
 	public void setDebrisSpawn(bool spawn, int a, int b) {

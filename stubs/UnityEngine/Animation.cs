@@ -17,9 +17,6 @@ namespace UnityEngine
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		int ownerId;   // instance id of the Animation the states belong to (a clone makes its own)
 
-		// Host/test side: the clip last started by Play (null before any).
-		public string hostPlaying;
-
 		public AnimationState this[string name]
 		{
 			get
@@ -39,11 +36,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool Play(string animation)
-		{
-			AnimationState s = this[animation];
-			hostPlaying = s.name;
-			return true;
-		}
+		public bool Play(string animation) { return true; }
 	}
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
 			pixels = p;
 		}
 
-		public Color GetPixel(int x, int y) { return (x < 0 || y < 0 || x >= w || y >= h) ? default(Color) : pixels[y * w + x]; }
-
 		public void Apply() { }
 	}
 
@@ -37,7 +35,7 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length { get; set; } = 1f;   // seconds; the host may set it
+		public float length { get; } = 1f;   // seconds
 	}
 
 	public class Material : Object

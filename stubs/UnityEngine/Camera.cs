@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		// Vertical field of view in degrees; `fov` is the old name of the same value.
 		public float fieldOfView { get; set; } = 60f;
-		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
+		public float fov { get { return fieldOfView; } }
 		public float nearClipPlane { get; set; } = 0.3f;
 
 		// The first enabled camera of the scene on a GameObject tagged "MainCamera".

@@ -17,9 +17,8 @@ namespace UnityEngine
 	{
 		public float startSize { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	// Legacy screen overlay: transform.position is in viewport units (0..1, z = draw order), localScale the size.

@@ -42,41 +42,7 @@ namespace UnityEngine
 
 		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				Quaternion q = Normalized(this);
-				double m02 = 2 * (q.x * q.z + q.w * q.y), m22 = 1 - 2 * (q.x * q.x + q.y * q.y);
-				double m12 = 2 * (q.y * q.z - q.w * q.x);
-				double m10 = 2 * (q.x * q.y + q.w * q.z), m11 = 1 - 2 * (q.x * q.x + q.z * q.z);
-				double m00 = 1 - 2 * (q.y * q.y + q.z * q.z), m20 = 2 * (q.x * q.z - q.w * q.y);
-				double ex, ey, ez;
-				ex = Math.Asin(Math.Max(-1.0, Math.Min(1.0, -m12)));
-				if (Math.Abs(m12) < 0.999999)
-				{
-					ey = Math.Atan2(m02, m22);
-					ez = Math.Atan2(m10, m11);
-				}
-				else
-				{
-					ey = Math.Atan2(-m20, m00);
-					ez = 0;
-				}
-				return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-			}
-			set { this = Euler(value); }
-		}
-
-		static float Deg(double rad)
-		{
-			double d = rad * 180.0 / Math.PI % 360.0;
-			if (d < 0) d += 360.0;
-			return (float)d;
-		}
-
 		// Turns +z to `forward` with +y as close to `upwards` as possible.
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{

@@ -75,8 +75,6 @@ namespace UnityEngine
 	{
 		Vector3[] points = new Vector3[2];   // a new line has two points
 
-		public float startWidth { get; private set; } = 1f;
-		public float endWidth { get; private set; } = 1f;
 		public int positionCount { get { return points.Length; } }
 		public Vector3 GetPosition(int index) { return points[index]; }
 
@@ -95,6 +93,6 @@ namespace UnityEngine
 			points = p;
 		}
 
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetWidth(float start, float end) { }
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal Transform() { }
 
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 
 		public Vector3 position
@@ -58,7 +57,6 @@ namespace UnityEngine
 
 		public Vector3 forward { get { return rotation * new Vector3(0f, 0f, 1f); } }
 		public Vector3 up { get { return rotation * new Vector3(0f, 1f, 0f); } }
-		public Vector3 right { get { return rotation * new Vector3(1f, 0f, 0f); } }
 
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
