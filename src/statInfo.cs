@@ -64,7 +64,7 @@ public class statInfo : MonoBehaviour {
 	public void SetupShieldLevel(int level, float f) {
 		hasShield = true;
 		shieldLevel = level;
-		shieldFactor = f;
+		shieldFactor = 1.0f; //f is the shield's size, not its strength
 		maxShield = (shieldLevel+1)*shieldFactor*maxHp;
 		shield = maxShield;
 	}

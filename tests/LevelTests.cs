@@ -69,7 +69,7 @@ public class LevelTests : GameTest
 		Assert.Equal(LevelScenes.Difficulty(3), lAi.levelDifficulty);
 		GameObject enemyBase = GameObject.Find("Enemy base 1");
 		statInfo hull = enemyBase.GetComponent<statInfo>();
-		Assert.True(hull.getHpF() > 0f && hull.hasShield && hull.getShieldF() > 0f);   // difficulty 8 > 5: shield
+		Assert.True(hull.getHpF() > 0f && hull.hasShield && hull.getShieldF() == hull.getHpF());   // difficulty 8 > 5: shield, by the hull
 		Assert.NotNull(enemyBase.GetComponentInChildren<atmosphereDestroyer>());
 		Assert.Single(lAi.spawnQ);
 		Assert.Equal(15, lAi.spawnQ[0].qType.Length);
