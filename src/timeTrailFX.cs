@@ -91,6 +91,13 @@ public class timeTrailFX : MonoBehaviour {
 		line.enabled=vCount>1;
 	}
 	
+	void OnDisable () {
+		numPoints=0;
+		if(lineRenderer){
+			lineRenderer.enabled=false;
+		}
+	}
+	
 	void OnDestroy () {
 		if(ownLine && lineRenderer){
 			Destroy(lineRenderer);

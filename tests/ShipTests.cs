@@ -178,9 +178,10 @@ public class ShipTests : GameTest
 		Assert.Empty(Host.Errors);
 	}
 
-	// timeTrailFX (issue 8): with graphics quality on, a sent ship's destination pointer flies ahead and leaves a trail.
+	// timeTrailFX (issues 8, 17): with graphics quality on, a sent ship's destination pointer flies ahead and leaves a
+	// trail, hidden when it arrives.
 	[Fact]
-	public void L10_DestinationPointer_TrailAlongItsWay_StopsGrowingWhenItArrives()
+	public void L10_DestinationPointer_TrailAlongItsWay_HiddenWhenItArrives()
 	{
 		AtShipDock(("gfxQuality", 0));   // 0: the settings' graphics "quality"
 		Order("icon_sh_lr", 1);
@@ -208,9 +209,7 @@ public class ShipTests : GameTest
 		int points = line.positionCount;
 		Vector3 end = line.GetPosition(0);
 		Assert.True(points > 10 && (end - GameObject.Find("Mercury").transform.position).magnitude < 2f, points + " points, end " + end);
-		Do("wait 2");
-		Assert.Equal(points, line.positionCount);
-		Assert.Equal(end, line.GetPosition(0));
+		Assert.False(line.enabled);   // hidden once it arrived
 		Assert.Empty(Host.Errors);
 	}
 

@@ -29,10 +29,17 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		public bool enabled { get; set; } = true;
+		bool on = true;
+
+		// Turned off, a script of the scene gets OnDisable.
+		public bool enabled
+		{
+			get { return on; }
+			set { bool was = on; on = value; if (was && !value) Host.Disabled(this); }
+		}
 	}
 
-	// Base of the game's scripts. Awake, Start, Update, OnGUI and OnDestroy are called by name (see Host).
+	// Base of the game's scripts. Awake, Start, Update, OnGUI, OnDisable and OnDestroy are called by name (see Host).
 	public class MonoBehaviour : Behaviour
 	{
 	}

@@ -239,6 +239,11 @@ namespace UnityEngine
 			if (c is MonoBehaviour && c.awoken && !c.destroyed && c.go != null && c.go.inScene) Send(c, "OnDestroy");
 		}
 
+		internal static void Disabled(Behaviour b)
+		{
+			if (b is MonoBehaviour && b.awoken && !b.destroyed && b.go != null && b.go.inScene) Send(b, "OnDisable");
+		}
+
 		static void Kill(Component c)
 		{
 			c.destroyed = true;
