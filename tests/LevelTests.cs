@@ -267,7 +267,7 @@ public class LevelTests : GameTest
 			Do("click icon_b_rocket_turret");
 			s = Do("click ok");
 		}
-		Assert.True(Has(s, "Label", "Not enough resources! | 2x"), s);
+		Assert.True(Has(s, "Label", "Not enough resources! | 3x"), s);   // counted afresh since levelAi cleared the queue
 
 		Do("tap 01_b1");
 		Do("click icon_b_steelfactory");

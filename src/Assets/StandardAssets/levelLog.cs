@@ -96,6 +96,7 @@ public class levelLog : MonoBehaviour
 			qLinesStr[i] = String.Empty;
 			qLinesTex[i] = null;
 		}		
+		qNumbers = 1;
 		
 		currFadeTime = -1;
 	}
