@@ -113,11 +113,17 @@ public class ShipTests : GameTest
 		WaitForLog("Light rocket ship completed.", 16);
 		WaitUntil(() => Docked("Earth", ship.light_rocket_ship) == 4, 12, "2 + 2 light rocket ships docked at Earth");
 
-		// ten in orbit (six transporters more), then ten more asked for: refused
+		// ten in orbit (six transporters more), ten more come: the full orbit refuses an order (issue 17)
 		Order("icon_sh_tr", 6);
 		WaitUntil(() => Body("Earth").bodyDockedShips.Count(d => d != null) >= 10, 55, "ten ships docked at Earth");
+		Transform earth = GameObject.Find("Earth").transform;
+		for (int i = 0; i < 10; i++)
+			Body("Earth").lAi.spawnShip(1, new shipTemplate((int)ship.transporter, false), earth.gameObject, earth.position + 0.5f * earth.localScale, 0);
+		WaitUntil(() => Body("Earth").bodyDockedShips.All(d => d != null), 5, "twenty ships docked at Earth");
 		Order("icon_sh_lr", 10);
 		WaitForLog("Orbit space available: 20", 5);
+		Assert.False(Has(Do("wait 5"), "Box", "Ship dock\nworking..."));
+		Assert.True(Has(Do("click icon_sh_lr"), "Box", "30"));   // the next order: one ship at its price
 		Assert.Empty(Host.Errors);
 	}
 

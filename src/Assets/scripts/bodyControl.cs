@@ -2855,7 +2855,9 @@ public class bodyControl : MonoBehaviour {
 
 					if( generalCheck )
 					{
+						if(bInfo.bTiles[currentTileSelected].baseB.selectionCostMul>0)
 				                bInfo.spawnShip(currentTileSelected,displayShipTemplate);
+						else bInfo.bTiles[currentTileSelected].baseB.selectionCostMul=1; //no orbit space: no order
 					}
 	        			else if( bInfo.spawnShip(currentTileSelected,displayShipTemplate) )
 	        			{
