@@ -115,6 +115,17 @@ public class CombatTests : GameTest
 		Assert.Contains(seen, s => !s);                          // an enemy ship destroyed ...
 		Assert.True(exploded);                                   // ... explosions ...
 		Assert.True(Count("debris_piece(Clone)") > 0);           // ... and debris left
+
+		// the laser turret, then the positron turret, destroyed while it fires (issue 17)
+		foreach (bodyWeapon w in new[] { laser, positron })
+		{
+			Func<float> now = () => w.weaponLaser ? w.weaponLaser.damageDone : w.weaponAnti.damageDone;
+			float before = float.MaxValue;
+			for (int i = 0; i < 50 && now() <= before; i++) { before = now(); Do("wait 0.1"); }
+			Assert.True(now() > before, "it fires");
+			Buildings(1).First(b => b.bWeapon == w).stInfo.addDamage(1e9f, Vector3.zero);
+			Do("wait 0.1");
+		}
 	}
 
 	[Fact]

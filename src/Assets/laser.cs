@@ -115,6 +115,7 @@ public class laser : MonoBehaviour {
 		setActive(false, Vector3.zero);
 		//reset weapon damage output
 		damageDone = 0.0f;
+		engageTime = -1.0f;
 		//remove line renderer
 		if(lineRenderer != null){
 			Destroy(gameObject.GetComponent("LineRenderer"));

@@ -114,6 +114,7 @@ public class antimatter : MonoBehaviour
 	{
 		setActive(false, Vector3.zero);
 		damageDone = 0;
+		engageTime = -1.0f;
 		prevTargetGOId = -1;
 		if((lineRenderer != null) && gameObject.GetComponent<LineRenderer>())
 		{
