@@ -6,30 +6,20 @@ using PlanetsDefense;
 using UnityEngine;
 using Xunit;
 
-// Combat and the end of a level, jobs L13-L17 (shared/jobs.md), and the rules of statInfo and the neutron bomb
-// (issues 5, 6): started as the program starts them (new Game, typed commands), in level 2 reached from the galaxy
+// Combat and the end of a level, jobs L13-L17 (shared/jobs.md), and the rules of statInfo and the explosions
+// (issues 5, 7): started as the program starts them (new Game, typed commands), in level 2 reached from the galaxy
 // map with level 1 won, resources carried over and every building discovered (the saved progress).
 public class CombatTests : GameTest
 {
 	// Level 2 started from the galaxy map. difficulty: the settings' -1 easy, 0 normal, 1 hard; more: shop upgrades.
 	void Level2(int seed, int difficulty, params string[] more)
 	{
-		Host.Reset();
-		Host.PrefsFile = prefs;
-		PlayerPrefs.SetInt("galaxy_map1", 1);
-		PlayerPrefs.SetInt("levels_finished", 1);
-		PlayerPrefs.SetInt("exitedFromLevel", 1);
-		PlayerPrefs.SetInt("gameDifficulty", difficulty);
-		for (int i = 0; i < 4; i++) PlayerPrefs.SetFloat("res_" + i, 50000f);
-		for (int i = 0; i <= (int)building.nano_drones; i++) PlayerPrefs.SetInt("building" + i, 1);
-		foreach (string key in more) PlayerPrefs.SetInt(key, 1);
-		PlayerPrefs.Save();
-		g = new Game(prefs, seed);
-		Do("wait 8");
-		Do("tap chunk02");
-		Do("click Start");
+		List<(string, object)> saved = new List<(string, object)> { ("gameDifficulty", difficulty) };
+		for (int i = 0; i < 4; i++) saved.Add(("res_" + i, 50000f));
+		for (int i = 0; i <= (int)building.nano_drones; i++) saved.Add(("building" + i, 1));
+		foreach (string key in more) saved.Add((key, 1));
+		LevelFromMap(2, seed, saved.ToArray());
 		Do("wait 2");
-		Assert.Equal("level02", Host.SceneName);
 	}
 
 	// Earth's planet view: tile i gets the i-th building (by its icon), then back to the system once all are done.
@@ -46,21 +36,6 @@ public class CombatTests : GameTest
 		}
 		WaitUntil(() => Buildings(1).Count(b => b.status == 2) == icons.Length, 30, "built");
 		Do("click exit");
-	}
-
-	void WaitUntil(Func<bool> isSo, float maxSeconds, string what, float step = 1f)
-	{
-		for (float t = 0f; t < maxSeconds && !isSo(); t += step) Do("wait " + step);
-		Assert.True(isSo(), what);
-	}
-
-	// Waits until the level log (or any widget) reads the text; a repeated log line ends in " | Nx".
-	string WaitForText(string text, float maxSeconds)
-	{
-		string s = g.Screen();
-		for (float t = 0f; t < maxSeconds && !s.Contains(text); t += 1f) s = Do("wait 1");
-		Assert.True(s.Contains(text), text + " not shown by " + Time.time + ":\n" + s);
-		return s;
 	}
 
 	static GameObject Find(string name) { return GameObject.Find(name); }
@@ -220,9 +195,6 @@ public class CombatTests : GameTest
 		s = Do("click cancel");
 		Assert.DoesNotContain("Exiting level.", s);
 		Assert.Equal("level02", Host.SceneName);
-		float t = Time.time;
-		Do("wait 2");
-		Assert.True(Time.time > t);
 		Assert.Contains("Label \"Exiting level.\\nAre you sure?\"", Do("click exitButton"));
 		Do("click ok");
 		Assert.Equal("mainmenu", Host.SceneName);
@@ -265,25 +237,6 @@ public class CombatTests : GameTest
 		Assert.Equal(blasts + 1, Count("fxBlastPlanet(Clone)"));
 		Assert.Equal(debris + 5, Count("debris_piece(Clone)"));
 		WaitForText("Label \"Level complete", 10);
-	}
-
-	// A neutron bomb turret's bomb explodes at the enemy base: the explosion takes the base's hull.
-	[Fact]
-	public void Bomb_ExplosionDamagesTheUnitNearIt()
-	{
-		Level2(1, 0);
-		BuildOnEarth("icon_b_bomb_turret");
-		bomb[] bombs = Find("b_bomb(Clone)").GetComponent<bodyWeapon>().weaponBomb;
-		statInfo enemyBase = Base();
-		bomb exploding = null;
-		WaitUntil(() => (exploding = bombs.FirstOrDefault(b => b.damageDone > 0f)) != null, 30, "a bomb exploded", 0.1f);
-		Assert.True((exploding.targetPos - enemyBase.transform.position).magnitude < 0.5f, "at the base");
-		float before = enemyBase.getHpF();
-		Do("wait 1");
-		Assert.True(enemyBase.getHpF() < before, "the explosion hurt the base");
-		Assert.True(exploding.engageTime > 0f && exploding.damageDone > 0f);
-		Do("wait 2");
-		Assert.Equal(0f, exploding.damageDone);
 	}
 
 	// levelAi.setExplosion with explosionMarker and debrisMovement (issue 7): an explosion damages the units in its

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using PlanetsDefense;
 using UnityEngine;
@@ -22,24 +20,6 @@ public class LevelTests : GameTest
 		Assert.Equal("level01", Host.SceneName);
 	}
 
-	// Saved progress (levels 1..n-1 won, just back from a level): the menu opens on the galaxy map; chunk n, Start.
-	string LevelFromMap(int n, Action morePrefs = null, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
-	{
-		Host.Reset();
-		Host.PrefsFile = prefs;
-		for (int i = 1; i < n; i++) PlayerPrefs.SetInt("galaxy_map" + i, 1);
-		PlayerPrefs.SetInt("levels_finished", n - 1);
-		PlayerPrefs.SetInt("exitedFromLevel", n - 1);
-		if (morePrefs != null) morePrefs();
-		PlayerPrefs.Save();
-		g = new Game(prefs, 2, platform);
-		Do("wait 8");
-		Do("tap chunk" + n.ToString("00"));
-		string atStart = Do("click Start");
-		Assert.Equal(LevelScenes.SceneName(n), Host.SceneName);
-		return atStart;
-	}
-
 	static bodyInfo Body(string name) { return GameObject.Find(name).GetComponent<bodyInfo>(); }
 	static float Res(int i) { return Body("Earth").bResources[i].resValue; }
 	static Camera Cam(string name) { return GameObject.Find(name).GetComponent<Camera>(); }
@@ -59,10 +39,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L1_LevelStart_EnemyBasesArmed_ResourcesCarried_Reinforcements_CameraOnEarth()
 	{
-		string atStart = LevelFromMap(3, () => {
-			PlayerPrefs.SetFloat("res_0", 1000f);
-			PlayerPrefs.SetInt("achiv_0", 1);
-		});
+		string atStart = LevelFromMap(3, 2, ("res_0", 1000f), ("achiv_0", 1));
 		Assert.True(Has(atStart, "Label", "Reinforcements arrived!"), atStart);
 
 		levelAi lAi = GameObject.Find("AI").GetComponent<levelAi>();
@@ -87,7 +64,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L2_SelectPlanet_EnemyBase_EmptySpace()
 	{
-		LevelFromMap(2);
+		LevelFromMap(2, 2);
 		Do("wait 3");
 		string s = Do("tap Earth");
 		Assert.True(Has(s, "Box", "Earth") && Has(s, "Box", "Habitable") && Has(s, "Box", "Liquid-water")
@@ -102,7 +79,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L3_PlanetView_ResourcesAndTiles_Exit()
 	{
-		LevelFromMap(2);
+		LevelFromMap(2, 2);
 		Do("wait 3");
 		Do("tap Earth");
 		Do("click view");
@@ -123,7 +100,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L4_Build_PaysAndCompletes_TooFewResourcesRefused()
 	{
-		LevelFromMap(2);
+		LevelFromMap(2, 2);
 		Do("wait 3");
 		Do("tap Earth");
 		Do("click view");
@@ -155,7 +132,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L5_Production_AddsEveryTick_WithPlanetBonus()
 	{
-		LevelFromMap(2);
+		LevelFromMap(2, 2);
 		Do("wait 3");
 		BuildSteelFactory();
 		buildingTemplate t = Body("Earth").bTiles[0].baseB.bTemplate;
@@ -205,7 +182,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L19_Camera_FollowsZoomsFades()
 	{
-		LevelFromMap(2);
+		LevelFromMap(2, 2);
 		Do("wait 3");
 		Camera cam = Cam("Main Camera");
 		float fov = cam.fieldOfView;
@@ -230,7 +207,8 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L19_TouchDragPans_PinchZooms_OnPhones()
 	{
-		LevelFromMap(2, null, RuntimePlatform.IPhonePlayer);
+		platform = RuntimePlatform.IPhonePlayer;
+		LevelFromMap(2, 2);
 		Do("wait 3");
 		Transform cam = Cam("Main Camera").transform;
 		Vector3 before = cam.position;
@@ -246,7 +224,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void L20_LevelLog_Repeats_Score_Fades()
 	{
-		LevelFromMap(2);
+		LevelFromMap(2, 2);
 		Do("wait 3");
 		Do("tap Earth");
 		Do("click view");

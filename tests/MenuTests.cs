@@ -1,35 +1,11 @@
-using System;
-using System.IO;
 using System.Linq;
 using PlanetsDefense;
 using UnityEngine;
 using Xunit;
 
 // Jobs M1-M12 (shared/jobs.md): the main menu played through the example program's Game, as a player types it.
-public class MenuTests : IDisposable
+public class MenuTests : GameTest
 {
-	readonly string prefs = Path.Combine(Path.GetTempPath(), "pd_menu_" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		Host.Reset();
-		if (File.Exists(prefs)) File.Delete(prefs);
-	}
-
-	// Progress left by an earlier session (what the levels write when they end), saved in the prefs file.
-	void Saved(params (string key, object value)[] entries)
-	{
-		Host.Reset();
-		Host.PrefsFile = prefs;
-		foreach (var e in entries)
-		{
-			if (e.value is int) PlayerPrefs.SetInt(e.key, (int)e.value);
-			else if (e.value is float) PlayerPrefs.SetFloat(e.key, (float)e.value);
-			else PlayerPrefs.SetString(e.key, (string)e.value);
-		}
-		PlayerPrefs.Save();
-	}
-
 	// A new start of the program, waited through the logo and the starting screen up to the main menu.
 	Game AtMenu(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 	{

@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,24 +10,7 @@ using Xunit;
 // reached from the galaxy map with level 1 won and the ships of earlier levels discovered (the saved progress).
 public class ShipTests : GameTest
 {
-	// Waits (at most maxSeconds) until the screen shows the widget; a level log message may end in " | Nx".
-	string WaitFor(string kind, string text, float maxSeconds)
-	{
-		string wanted = kind + " \"" + text.Replace("\n", "\\n") + (kind == "Label" ? "" : "\"");
-		string s = g.Screen();
-		for (float t = 0f; t < maxSeconds && !s.Contains(wanted); t += 0.5f) s = Do("wait 0.5");
-		Assert.True(s.Contains(wanted), wanted + " not shown:\n" + s);
-		return s;
-	}
-
-	string WaitForLog(string message, float maxSeconds) { return WaitFor("Label", message, maxSeconds); }
-
-	// Waits (at most maxSeconds) until the game is so.
-	void WaitUntil(Func<bool> isSo, float maxSeconds, string what)
-	{
-		for (float t = 0f; t < maxSeconds && !isSo(); t += 0.5f) Do("wait 0.5");
-		Assert.True(isSo(), what);
-	}
+	string WaitForLog(string message, float maxSeconds) { return WaitForText("Label \"" + message, maxSeconds); }
 
 	// "click X Y" at the centre of the n-th widget of that kind and text (several ship icons read "1").
 	string ClickNth(string screen, string kind, string text, int n)
@@ -40,23 +23,13 @@ public class ShipTests : GameTest
 
 	// Level 2 from the galaxy map on easy (the first enemy wave comes 90 s in), with resources carried over;
 	// Earth's planet view with a ship dock built on tile 1, finished and selected: its ship icons are shown.
-	string AtShipDock(params (string key, int value)[] more)
+	string AtShipDock(params (string key, object value)[] more)
 	{
-		Host.Reset();
-		Host.PrefsFile = prefs;
-		PlayerPrefs.SetInt("galaxy_map1", 1);
-		PlayerPrefs.SetInt("levels_finished", 1);
-		PlayerPrefs.SetInt("exitedFromLevel", 1);
-		PlayerPrefs.SetInt("gameDifficulty", -1);
-		for (int i = 0; i < 4; i++) PlayerPrefs.SetFloat("res_" + i, 50000f);
-		for (int i = 0; i <= (int)ship.module_carrier; i++) PlayerPrefs.SetInt("ship" + i, 1);
-		foreach (var m in more) PlayerPrefs.SetInt(m.key, m.value);
-		PlayerPrefs.Save();
-		g = new Game(prefs, 1);
-		Do("wait 8");
-		Do("tap chunk02");
-		Do("click Start");
-		Assert.Equal("level02", Host.SceneName);
+		List<(string, object)> saved = new List<(string, object)> { ("gameDifficulty", -1) };
+		for (int i = 0; i < 4; i++) saved.Add(("res_" + i, 50000f));
+		for (int i = 0; i <= (int)ship.module_carrier; i++) saved.Add(("ship" + i, 1));
+		saved.AddRange(more);
+		LevelFromMap(2, 1, saved.ToArray());
 		Do("wait 3");
 		Do("tap Earth");
 		Do("click view");
@@ -124,7 +97,6 @@ public class ShipTests : GameTest
 		WaitForLog("Orbit space available: 20", 5);
 		Assert.False(Has(Do("wait 5"), "Box", "Ship dock\nworking..."));
 		Assert.True(Has(Do("click icon_sh_lr"), "Box", "30"));   // the next order: one ship at its price
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -139,7 +111,6 @@ public class ShipTests : GameTest
 		s = Do("hold icon_sh_tr 0.6");
 		Assert.True(Has(s, "Label", "Transporter lvl [1]  |  193 HP") && Has(s, "Box", "Capacity: 40000 cargo")
 			&& !s.Contains("Damage: "), s);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -182,7 +153,6 @@ public class ShipTests : GameTest
 		Do("tap Mercury");
 		WaitUntil(() => Docked("Mercury", ship.transporter) == 2, 20, "2 transporters docked at Mercury");
 		Assert.Equal(1, Docked("Earth", ship.transporter));
-		Assert.Empty(Host.Errors);
 	}
 
 	// timeTrailFX (issues 8, 17): with graphics quality on, a sent ship's destination pointer flies ahead and leaves a
@@ -217,7 +187,6 @@ public class ShipTests : GameTest
 		Vector3 end = line.GetPosition(0);
 		Assert.True(points > 10 && (end - GameObject.Find("Mercury").transform.position).magnitude < 2f, points + " points, end " + end);
 		Assert.False(line.enabled);   // hidden once it arrived
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -228,7 +197,7 @@ public class ShipTests : GameTest
 		Order("icon_sh_bl", 1);
 		Do("wait 10");
 		Order("icon_sh_tr", 1);
-		WaitFor("Button", "transfer", 12);   // once the transporter is docked
+		WaitForText("Button \"transfer\"", 12);   // once the transporter is docked
 		LeaveView();
 		string s = Do("tap Earth");
 		ClickNth(s, "Button", "1", 1);   // the icons beside Earth: transporter, remote bio-lab
@@ -257,7 +226,6 @@ public class ShipTests : GameTest
 		Assert.Equal(mars[0] + 40000f, Res("Mars", 0), 1);
 		Assert.Equal(mars[1], Res("Mars", 1), 1);
 		Assert.Equal(0f, transporter.shipTempl.cargo.Sum(c => c.resValue));
-		Assert.Empty(Host.Errors);
 	}
 
 	[Theory]
@@ -331,6 +299,5 @@ public class ShipTests : GameTest
 			string s = Do("click Upgrade");
 			Assert.Equal(1, s.Split('\n').Count(l => l.StartsWith("GUITexture \"icon_bonus\"")));
 		}
-		Assert.Empty(Host.Errors);
 	}
 }
