@@ -73,7 +73,7 @@ namespace UnityEngine
 		// after a Layout pass. Widgets are recorded in Repaint; a press makes the control under it hot, and a button
 		// answers the release only if it is that control. A control's id: the script, and its place in the script's OnGUI.
 		internal enum Pass { Layout, MouseDown, MouseDrag, MouseUp, KeyDown, Repaint }
-		internal static Pass pass;
+		static Pass pass;
 		static bool used;
 		static long script, control, hot = -1;
 
