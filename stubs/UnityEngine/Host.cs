@@ -252,12 +252,15 @@ namespace UnityEngine
 
 		static void CallOnDestroy(Component c)
 		{
-			if (c is MonoBehaviour && c.awoken && !c.destroyed && c.go != null && c.go.inScene) Send(c, "OnDestroy");
+			SendToLive(c, "OnDestroy");
 		}
 
-		internal static void Disabled(Behaviour b)
+		internal static void Disabled(Behaviour b) { SendToLive(b, "OnDisable"); }
+
+		// To a script of the scene that is awake and not destroyed.
+		static void SendToLive(Component c, string message)
 		{
-			if (b is MonoBehaviour && b.awoken && !b.destroyed && b.go != null && b.go.inScene) Send(b, "OnDisable");
+			if (c is MonoBehaviour && c.awoken && !c.destroyed && c.go != null && c.go.inScene) Send(c, message);
 		}
 
 		static void Kill(Component c)
