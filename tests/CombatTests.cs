@@ -64,6 +64,9 @@ public class CombatTests : GameTest
 		bodyWeapon rockets = Find("b_turret_pref(Clone)").GetComponent<bodyWeapon>();
 		bodyWeapon laser = Find("b_laser_pref(Clone)").GetComponent<bodyWeapon>();
 		bodyWeapon positron = Find("b_anti_pref(Clone)").GetComponent<bodyWeapon>();
+		LineRenderer beam = positron.weaponAnti.GetComponent<LineRenderer>();
+		float beamOn = 0f, longestBeam = 0f;
+		Action watchBeam = () => { beamOn = beam.enabled ? beamOn + 0.1f : 0f; longestBeam = Math.Max(longestBeam, beamOn); };
 		Assert.Equal(1, Count("drone_esp_pref(Clone)"));
 
 		HashSet<shipInfo> seen = new HashSet<shipInfo>();
@@ -83,6 +86,7 @@ public class CombatTests : GameTest
 			positronHit |= positron.weaponAnti.damageDone > 0f;
 			turretHurt |= Buildings(1).Any(b => b.stInfo && b.stInfo.getHp() < 1f);
 			exploded |= Count("fxExplosionProjectile(Clone)") > 0;
+			watchBeam();
 		}
 		Assert.True(rocketHit && laserHit && positronHit, "turrets hit: rockets " + rocketHit + ", laser " + laserHit + ", positron " + positronHit);
 		Assert.True(ionHit && turretHurt, "the enemy ships' ion pulsars hit a turret");
@@ -90,6 +94,9 @@ public class CombatTests : GameTest
 		Assert.Contains(seen, s => !s);                          // an enemy ship destroyed ...
 		Assert.True(exploded);                                   // ... explosions ...
 		Assert.True(Count("debris_piece(Clone)") > 0);           // ... and debris left
+		// the positron beam jumps from ship to ship at most four times: a chain lasts its 1.8 s, no more (issue 23)
+		for (int i = 0; i < 25; i++) { Do("wait 0.1"); watchBeam(); }
+		Assert.True(longestBeam > 1f && longestBeam < 2f, "the beam stayed on " + longestBeam + " s");
 
 		// the laser turret, then the positron turret, destroyed while it fires (issue 17)
 		foreach (bodyWeapon w in new[] { laser, positron })

@@ -243,7 +243,8 @@ public class antimatter : MonoBehaviour
 		if(isActive)
 		{
 			damageDone += (weaponDamageMul*avgDamage);
-			engageTime = currLevelEngageTime;
+			if(engageTime <= 0.0f)
+				engageTime = currLevelEngageTime;
 
 			//fx
 			GameObject.Instantiate(basePS, mTarget, Quaternion.identity);
