@@ -76,7 +76,7 @@ public class ion_pulsar : MonoBehaviour {
 		if(!isFrozen){
 			gameObject.transform.position = startingPos;
 			t = 0.0f;
-			if(targetGO != null || active == false){
+			if((targetGO != null && damageDone > 0.0f) || active == false){
 				isActive = active;
 				projLife = maxProjLife;
 				//hide missile

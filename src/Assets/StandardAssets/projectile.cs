@@ -102,7 +102,7 @@ public class projectile : MonoBehaviour
 	public void setActive(bool active, GameObject target)
 	{
 		if (!isFrozen) {
-			if (targetGO == null && active) {
+			if ((targetGO == null || damageDone <= 0f) && active) {
 				isActive = active;
 				if (launcherTransform) {
 					gameObject.renderer.enabled = active;
