@@ -84,8 +84,10 @@ public class laser : MonoBehaviour {
 				if(engageAnim){
 					currAnimTime = animation["idle"].time;
 					engageAnim.Play("shoot");
-					laserMat.SetColor("_TintColor", Color.red);
-					glowMat.SetColor("_TintColor", Color.white);
+					if(laserMat){
+						laserMat.SetColor("_TintColor", Color.red);
+						glowMat.SetColor("_TintColor", Color.white);
+					}
 				}
 				float spread = 0.3f;
 				mTarget = targetPos + new Vector3(Random.Range(-spread, spread), Random.Range(-spread, spread), Random.Range(-spread, spread));
