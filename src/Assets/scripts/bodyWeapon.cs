@@ -133,7 +133,7 @@ public class bodyWeapon : MonoBehaviour {
 				weaponBomb[i].Setup(wTemplate.weaponSpeed, wTemplate.weaponMaxSpeed, wTemplate.weaponDamage, wTemplate.weaponMaxDamage, freezeMe, lAi);
 			}
 			
-			SkinnedMeshRenderer skinRend = gameObject.GetComponent<SkinnedMeshRenderer>();
+			SkinnedMeshRenderer skinRend = gameObject.GetComponentInChildren<SkinnedMeshRenderer>();
 			if(skinRend && skinRend.bones.Length>2) {
 				boneBarr = skinRend.bones[2];
 				
@@ -262,7 +262,7 @@ public class bodyWeapon : MonoBehaviour {
 
 				if(shootProj && engageAnim && !cam.enabled) {
 					currShootAnimTime = currLevelShootAnimTime;
-					currAnimTime = animation["idle"].time;
+					currAnimTime = engageAnim.animation["idle"].time;
 					engageAnim.Play("shoot");
 				}
 			} else if(weaponLaser != null) {
@@ -280,7 +280,7 @@ public class bodyWeapon : MonoBehaviour {
 				if(shootBomb) {
 					if(engageAnim) {
 						currShootAnimTime = currLevelShootAnimTime;
-						currAnimTime = animation["idle"].time;
+						currAnimTime = engageAnim.animation["idle"].time;
 						engageAnim.Play("shoot");
 						if(glowMat) {
 							glowMat.SetColor("_TintColor", Color.white);
@@ -296,7 +296,7 @@ public class bodyWeapon : MonoBehaviour {
 
 					if(engageAnim) {
 						currShootAnimTime = currLevelShootAnimTime;
-						currAnimTime = animation["idle"].time;
+						currAnimTime = engageAnim.animation["idle"].time;
 						engageAnim.Play("shoot");
 					}
 				}
@@ -443,7 +443,7 @@ public class bodyWeapon : MonoBehaviour {
 			currShootAnimTime -= Time.deltaTime;
 			if(currShootAnimTime < 0.0f) {
 				engageAnim.Play("idle");
-				animation["idle"].time = currAnimTime;
+				engageAnim.animation["idle"].time = currAnimTime;
 				if(glowMat) {
 					glowMat.SetColor("_TintColor", Color.black);
 				}
