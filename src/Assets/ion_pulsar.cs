@@ -35,7 +35,7 @@ public class ion_pulsar : MonoBehaviour {
 		basePS = Resources.Load("fxExplosionProjectile");
 		
 		oversizeScale = new Vector3(3.0f, 3.0f, 3.0f);
-		normalsizeScale = new Vector3(0.0f, 0.8f, 0.8f);
+		normalsizeScale = new Vector3(0.8f, 0.8f, 0.8f);
 		
 		isActive = false;
 		
@@ -101,6 +101,7 @@ public class ion_pulsar : MonoBehaviour {
 				if(sInfo && sInfo.hasShield){
 					checkSize = (1.0f + targetGO.transform.localScale.x)*0.06f;
 				}else if(cam.enabled){
+					checkSize = 0.06f;
 					if(targetGO.renderer){
 						if(0.6f*(targetGO.renderer.bounds.size.x) > 0.03f){
 							checkSize = 0.6f*(targetGO.renderer.bounds.size.x);

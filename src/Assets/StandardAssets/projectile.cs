@@ -139,6 +139,7 @@ public class projectile : MonoBehaviour
 						checkSize = 1.1f  * targetGO.transform.localScale.x;	
 					} else {
 						if (cam.enabled) {
+							checkSize = 0.06f;
 							if (targetGO.renderer) {
 								if (0.7f * targetGO.renderer.bounds.size.x > 0.03f) {
 									checkSize = 0.7f * targetGO.renderer.bounds.size.x;
