@@ -101,6 +101,20 @@ public class CombatTests : GameTest
 			Buildings(1).First(b => b.bWeapon == w).stInfo.addDamage(1e9f, Vector3.zero);
 			Do("wait 0.1");
 		}
+
+		// a destroyer of the player's under attack, its hull and shield halved: the shield bar by the shield alone (issue 24)
+		GameObject earth = Find("Earth");
+		Earth().lAi.spawnShip(1, new shipTemplate((int)ship.destroyer, false), earth, earth.transform.position + 0.5f * earth.transform.localScale, 0);
+		Do("wait 0.1");
+		statInfo st = Host.SceneObjects.Where(o => o.tag == "Player").Select(o => o.GetComponent<shipInfo>()).First(s => s && s.shipType == ship.destroyer).stInfo;
+		st.addHpDamage(0.5f, Vector3.zero);
+		st.addDamage(0.5f * st.getShieldF(), Vector3.zero);
+		List<string> lines = Do("wait 0.1").Split('\n').ToList();
+		int hp = lines.FindIndex(l => l.StartsWith("Texture \"gui_hpbar_fill\""));   // the hull bar: background, fill; the shield bar above
+		float[] width = lines.GetRange(hp - 1, 4).Select(l => float.Parse(l.TrimEnd(')').Split(',')[2])).ToArray();
+		Assert.True(lines[hp + 2].StartsWith("Texture \"gui_shieldbar_fill\""), lines[hp + 2]);
+		Assert.Equal(width[0], width[2]);
+		Assert.True(Mathf.Abs(st.getShield() * width[0] - width[3]) < 1f, st.getShield() + " of " + width[0] + ": " + width[3]);
 	}
 
 	[Fact]

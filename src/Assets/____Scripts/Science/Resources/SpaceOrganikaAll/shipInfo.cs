@@ -401,6 +401,7 @@ public class shipInfo : MonoBehaviour
 				if (shield < 0.9999f)
 				{
 					shipInfoRect.y -= shipInfoRect.height;
+					shipInfoRect.width = 0.1f * this.scrnHeight;
 					GUI.DrawTexture(shipInfoRect, this.hpBckgTex);
 					shipInfoRect.width = shield * shipInfoRect.width;
 					GUI.DrawTexture(shipInfoRect, this.shieldFillTex);
@@ -429,8 +430,8 @@ public class shipInfo : MonoBehaviour
 		result.height = result.width;
 		Vector3 vector = this.cam.WorldToScreenPoint(this.gameObject.transform.position);
 		vector.y = this.scrnHeight - vector.y;
-		this.infoRect.x = vector.x - 0.5f * result.width;
-		this.infoRect.y = vector.y - 0.5f * result.height;
+		result.x = vector.x - 0.5f * result.width;
+		result.y = vector.y - 0.5f * result.height;
 		return result;
 	}
 
@@ -443,7 +444,7 @@ public class shipInfo : MonoBehaviour
 	{
 		if (this.status == 2 && this.lAi.bc.gDebris != null && this.lAi.bc.gDebris.Length > 0)
 		{
-			int num = 0;
+			int num = -1;
 			float num2 = 100000f;
 			for (int i = 0; i < this.lAi.bc.gDebris.Length; i++)
 			{
@@ -457,7 +458,10 @@ public class shipInfo : MonoBehaviour
 					}
 				}
 			}
-			this.sendShipTo(this.lAi.bc.gDebris[num]);
+			if (num >= 0)
+			{
+				this.sendShipTo(this.lAi.bc.gDebris[num]);
+			}
 		}
 	}
 
@@ -522,7 +526,7 @@ public class shipInfo : MonoBehaviour
 				this.shipTempl.cargoSize *= 2;
 			}
 			this.level++;
-			if (this.outline_mat && this.outline_col.Length - 1 > this.level - 1)
+			if (this.outline_mat && this.outline_col.Length > this.level - 1)
 			{
 				this.outline_mat.SetColor("_TintColor", this.outline_col[this.level - 1]);
 				if (this.tTrailFX)
