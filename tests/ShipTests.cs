@@ -122,10 +122,23 @@ public class ShipTests : GameTest
 		Order("icon_sh_tr", 3);
 		LeaveView();
 
-		// the bomb: tapped, then a tap in empty space; it flies there and blows up, leaving debris
+		// Earth tapped with the bomb beside it: Earth is selected (issue 24); a tap in empty space lets go of it
+		Assert.True(Has(Do("tap Earth"), "Box", "Earth"));
+		Do("click 120 600");
+
+		// the bomb: tapped, the selector drawn around it (issue 24), then a tap in empty space; it flies there and
+		// blows up, leaving debris
 		GameObject bomb = GameObject.FindGameObjectsWithTag("Player")
 			.First(p => p.GetComponent<shipInfo>() != null && p.GetComponent<shipInfo>().shipType == ship.nuclear_bomb);
-		Assert.True(Has(Do("tap " + bomb.name), "Box", "select\ndestination"));
+		bomb.GetComponent<shipInfo>().stInfo.addHpDamage(0.1f, Vector3.zero);   // under fire: its hull bar is shown too
+		string tapped = Do("tap " + bomb.name), look = Do("look " + bomb.name);
+		Assert.True(Has(tapped, "Box", "select\ndestination"), tapped);
+		string selector = tapped.Split('\n').First(l => l.StartsWith("Texture \"ship_selector\" ("));
+		float[] r = selector.Substring(selector.LastIndexOf('(') + 1).TrimEnd(')').Split(',')
+			.Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+		float[] at = look.Substring(look.IndexOf("\" (") + 3).Split(')')[0].Split(',')
+			.Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+		Assert.True(Mathf.Abs(r[0] + 0.5f * r[2] - at[0]) < 1.5f && Mathf.Abs(r[1] + 0.5f * r[3] - at[1]) < 1.5f, selector + "\n" + look);
 		Do("click 150 500");
 		Do("wait 8");
 		Assert.True(bomb == null);

@@ -893,7 +893,7 @@ public class bodyControl : MonoBehaviour {
 								else
 								{
                 									tmpPos.x=Mathf.Clamp(tmpPos.x,-19.9f,19.0f);
-                									tmpPos.y=Mathf.Clamp(tmpPos.y,-19.9f,19.0f);
+                									tmpPos.y=Mathf.Clamp(tmpPos.y,-19.9f,19.9f);
                 									cam.transform.position=tmpPos;
 								}
 						}
@@ -3015,8 +3015,8 @@ public class bodyControl : MonoBehaviour {
 	
 	public void addFx_PlanetDestr(float pSize,Vector3 pos)
 	{
-	   	blastFX.GetComponent<ParticleSystem>().startSize*=pSize;
-	        Instantiate(blastFX,pos,Quaternion.identity);
+	        GameObject fx=(GameObject)Instantiate(blastFX,pos,Quaternion.identity);
+	   	fx.GetComponent<ParticleSystem>().startSize*=pSize;
 	}
 
 	private bool checkBodyHit()
@@ -3150,7 +3150,7 @@ public class bodyControl : MonoBehaviour {
 
 			if(closestObj<bodyInputHits.Length && bodyInputHits[closestObj]!=null)
 			{
-				if(gotShip)
+				if(gotShip && bodyInputHits[closestObj].GetComponent<shipInfo>())
 				{
 					currSelectedFreeSpaceShip=bodyInputHits[closestObj].GetComponent<shipInfo>() as shipInfo;
 				}
