@@ -73,9 +73,9 @@ public class bodyTiles : MonoBehaviour {
 							}
 						}
 					}
+						bInf.lAi.bBuildCostMul=(1f/(lvl+1));
+						bInf.lAi.bBuildTimeMul=(1f/(lvl+1));
 				}
-				bInf.lAi.bBuildCostMul=(1f/(lvl+1));
-				bInf.lAi.bBuildTimeMul=(1f/(lvl+1));
 					return true;
 				}
 			}

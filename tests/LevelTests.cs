@@ -177,6 +177,23 @@ public class LevelTests : GameTest
 		Assert.Null(Body("Earth").bTiles[0].baseB);
 		s = Do("tap 01_b1");
 		Assert.True(Has(s, "Texture", "icon_b_steelfactory") && !Has(s, "Button", "upgrade"), s);
+
+		// with an outpost standing, destroying another building keeps the outpost's lower costs (issue 24)
+		LevelFromMap(2, 2, ("building5", 1), ("res_0", 50000f), ("res_1", 50000f), ("res_2", 50000f), ("res_3", 50000f));
+		Do("wait 3");
+		BuildSteelFactory();
+		Do("tap 01_b2");   // the first tap only lets go of the finished building
+		Do("tap 01_b2");
+		Do("click icon_b_outpost");
+		Do("click ok");
+		Do("wait 17");
+		Do("tap 01_b1");
+		Do("tap 01_b1");
+		Do("click destroy");
+		Do("click ok");
+		Do("tap 01_b1");
+		s = Do("click icon_b_steelfactory");
+		Assert.True(Has(s, "Box", "8") && !Has(s, "Box", "15"), s);   // 15 steel at half the cost
 	}
 
 	[Fact]
