@@ -46,7 +46,7 @@ public class bodyMovement : MonoBehaviour {
 		if(!parentBody){
 			Debug.Log(this.gameObject.name.ToString()+" has no parent!");
 		}
-		parentDistance=(transform.position-parentBody.transform.position).magnitude;
+		parentDistance=(transform.position-getDestinationPos()).magnitude;
 		
 		 if(isStatic){
 			alfa=startingOrbit*Mathf.PI/180;
@@ -59,7 +59,7 @@ public class bodyMovement : MonoBehaviour {
 		if(isStatic){
 			orbitVec.x=parentDistance*Mathf.Cos(alfa);
 			orbitVec.y=parentDistance*Mathf.Sin(alfa);
-			this.gameObject.transform.position=parentBody.transform.position+orbitVec;
+			this.gameObject.transform.position=getDestinationPos()+orbitVec;
 		}
 		currVelDir=new Vector3(0f,0f,0f);
 		cam=GameObject.Find("Main Camera").GetComponent<Camera>();
@@ -126,7 +126,7 @@ public class bodyMovement : MonoBehaviour {
 			if(isStatic){
 				orbitVec.x=parentDistance*Mathf.Cos(alfa);
 				orbitVec.y=parentDistance*Mathf.Sin(alfa);
-				this.gameObject.transform.position=orbitVec;
+				this.gameObject.transform.position=getDestinationPos()+orbitVec;
 			} else if (parentBody){
 				orbitVec=parentDistance*Mathf.Cos(alfa)*Z+parentDistance*Mathf.Sin(alfa)*V;
 				orbitVec+=parentBody.transform.position;
@@ -220,6 +220,7 @@ public class bodyMovement : MonoBehaviour {
 										bodyInfo en=enemies[i].GetComponent<bodyInfo>();
 										if(en){
 											shInfo.sendShipTo(enemies[i]);
+											break;
 										}
 									}
 								}

@@ -33,7 +33,7 @@ public class bodyResource {
 			break;
 		case 3:
 			resName="uranium";
-			resShortName="ur";
+			resShortName="ur: ";
 			iconTex=(Texture)Resources.Load("icon_res_uranium", typeof(Texture));
 			break;
 		default:

@@ -266,7 +266,7 @@ public class bodyInfo : MonoBehaviour {
 		else if (this.gameObject.tag == "debris") {
 			basicType = 2;
 			
-			maxTilesAllowed = Random.Range (1, 2);
+			maxTilesAllowed = Random.Range (1, 3);
 
 			pType = planetType.Asteroid;
 		}
@@ -939,7 +939,7 @@ public class bodyInfo : MonoBehaviour {
 									currDeployTime = deployTime;
 									currDeployShipId = si.shipOwner;
 								}
-							} else if (currDeployShipId  == 1) {
+							} else if (si.shipOwner == 1) {
 								lLog.addToLog ("Atmosphere on " + bodyName + " not found", atm_hostileTex, true);
 							}
 						}
@@ -1056,7 +1056,7 @@ public class bodyInfo : MonoBehaviour {
 	}
 	public string getResContent(int resIndex) { return getParsedValue (bResources[resIndex].resValue); }
 	public string getParsedValue (float val) {
-		if (val > 100000000f) {
+		if (val > 1000000000f) {
 			float a = val / 1000000000f;
 			return a.ToString ("#.00") + "G";
 		} else if (val > 1000000f){

@@ -185,7 +185,7 @@ public class bodyBuilding : MonoBehaviour {
                         {
                             bWeapon.levelUp();
 
-                            if (lAi && lAi.bc)
+                            if (lAi && lAi.bc && playerB)
                             {
                                 lAi.bc.addFx_Ring(playerB.gameObject.transform.position, Quaternion.identity, 1.0f);
                             }
@@ -359,7 +359,7 @@ public class bodyBuilding : MonoBehaviour {
                         {
                             for (int i = 0; i < playerB.bTiles.Length; i++)
                             {
-                                if (playerB.bTiles[i].baseB != null)
+                                if (playerB.bTiles[i] != null && playerB.bTiles[i].baseB != null)
                                     if (playerB.bTiles[i].baseB.stInfo != null)
                                     {
                                         if (playerB.bTiles[i].baseB.bTemplate.buildId == 4)
