@@ -128,6 +128,15 @@ public class MenuTests : GameTest
 		game = AtMenu();
 		game.Do("click Resume game");
 		Assert.Contains("Do you want to play this level again?", game.Do("tap chunk01"));
+		game.Do("key Escape");
+		Assert.Contains("Choose your next battle:", game.Do("wait 1"));   // the question stays closed
+		game.Do("tap chunk01");
+		game.Do("click yes");
+		game.Do("click menu_right_arrow");   // page 2 of 2, left by Escape
+		game.Do("key Escape");
+		Assert.Contains("Kepler's Reach\\n\\n", game.Do("tap chunk02"));   // its one page
+		game.Do("click cancel");
+		Assert.Contains("Do you want to play this level again?", game.Do("tap chunk01"));
 		Assert.Contains("Choose your next battle:", game.Do("click no"));
 		Assert.Contains("Button \"New game\"", game.Do("click back"));
 	}
@@ -158,6 +167,10 @@ public class MenuTests : GameTest
 		Assert.Contains("how many structures and ships you can discover", game.Do("click ? ? ?"));
 		game.Do("click Cancel");
 		Assert.Contains("Choose your next battle:", game.Do("click back"));
+		game.Do("click back");
+		game.Do("click New game");
+		game.Do("click yes");
+		Assert.Equal(0, Count(game.Do("click Research"), "GUITexture \"researchDone\""));   // a new game has discovered none
 	}
 
 	[Fact]
@@ -183,8 +196,12 @@ public class MenuTests : GameTest
 		game.Do("click Cancel");
 		Assert.Contains("Choose your next battle:", game.Do("click back"));
 
-		AtMenu();   // bought for good
+		game = AtMenu();   // bought for good
 		Assert.Equal(1, PlayerPrefs.GetInt("shop_5"));
+		game.Do("click New game");
+		game.Do("click yes");
+		game.Do("click Upgrade");
+		Assert.DoesNotContain("Already upgraded!", game.Do("click upgrade_hulls"));   // a new game owns none
 	}
 
 	[Fact]
@@ -199,7 +216,7 @@ public class MenuTests : GameTest
 		game.Do("click off");
 		game.Do("click " + (int.Parse(r[0]) + 10) + " " + (int.Parse(r[1]) + 10));
 		game.Do("click speed");
-		Assert.Contains("View pan speed: 2.0", game.Do("click 425 437"));
+		Assert.Contains("View pan speed: 2.0", game.Do("click 410 437"));
 		Assert.Contains("Button \"New game\"", game.Do("click confirm"));
 		Assert.Equal(1, PlayerPrefs.GetInt("gameDifficulty"));
 		Assert.Equal(1, PlayerPrefs.GetInt("soundsOn"));

@@ -1288,7 +1288,8 @@ public class gameSetup : MonoBehaviour {
 					{
 						selectionCooldown = 0.3f;
 						deselectMap();
-					
+						pagesReadCount = 0;
+						currentPageSelected = 0;
 					}
 					
 					levelDescriptionRectLabel = baseMapDescriptionRect;
@@ -1635,7 +1636,7 @@ public class gameSetup : MonoBehaviour {
 				if(Input.GetKey(KeyCode.Escape) && selectionCooldown <0 && cFade.finishedFade)
 				{
 					gameStatusScreen = 2;
-					
+					nextStatusScreen = 2;
 					selectionCooldown = 0.3f;
 					
 					deselectMap();
@@ -1843,7 +1844,7 @@ public class gameSetup : MonoBehaviour {
 				buttonRectGfx.y += 1.75f*buttonRectGfx.height;
 				
 				buttonRectGfx.height *= 0.5f;
-				panSensitivity = GUI.HorizontalSlider(buttonRectGfx,panSensitivity,0.25f,5f);
+				panSensitivity = GUI.HorizontalSlider(buttonRectGfx,panSensitivity,0.5f,5f);
 				
 				// confirm
 				buttonRectT.y += 1.2f*buttonRectT.height+ 0.02f*mainMenuRect.height;
@@ -2447,7 +2448,7 @@ public class gameSetup : MonoBehaviour {
 	
 	public string getParsedValue(float val)
 	{
-		if(val > 100000000)
+		if(val > 1000000000)
 		{
 		
 			float valT =val/1000000000f;
@@ -2519,7 +2520,7 @@ public class gameSetup : MonoBehaviour {
 	
 	void Update()
 	{
-		if(soundsOn)
+		if(musicOn)
 		{
 			if(startFadeOutAmbient)
 			{
@@ -2773,6 +2774,8 @@ public class gameSetup : MonoBehaviour {
 		availabileStars = 0;
 		PlayerPrefs.SetInt("starNum",0);
 		
+		setupResearchIcons();
+		setupShopIcons();
 		updateAvailabileStars();
 		updateShopUpgrades();
 		hideShopProgression();
