@@ -362,7 +362,7 @@ public class levelAi : MonoBehaviour {
 				GameObject toPlanet = allPlanetsGO[0];
 				float upDifficultyChanceToDestroyRandomSector = 0.4f + 0.05f*levelDifficulty;
 				if (Random.Range(0.0f, 1) > upDifficultyChanceToDestroyRandomSector) {
-					toPlanet = allPlanetsGO[Random.Range(0, allPlanetsGO.Length-1)];
+					toPlanet = allPlanetsGO[Random.Range(0, allPlanetsGO.Length)];
 				} else {
 					for (int i = 0; i < allBodyInfo.Length; i++) {
 						if (allBodyInfo[i].bodyOwner == 1) {
@@ -815,7 +815,9 @@ public class levelAi : MonoBehaviour {
 								}
 							}
 						}
-						bI.defenseLineGO.renderer.enabled = setVisible;
+						if (bI.defenseLineGO) {
+							bI.defenseLineGO.renderer.enabled = setVisible;
+						}
 					}
 				}
 			}
@@ -1224,7 +1226,7 @@ public class levelAi : MonoBehaviour {
 			nShipInfo.shipOwner = shipOwner;
 			if (shipOwner == -1) {
 				newShip.tag = "enemy";
-				newShip.renderer.materials[0] = (Material)Resources.Load ("star");
+				newShip.renderer.material = (Material)Resources.Load ("star");
 				newShip.GetComponent<bodyMovement>().parentBody = parentBody;
 				newShip.AddComponent<enemyShipAi>();
 			}

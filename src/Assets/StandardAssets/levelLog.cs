@@ -112,7 +112,7 @@ public class levelLog : MonoBehaviour
 		}
 		
 		if (!immediately) {
-			for (int i = 0; i < maxQLines; i++) {
+			for (int i = 0; !success && i < maxQLines; i++) {
 				if (qLinesStr[i].Length == 0 && qLinesTex[i] == null) {
 					qLinesStr[i] = str;
 					qLinesTex[i] = tex;
