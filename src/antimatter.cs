@@ -38,7 +38,7 @@ public class antimatter : MonoBehaviour
 	{
 		cam = GameObject.Find("Main Camera").GetComponent<Camera>();
 
-		basePS = (Object)Resources.Load("fxExplosionProjectile");
+		basePS = Resources.Load("fxExplosionProjectile");
 
 		rayWidth = 1.2f;
 		lineRenderer = this.gameObject.AddComponent<LineRenderer>();
@@ -87,8 +87,8 @@ public class antimatter : MonoBehaviour
 				{
 					float dist;
 					Vector3 cameraPos = cam.transform.position;
-					dist = Mathf.Pow((float)(Mathf.Abs(cameraPos.x-middleTarget.x)),2.0f) + 
-						Mathf.Pow((float)(Mathf.Abs(cameraPos.y - middleTarget.y)),2.0f);
+					dist = Mathf.Pow(Mathf.Abs(cameraPos.x-middleTarget.x),2.0f) + 
+						Mathf.Pow(Mathf.Abs(cameraPos.y - middleTarget.y),2.0f);
 					dist /= 200.0f;
 					dist = Mathf.Pow(Mathf.Clamp(1.0f-dist,0.0f,1.0f), 2.0f);
 					if(dist > 0.1f)
@@ -181,7 +181,7 @@ public class antimatter : MonoBehaviour
 				lineRenderer.SetPosition(2, targetGO.transform.position);
 				
 				Color c = Color.gray;
-				c.r = Mathf.Clamp(1.0f - ((float)progress - (float)prevJump/(float)maxJumps), 0.0f, 1.0f);
+				c.r = Mathf.Clamp(1.0f - (progress - (float)prevJump/(float)maxJumps), 0.0f, 1.0f);
 				c.g = c.r;
 				c.b = c.r;
 				lineRenderer.material.SetColor("_TintColor",c);
