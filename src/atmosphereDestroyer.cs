@@ -30,7 +30,7 @@ public class atmosphereDestroyer : MonoBehaviour
 	{
 		cam = GameObject.Find("Main Camera").GetComponent<Camera>();
 		
-		basePS = (Object)Resources.Load("fxExplosionProjectile");
+		basePS = Resources.Load("fxExplosionProjectile");
 		
 		rayWidth = 1.0f;
 		lineRenderer = this.gameObject.AddComponent<LineRenderer>();
