@@ -50,13 +50,13 @@ public class bodyWeapon : MonoBehaviour {
 	public bool hackDestroyerSelfDamage = false;
 	
 	public void DestroyAllProjectiles() {
-		if(mType==1 && weaponLaser) {
+		if(mType==(int)weapon.laser && weaponLaser) {
 			weaponLaser.Clear();
 		}
-		if(mType==4 && weaponAD) {
+		if(mType==(int)weapon.atmosphere_destroyer && weaponAD) {
 			weaponAD.Clear();
 		}
-		if(mType==3 && weaponAnti) {
+		if(mType==(int)weapon.positron_gun && weaponAnti) {
 			weaponAnti.Clear();
 		}
 	}
@@ -337,31 +337,31 @@ public class bodyWeapon : MonoBehaviour {
 			float currNumMaxProjectiles = maxNumProjectiles*(mUpgradeStat[3].currProgess/100.0f);
 			
 			level++;
-			if(mType==0) {
+			if(mType==(int)weapon.rocket_projectiles) {
 				for(int i=0; i<maxNumProjectiles; i++) {
 					if(i<currNumMaxProjectiles) {
 						weaponProj[i].isFrozen = false;
 					}
 					weaponProj[i].levelUp(currPower, currSpeed);
 				}
-			} else if(mType==1) {
+			} else if(mType==(int)weapon.laser) {
 				weaponCooldown = 0.25f+3.25f*(1.0f-currSpeed);
 				weaponLaser.levelUp(currPower, currSpeed);
 			}
-			if(mType==2) {
+			if(mType==(int)weapon.neutron_bomb) {
 				for(int i=0; i<maxNumProjectiles; i++) {
 					if(i<currNumMaxProjectiles) {
 						weaponBomb[i].isFrozen = false;
 					}
 					weaponBomb[i].levelUp(currPower, currSpeed);
 				}
-			} else if(mType==3) {
+			} else if(mType==(int)weapon.positron_gun) {
 				weaponCooldown = 0.25f+3.25f*(1.0f-currSpeed);
 				weaponAnti.levelUp(currPower, currSpeed);
-			} else if(mType==4) {
+			} else if(mType==(int)weapon.atmosphere_destroyer) {
 				weaponCooldown = 0.25f+3.25f*(1.0f-currSpeed);
 				weaponAD.levelUp(currPower, currSpeed);
-			} else if(mType==5) {
+			} else if(mType==(int)weapon.ion_pulsar) {
 				for(int i=0; i<maxNumProjectiles; i++) {
 					if(i<currNumMaxProjectiles) {
 						weaponIP[i].isFrozen = false;
@@ -391,7 +391,7 @@ public class bodyWeapon : MonoBehaviour {
 		if(weaponCooldownTime<0.0f && enemyDetectUpdateTickTime>1.0f) {
 			enemyDetectUpdateTickTime = 0.0f;
 			bool isShooting = false;
-			if(allEnemies!=null && mType!=4) {
+			if(allEnemies!=null && mType!=(int)weapon.atmosphere_destroyer) {
 				for(int i=0; i<allEnemies.Length; i++) {
 					if(allEnemies[i]) {
 						Vector3 distVect = allEnemies[i].transform.position-this.gameObject.transform.position;
@@ -415,7 +415,7 @@ public class bodyWeapon : MonoBehaviour {
 							Vector3 distVect = allPlanets[i].transform.position-this.gameObject.transform.position;
 							float distAngle = distVect.sqrMagnitude;
 							if(distAngle<this.weaponRange) {
-								if(mType==4 && bInfoTemp.bodyOwner == 1) {
+								if(mType==(int)weapon.atmosphere_destroyer && bInfoTemp.bodyOwner == 1) {
 									Shoot(this.gameObject.transform.position, bInfoTemp.haloGO);
 								} else {
 									allBuildings = lAi.getBuildingsAtPlanet(i);
@@ -455,7 +455,7 @@ public class bodyWeapon : MonoBehaviour {
 			weaponCooldownTime -= Time.deltaTime;
 		}
 		
-		if(mType==0) {
+		if(mType==(int)weapon.rocket_projectiles) {
 			for(int i=0; i<weaponProj.Length; i++) {
 				if(weaponProj[i].damageDone>0.0f) {
 					float reduceDamage = Mathf.Clamp(5.0f*weaponProj[i].damageDone*Time.deltaTime, 0.1f, 0.5f*weaponProj[i].damageDone);
@@ -472,7 +472,7 @@ public class bodyWeapon : MonoBehaviour {
 					}
 				}
 			}
-		} else if(mType==1) {
+		} else if(mType==(int)weapon.laser) {
 			if(weaponLaser.damageDone>0.0f) {
 				float reduceDamage = Mathf.Clamp(1.5f*weaponLaser.damageDone*Time.deltaTime, 0.01f, weaponLaser.damageDone);
 				weaponLaser.damageDone -= reduceDamage;
@@ -496,7 +496,7 @@ public class bodyWeapon : MonoBehaviour {
 					weaponLaser.damageDone = 0.0f;
 				}
 			}
-		} else if(mType==2) {
+		} else if(mType==(int)weapon.neutron_bomb) {
 			for(int i=0; i<weaponBomb.Length; i++) {
 				if(weaponBomb[i].damageDone>0.0f) {
 
@@ -513,7 +513,7 @@ public class bodyWeapon : MonoBehaviour {
 					}
 				}
 			}
-		} else if(mType==3) {
+		} else if(mType==(int)weapon.positron_gun) {
 			if(weaponAnti.damageDone>0.0f) {
 				float reduceDamage = Mathf.Clamp(1.5f*weaponAnti.damageDone*Time.deltaTime, 0.01f, weaponAnti.damageDone);
 				weaponAnti.damageDone -= reduceDamage;
@@ -537,7 +537,7 @@ public class bodyWeapon : MonoBehaviour {
 					weaponAnti.damageDone = 0.0f;
 				}
 			}
-		} else if(mType==4) {
+		} else if(mType==(int)weapon.atmosphere_destroyer) {
 			if(weaponAD.damageDone>0.0f) {
 				float reduceDamage = Mathf.Clamp(0.5f*weaponAD.damageDone*Time.deltaTime, 0.01f, weaponAD.damageDone);
 				weaponAD.damageDone -= reduceDamage;
@@ -583,7 +583,7 @@ public class bodyWeapon : MonoBehaviour {
 			}
 		}
 		
-		if(mType==5) {
+		if(mType==(int)weapon.ion_pulsar) {
 			for(int i=0; i<weaponIP.Length; i++) {
 				if(weaponIP[i].damageDone>0.0f) {
 					float reduceDamage = Mathf.Clamp(1.5f*weaponIP[i].damageDone*Time.deltaTime, 0.01f, weaponIP[i].damageDone);
@@ -622,7 +622,7 @@ public class bodyWeapon : MonoBehaviour {
 	
 	public void freeze(int w, bool freeze) {
 		switch(w) {
-			case 0: if(weaponProj!=null) {
+			case (int)weapon.rocket_projectiles: if(weaponProj!=null) {
 						for(int i=0; i<weaponProj.Length; i++) {
 							if(weaponProj[i]) {
 								weaponProj[i].setActive(false, this.gameObject);
@@ -631,7 +631,7 @@ public class bodyWeapon : MonoBehaviour {
 						}
 					}
 					break;
-			case 5: if(weaponIP!=null) {
+			case (int)weapon.ion_pulsar: if(weaponIP!=null) {
 						for(int i=0; i<weaponIP.Length; i++) {
 							if(weaponIP[i]) {
 								weaponIP[i].setActive(false, this.gameObject);
@@ -640,12 +640,12 @@ public class bodyWeapon : MonoBehaviour {
 						}
 					}
 					break;
-			case 1: if(weaponLaser != null) {
+			case (int)weapon.laser: if(weaponLaser != null) {
 						weaponLaser.setActive(false, Vector3.zero);
 						weaponLaser.isFrozen = freeze;
 					}
 					break;
-			case 2: if(weaponBomb!=null) {
+			case (int)weapon.neutron_bomb: if(weaponBomb!=null) {
 						for(int i=0; i<weaponBomb.Length; i++) {
 							if(weaponBomb[i]) {
 								weaponBomb[i].setActive(false, this.gameObject);
@@ -654,7 +654,7 @@ public class bodyWeapon : MonoBehaviour {
 						}
 					}
 					break;
-			case 3: if(weaponAnti != null) {
+			case (int)weapon.positron_gun: if(weaponAnti != null) {
 						weaponAnti.setActive(false, Vector3.zero);
 						weaponAnti.isFrozen = freeze;
 					}
