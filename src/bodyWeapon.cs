@@ -247,8 +247,8 @@ public class bodyWeapon : MonoBehaviour {
 							for(int j=0; j<this.allEnemies.Length; j++) {
 								if(allEnemies[j]!=null && allEnemies[j].GetInstanceID()!=go.GetInstanceID()) {
 									Vector3 distVect = allEnemies[j].transform.position-fromPos;
-									float distAngle = distVect.sqrMagnitude;
-									if(distAngle<this.weaponRange) {
+									float currDist = distVect.sqrMagnitude;
+									if(currDist<this.weaponRange) {
 										go = allEnemies[j];
 										break;
 									}
@@ -395,8 +395,8 @@ public class bodyWeapon : MonoBehaviour {
 				for(int i=0; i<allEnemies.Length; i++) {
 					if(allEnemies[i]) {
 						Vector3 distVect = allEnemies[i].transform.position-this.gameObject.transform.position;
-						float distAngle = distVect.sqrMagnitude;
-						if(distAngle<this.weaponRange) {
+						float currDist = distVect.sqrMagnitude;
+						if(currDist<this.weaponRange) {
 							if(Shoot(this.gameObject.transform.position, allEnemies[i])) {
 								isShooting = true;
 								break;
@@ -413,8 +413,8 @@ public class bodyWeapon : MonoBehaviour {
 						bodyInfo bInfoTemp = allPlanets[i].GetComponent<bodyInfo>();
 						if(bInfoTemp.bodyOwner!=bOwner) {
 							Vector3 distVect = allPlanets[i].transform.position-this.gameObject.transform.position;
-							float distAngle = distVect.sqrMagnitude;
-							if(distAngle<this.weaponRange) {
+							float currDist = distVect.sqrMagnitude;
+							if(currDist<this.weaponRange) {
 								if(mType==(int)weapon.atmosphere_destroyer && bInfoTemp.bodyOwner == 1) {
 									Shoot(this.gameObject.transform.position, bInfoTemp.haloGO);
 								} else {
