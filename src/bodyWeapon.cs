@@ -89,8 +89,7 @@ public class bodyWeapon : MonoBehaviour {
 			setupShootingAnim();
 			
 			for(int i=0; i<wTemplate.maxNumProjectiles; i++) {
-				UnityEngine.Object resGO = Resources.Load("proj_rocket_pref");
-				GameObject go = Instantiate(resGO) as GameObject;
+				GameObject go = Instantiate(Resources.Load("proj_rocket_pref")) as GameObject;
 				
 				if(i<wTemplate.numProjectiles) {
 					freezeMe = false;
@@ -119,8 +118,7 @@ public class bodyWeapon : MonoBehaviour {
 			weaponBomb = new bomb[wTemplate.maxNumProjectiles];
 			bool freezeMe = true;
 			for(int i=0; i<wTemplate.maxNumProjectiles; i++) {
-				UnityEngine.Object resGO = Resources.Load("proj_bomb_pref");
-				GameObject go = Instantiate(resGO) as GameObject;
+				GameObject go = Instantiate(Resources.Load("proj_bomb_pref")) as GameObject;
 				
 				if(i<wTemplate.numProjectiles) {
 					freezeMe = false;
@@ -138,8 +136,7 @@ public class bodyWeapon : MonoBehaviour {
 				boneBarr = skinRend.bones[2];
 				
 				//bomb propulsion
-				UnityEngine.Object resPropGO = Resources.Load("fxBombCloseUp", typeof(GameObject));
-				GameObject goProp = Instantiate(resPropGO) as GameObject;
+				GameObject goProp = Instantiate(Resources.Load("fxBombCloseUp", typeof(GameObject))) as GameObject;
 				goProp.transform.position = boneBarr.position;
 				goProp.transform.rotation = boneBarr.rotation;
 				goProp.transform.parent = boneBarr;
@@ -166,8 +163,7 @@ public class bodyWeapon : MonoBehaviour {
 			weaponIP = new ion_pulsar[wTemplate.maxNumProjectiles];
 			bool freezeMe = true;
 			for(int i=0; i<wTemplate.maxNumProjectiles; i++) {
-				UnityEngine.Object resGO = Resources.Load("ion_pulse_pref");
-				GameObject go = Instantiate(resGO) as GameObject;
+				GameObject go = Instantiate(Resources.Load("ion_pulse_pref")) as GameObject;
 				
 				if(i<wTemplate.numProjectiles) {
 					freezeMe = false;
