@@ -702,8 +702,8 @@ public class upgradeStat {
 	private int levelAddVal;
 	public int level = 1;
 
-	public upgradeStat(float currP, int n) {
-		levelAddVal = n;
+	public upgradeStat(float currP, int levelScope) {
+		levelAddVal = levelScope;
 		nextLevelProgressAdd = 10.0f*(levelAddVal%10);
 		currProgess = currP;
 	}
