@@ -50,13 +50,13 @@ public class bodyWeapon : MonoBehaviour {
 	public bool hackDestroyerSelfDamage = false;
 	
 	public void DestroyAllProjectiles() {
-		if(mType==1 && weaponLaser) {
+		if(mType==(int)weapon.laser && weaponLaser) {
 			weaponLaser.Clear();
 		}
-		if(mType==4 && weaponAD) {
+		if(mType==(int)weapon.atmosphere_destroyer && weaponAD) {
 			weaponAD.Clear();
 		}
-		if(mType==3 && weaponAnti) {
+		if(mType==(int)weapon.positron_gun && weaponAnti) {
 			weaponAnti.Clear();
 		}
 	}
@@ -89,8 +89,7 @@ public class bodyWeapon : MonoBehaviour {
 			setupShootingAnim();
 			
 			for(int i=0; i<wTemplate.maxNumProjectiles; i++) {
-				UnityEngine.Object resGO = Resources.Load("proj_rocket_pref");
-				GameObject go = Instantiate(resGO) as GameObject;
+				GameObject go = Instantiate(Resources.Load("proj_rocket_pref")) as GameObject;
 				
 				if(i<wTemplate.numProjectiles) {
 					freezeMe = false;
@@ -119,8 +118,7 @@ public class bodyWeapon : MonoBehaviour {
 			weaponBomb = new bomb[wTemplate.maxNumProjectiles];
 			bool freezeMe = true;
 			for(int i=0; i<wTemplate.maxNumProjectiles; i++) {
-				UnityEngine.Object resGO = Resources.Load("proj_bomb_pref");
-				GameObject go = Instantiate(resGO) as GameObject;
+				GameObject go = Instantiate(Resources.Load("proj_bomb_pref")) as GameObject;
 				
 				if(i<wTemplate.numProjectiles) {
 					freezeMe = false;
@@ -138,8 +136,7 @@ public class bodyWeapon : MonoBehaviour {
 				boneBarr = skinRend.bones[2];
 				
 				//bomb propulsion
-				UnityEngine.Object resPropGO = Resources.Load("fxBombCloseUp", typeof(GameObject));
-				GameObject goProp = Instantiate(resPropGO) as GameObject;
+				GameObject goProp = Instantiate(Resources.Load("fxBombCloseUp", typeof(GameObject))) as GameObject;
 				goProp.transform.position = boneBarr.position;
 				goProp.transform.rotation = boneBarr.rotation;
 				goProp.transform.parent = boneBarr;
@@ -166,8 +163,7 @@ public class bodyWeapon : MonoBehaviour {
 			weaponIP = new ion_pulsar[wTemplate.maxNumProjectiles];
 			bool freezeMe = true;
 			for(int i=0; i<wTemplate.maxNumProjectiles; i++) {
-				UnityEngine.Object resGO = Resources.Load("ion_pulse_pref");
-				GameObject go = Instantiate(resGO) as GameObject;
+				GameObject go = Instantiate(Resources.Load("ion_pulse_pref")) as GameObject;
 				
 				if(i<wTemplate.numProjectiles) {
 					freezeMe = false;
@@ -247,8 +243,8 @@ public class bodyWeapon : MonoBehaviour {
 							for(int j=0; j<this.allEnemies.Length; j++) {
 								if(allEnemies[j]!=null && allEnemies[j].GetInstanceID()!=go.GetInstanceID()) {
 									Vector3 distVect = allEnemies[j].transform.position-fromPos;
-									float distAngle = distVect.sqrMagnitude;
-									if(distAngle<this.weaponRange) {
+									float currDist = distVect.sqrMagnitude;
+									if(currDist<this.weaponRange) {
 										go = allEnemies[j];
 										break;
 									}
@@ -337,31 +333,31 @@ public class bodyWeapon : MonoBehaviour {
 			float currNumMaxProjectiles = maxNumProjectiles*(mUpgradeStat[3].currProgess/100.0f);
 			
 			level++;
-			if(mType==0) {
+			if(mType==(int)weapon.rocket_projectiles) {
 				for(int i=0; i<maxNumProjectiles; i++) {
 					if(i<currNumMaxProjectiles) {
 						weaponProj[i].isFrozen = false;
 					}
 					weaponProj[i].levelUp(currPower, currSpeed);
 				}
-			} else if(mType==1) {
+			} else if(mType==(int)weapon.laser) {
 				weaponCooldown = 0.25f+3.25f*(1.0f-currSpeed);
 				weaponLaser.levelUp(currPower, currSpeed);
 			}
-			if(mType==2) {
+			if(mType==(int)weapon.neutron_bomb) {
 				for(int i=0; i<maxNumProjectiles; i++) {
 					if(i<currNumMaxProjectiles) {
 						weaponBomb[i].isFrozen = false;
 					}
 					weaponBomb[i].levelUp(currPower, currSpeed);
 				}
-			} else if(mType==3) {
+			} else if(mType==(int)weapon.positron_gun) {
 				weaponCooldown = 0.25f+3.25f*(1.0f-currSpeed);
 				weaponAnti.levelUp(currPower, currSpeed);
-			} else if(mType==4) {
+			} else if(mType==(int)weapon.atmosphere_destroyer) {
 				weaponCooldown = 0.25f+3.25f*(1.0f-currSpeed);
 				weaponAD.levelUp(currPower, currSpeed);
-			} else if(mType==5) {
+			} else if(mType==(int)weapon.ion_pulsar) {
 				for(int i=0; i<maxNumProjectiles; i++) {
 					if(i<currNumMaxProjectiles) {
 						weaponIP[i].isFrozen = false;
@@ -391,12 +387,12 @@ public class bodyWeapon : MonoBehaviour {
 		if(weaponCooldownTime<0.0f && enemyDetectUpdateTickTime>1.0f) {
 			enemyDetectUpdateTickTime = 0.0f;
 			bool isShooting = false;
-			if(allEnemies!=null && mType!=4) {
+			if(allEnemies!=null && mType!=(int)weapon.atmosphere_destroyer) {
 				for(int i=0; i<allEnemies.Length; i++) {
 					if(allEnemies[i]) {
 						Vector3 distVect = allEnemies[i].transform.position-this.gameObject.transform.position;
-						float distAngle = distVect.sqrMagnitude;
-						if(distAngle<this.weaponRange) {
+						float currDist = distVect.sqrMagnitude;
+						if(currDist<this.weaponRange) {
 							if(Shoot(this.gameObject.transform.position, allEnemies[i])) {
 								isShooting = true;
 								break;
@@ -413,9 +409,9 @@ public class bodyWeapon : MonoBehaviour {
 						bodyInfo bInfoTemp = allPlanets[i].GetComponent<bodyInfo>();
 						if(bInfoTemp.bodyOwner!=bOwner) {
 							Vector3 distVect = allPlanets[i].transform.position-this.gameObject.transform.position;
-							float distAngle = distVect.sqrMagnitude;
-							if(distAngle<this.weaponRange) {
-								if(mType==4 && bInfoTemp.bodyOwner == 1) {
+							float currDist = distVect.sqrMagnitude;
+							if(currDist<this.weaponRange) {
+								if(mType==(int)weapon.atmosphere_destroyer && bInfoTemp.bodyOwner == 1) {
 									Shoot(this.gameObject.transform.position, bInfoTemp.haloGO);
 								} else {
 									allBuildings = lAi.getBuildingsAtPlanet(i);
@@ -455,7 +451,7 @@ public class bodyWeapon : MonoBehaviour {
 			weaponCooldownTime -= Time.deltaTime;
 		}
 		
-		if(mType==0) {
+		if(mType==(int)weapon.rocket_projectiles) {
 			for(int i=0; i<weaponProj.Length; i++) {
 				if(weaponProj[i].damageDone>0.0f) {
 					float reduceDamage = Mathf.Clamp(5.0f*weaponProj[i].damageDone*Time.deltaTime, 0.1f, 0.5f*weaponProj[i].damageDone);
@@ -472,7 +468,7 @@ public class bodyWeapon : MonoBehaviour {
 					}
 				}
 			}
-		} else if(mType==1) {
+		} else if(mType==(int)weapon.laser) {
 			if(weaponLaser.damageDone>0.0f) {
 				float reduceDamage = Mathf.Clamp(1.5f*weaponLaser.damageDone*Time.deltaTime, 0.01f, weaponLaser.damageDone);
 				weaponLaser.damageDone -= reduceDamage;
@@ -496,7 +492,7 @@ public class bodyWeapon : MonoBehaviour {
 					weaponLaser.damageDone = 0.0f;
 				}
 			}
-		} else if(mType==2) {
+		} else if(mType==(int)weapon.neutron_bomb) {
 			for(int i=0; i<weaponBomb.Length; i++) {
 				if(weaponBomb[i].damageDone>0.0f) {
 
@@ -513,7 +509,7 @@ public class bodyWeapon : MonoBehaviour {
 					}
 				}
 			}
-		} else if(mType==3) {
+		} else if(mType==(int)weapon.positron_gun) {
 			if(weaponAnti.damageDone>0.0f) {
 				float reduceDamage = Mathf.Clamp(1.5f*weaponAnti.damageDone*Time.deltaTime, 0.01f, weaponAnti.damageDone);
 				weaponAnti.damageDone -= reduceDamage;
@@ -537,7 +533,7 @@ public class bodyWeapon : MonoBehaviour {
 					weaponAnti.damageDone = 0.0f;
 				}
 			}
-		} else if(mType==4) {
+		} else if(mType==(int)weapon.atmosphere_destroyer) {
 			if(weaponAD.damageDone>0.0f) {
 				float reduceDamage = Mathf.Clamp(0.5f*weaponAD.damageDone*Time.deltaTime, 0.01f, weaponAD.damageDone);
 				weaponAD.damageDone -= reduceDamage;
@@ -583,7 +579,7 @@ public class bodyWeapon : MonoBehaviour {
 			}
 		}
 		
-		if(mType==5) {
+		if(mType==(int)weapon.ion_pulsar) {
 			for(int i=0; i<weaponIP.Length; i++) {
 				if(weaponIP[i].damageDone>0.0f) {
 					float reduceDamage = Mathf.Clamp(1.5f*weaponIP[i].damageDone*Time.deltaTime, 0.01f, weaponIP[i].damageDone);
@@ -622,7 +618,7 @@ public class bodyWeapon : MonoBehaviour {
 	
 	public void freeze(int w, bool freeze) {
 		switch(w) {
-			case 0: if(weaponProj!=null) {
+			case (int)weapon.rocket_projectiles: if(weaponProj!=null) {
 						for(int i=0; i<weaponProj.Length; i++) {
 							if(weaponProj[i]) {
 								weaponProj[i].setActive(false, this.gameObject);
@@ -631,7 +627,7 @@ public class bodyWeapon : MonoBehaviour {
 						}
 					}
 					break;
-			case 5: if(weaponIP!=null) {
+			case (int)weapon.ion_pulsar: if(weaponIP!=null) {
 						for(int i=0; i<weaponIP.Length; i++) {
 							if(weaponIP[i]) {
 								weaponIP[i].setActive(false, this.gameObject);
@@ -640,12 +636,12 @@ public class bodyWeapon : MonoBehaviour {
 						}
 					}
 					break;
-			case 1: if(weaponLaser != null) {
+			case (int)weapon.laser: if(weaponLaser != null) {
 						weaponLaser.setActive(false, Vector3.zero);
 						weaponLaser.isFrozen = freeze;
 					}
 					break;
-			case 2: if(weaponBomb!=null) {
+			case (int)weapon.neutron_bomb: if(weaponBomb!=null) {
 						for(int i=0; i<weaponBomb.Length; i++) {
 							if(weaponBomb[i]) {
 								weaponBomb[i].setActive(false, this.gameObject);
@@ -654,7 +650,7 @@ public class bodyWeapon : MonoBehaviour {
 						}
 					}
 					break;
-			case 3: if(weaponAnti != null) {
+			case (int)weapon.positron_gun: if(weaponAnti != null) {
 						weaponAnti.setActive(false, Vector3.zero);
 						weaponAnti.isFrozen = freeze;
 					}
@@ -706,8 +702,8 @@ public class upgradeStat {
 	private int levelAddVal;
 	public int level = 1;
 
-	public upgradeStat(float currP, int n) {
-		levelAddVal = n;
+	public upgradeStat(float currP, int levelScope) {
+		levelAddVal = levelScope;
 		nextLevelProgressAdd = 10.0f*(levelAddVal%10);
 		currProgess = currP;
 	}
