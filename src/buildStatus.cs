@@ -1,4 +1,4 @@
-// status value projectile.cs compares bodyMovement.parentStatus with (1, as the twin line in ion_pulsar.cs)
+// value of bodyMovement.parentStatus while a body travels to its parent (0: it orbits it)
 public static class buildStatus {
 	public const int built=1;
 }
