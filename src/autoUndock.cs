@@ -33,7 +33,7 @@ public class autoUndock : MonoBehaviour
 		GameObject[] ships = GameObject.FindGameObjectsWithTag("Player");
 		for(int i = 0; i < ships.Length; i++)
 		{
-			shipInfo si = (shipInfo)ships[i].GetComponent<shipInfo>();
+			shipInfo si = ships[i].GetComponent<shipInfo>();
 			if(si && si.getParentBody() && si.getParentBody().GetInstanceID() == this.gameObject.GetInstanceID())
 			{
 				si.sendShipTo(si.homeDockGO);
@@ -44,7 +44,7 @@ public class autoUndock : MonoBehaviour
 		ships = GameObject.FindGameObjectsWithTag("enemy");
 		for(int i = 0; i < ships.Length; i++)
 		{
-			shipInfo si = (shipInfo)ships[i].GetComponent<shipInfo>();
+			shipInfo si = ships[i].GetComponent<shipInfo>();
 			if(si)
 			{
 				si.sendShipTo(GameObject.Find("AI"));

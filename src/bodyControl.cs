@@ -157,7 +157,7 @@ public class bodyControl : MonoBehaviour {
 	void Start () {
 		tut=GetComponent<tutorial>();
 		cam=Camera.mainCamera;
-		viewCam=(Camera)GameObject.Find("viewCamera").GetComponent<Camera>();
+		viewCam=GameObject.Find("viewCamera").GetComponent<Camera>();
 		cFade=cam.gameObject.AddComponent<cameraFade>();
 		cFade.SetScreenOverlayColor(Color.black);
 		transparentFade=new Color(0f,0f,0f,0f);
@@ -350,14 +350,14 @@ public class bodyControl : MonoBehaviour {
 		iconResourcesTex=(Texture)Resources.Load("icon_resources",typeof(Texture));
 
 
-		lAi=(levelAi)GameObject.Find("AI").GetComponent<levelAi>();
-		lLog=(levelLog)GameObject.Find("AI").GetComponent<levelLog>();
+		lAi=GameObject.Find("AI").GetComponent<levelAi>();
+		lLog=GameObject.Find("AI").GetComponent<levelLog>();
 		lLog.isVisible=true;
 
 		GameObject[] p=lAi.getPlanets();
 		for(int i=0;i<p.Length;i++)
 		{
-			bodyInfo tmpBinfo=(bodyInfo)p[i].GetComponent<bodyInfo>();
+			bodyInfo tmpBinfo=p[i].GetComponent<bodyInfo>();
 			if(tmpBinfo && tmpBinfo.bodyOwner==1)
 			{
 				camTarget=p[i];
@@ -645,7 +645,7 @@ public class bodyControl : MonoBehaviour {
 			        {
 			                if(lastInputHit)
 			                {
-			                        bodyInfo tmpCheck=(bodyInfo)lastInputHit.GetComponent<bodyInfo>();
+			                        bodyInfo tmpCheck=lastInputHit.GetComponent<bodyInfo>();
 			                        if(tmpCheck && string.Compare(tmpCheck.gameObject.name,"Earth")==0)
 			                        {
 			                                tut.readyToProgress=true;
@@ -806,7 +806,7 @@ public class bodyControl : MonoBehaviour {
 		lastSelectionId=-1;
 		lAi.cleanShipsData();
 		
-		Camera viewCam=(Camera)GameObject.Find("viewCamera").GetComponent<Camera>();
+		Camera viewCam=GameObject.Find("viewCamera").GetComponent<Camera>();
 		if(viewCam)
 		{
 		        viewCam.enabled=false;
@@ -1132,7 +1132,7 @@ public class bodyControl : MonoBehaviour {
 
 					if(lAi.waitingForFinalScoreCount==4)	//resources_0
 					{
-					        tempScoreRes_0=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_0)/((float)lAi.prev_res_0);
+					        tempScoreRes_0=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_0/lAi.prev_res_0;
 					        drawResourcesScoreProgressBar(tempScoreRes_0,smallBarRect);
 					}
 					else if(lAi.waitingForFinalScoreCount==3)		//resource_1
@@ -1140,7 +1140,7 @@ public class bodyControl : MonoBehaviour {
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=1.15f*resTmp.height;
 					       
-					        tempScoreRes_1=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_1)/((float)lAi.prev_res_1);
+					        tempScoreRes_1=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_1/lAi.prev_res_1;
 					        drawResourcesScoreProgressBar(tempScoreRes_1,resTmp);
 					
 					}
@@ -1149,7 +1149,7 @@ public class bodyControl : MonoBehaviour {
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=2.3f*resTmp.height;
 					        
-					        tempScoreRes_2=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_2)/((float)lAi.prev_res_2);
+					        tempScoreRes_2=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_2/lAi.prev_res_2;
 					        drawResourcesScoreProgressBar(tempScoreRes_2,resTmp);
 
 					}
@@ -1158,7 +1158,7 @@ public class bodyControl : MonoBehaviour {
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=3.45f*resTmp.height;
 					        
-					        tempScoreRes_3=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_3)/((float)lAi.prev_res_3);
+					        tempScoreRes_3=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_3/lAi.prev_res_3;
 					        drawResourcesScoreProgressBar(tempScoreRes_3,resTmp);
 					
 					}
@@ -1166,7 +1166,7 @@ public class bodyControl : MonoBehaviour {
 					{
 					        GUI.DrawTexture(currIconRect,lAi.getFinalResourcesTransferCount(1).image);
 					        currIconRect.y+=1.15f*currIconRect.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_0/(float)lAi.prev_res_0,smallBarRect);
+					        drawResourcesScoreProgressBar(lAi.res_0/lAi.prev_res_0,smallBarRect);
 					}
 					if(lAi.waitingForFinalScoreCount<3)
 					{
@@ -1174,7 +1174,7 @@ public class bodyControl : MonoBehaviour {
 					        currIconRect.y+=1.15f*currIconRect.height;
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=1.15f*resTmp.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_1/(float)lAi.prev_res_1,resTmp);
+					        drawResourcesScoreProgressBar(lAi.res_1/lAi.prev_res_1,resTmp);
 
 					}
 					if(lAi.waitingForFinalScoreCount<2)
@@ -1184,13 +1184,13 @@ public class bodyControl : MonoBehaviour {
 					        currIconRect.y+=1.15f*currIconRect.height;
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=2.3f*resTmp.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_2/(float)lAi.prev_res_2,resTmp);
+					        drawResourcesScoreProgressBar(lAi.res_2/lAi.prev_res_2,resTmp);
 					}
 					if(lAi.waitingForFinalScoreCount<1)
 					{
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=3.45f*resTmp.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_3/(float)lAi.prev_res_3,resTmp);
+					        drawResourcesScoreProgressBar(lAi.res_3/lAi.prev_res_3,resTmp);
 					}
 
 					if(lAi.waitingForFinalScoreCount==0)
@@ -1556,7 +1556,7 @@ public class bodyControl : MonoBehaviour {
 					hpText.y+=0.14f*infoRect.height;
 					
 					//hp
-					statInfo tmp=(statInfo)lAi.enemySpawnPoint[bInfo.qIndex].GetComponent<statInfo>();
+					statInfo tmp=lAi.enemySpawnPoint[bInfo.qIndex].GetComponent<statInfo>();
 				        if(tmp)
 				        {
 					        Rect tmpHpRect=hpText;
@@ -2082,11 +2082,11 @@ public class bodyControl : MonoBehaviour {
 				{
 					if(gHp_and_shield && bInfo)
 					{
-						statInfo tmpEnemyStat=(statInfo)bInfo.gameObject.GetComponent<statInfo>();
+						statInfo tmpEnemyStat=bInfo.gameObject.GetComponent<statInfo>();
 						if(tmpEnemyStat && !tmpEnemyStat.isDead)
 						{
-							float tmpEnemyStatHp=(float)tmpEnemyStat.getHp();
-							float tmpEnemyStatSh=(float)tmpEnemyStat.getShield();
+							float tmpEnemyStatHp=tmpEnemyStat.getHp();
+							float tmpEnemyStatSh=tmpEnemyStat.getShield();
 							Rect tmpEnemyHpRect=lAi.getEnemySpawnPointRect(tmpEnemyStat.gameObject.transform.position);
 							drawProgressBar(tmpEnemyHpRect,tmpEnemyStatHp,enemyHpFillTex,hpBckgTex);
 					
@@ -2210,7 +2210,7 @@ public class bodyControl : MonoBehaviour {
 						{
 			                                if(bInfo.bodyDockedShips[j])
 			                                {
-			                        	        shipInfo tmpShip=(shipInfo)bInfo.bodyDockedShips[j].GetComponent<shipInfo>();
+			                        	        shipInfo tmpShip=bInfo.bodyDockedShips[j].GetComponent<shipInfo>();
 			                	                if(tmpShip && (int)tmpShip.shipType==i)
 		        	        	                {
 	        	        		                        currSelectedShip=tmpShip;
@@ -2258,7 +2258,7 @@ public class bodyControl : MonoBehaviour {
 			prev_bInfo=bInfo;
 			bInfo.setHaloColor(false);
 		}
-		bInfo=(bodyInfo)lastInputHit.GetComponent<bodyInfo>();
+		bInfo=lastInputHit.GetComponent<bodyInfo>();
 		if(bInfo)
 		{
 			bInfo.setHaloColor(true);
@@ -3152,7 +3152,7 @@ public class bodyControl : MonoBehaviour {
 			{
 				if(gotShip && bodyInputHits[closestObj].GetComponent<shipInfo>())
 				{
-					currSelectedFreeSpaceShip=bodyInputHits[closestObj].GetComponent<shipInfo>() as shipInfo;
+					currSelectedFreeSpaceShip=bodyInputHits[closestObj].GetComponent<shipInfo>();
 				}
 				else
 				{
@@ -3187,7 +3187,7 @@ public class bodyControl : MonoBehaviour {
 			{
 				if(!bInfo.bTiles[i].isFrozen)
 				{
-					Vector3 tileCenterScreen=lastInputScreenHit-viewCam.WorldToScreenPoint((Vector3)bInfo.bTiles[i].baseGO.transform.position);
+					Vector3 tileCenterScreen=lastInputScreenHit-viewCam.WorldToScreenPoint(bInfo.bTiles[i].baseGO.transform.position);
 					if(tileCenterScreen.sqrMagnitude<buildingHitScreenRange)	//just some simple distance check
 					{
 						lastInputHit=bInfo.bTiles[i].baseGO;

@@ -451,10 +451,10 @@ public class bodyInfo : MonoBehaviour {
 			}
 			
 			if (bodyOwner == 1) {
-				float a1 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_0"), 0, maxResourceLimit);
-				float a2 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_1"), 0, maxResourceLimit);
-				float a3 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_2"), 0, maxResourceLimit);
-				float b4 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_3"), 0, maxResourceLimit);
+				float a1 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_0"), 0, maxResourceLimit);
+				float a2 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_1"), 0, maxResourceLimit);
+				float a3 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_2"), 0, maxResourceLimit);
+				float b4 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_3"), 0, maxResourceLimit);
 				
 				if (bResources[0].resValue + a1 < maxResourceLimit) { bResources[0].resValue += a1; }
 				if (bResources[1].resValue + a2 < maxResourceLimit) { bResources[1].resValue += a2; }
@@ -502,7 +502,7 @@ public class bodyInfo : MonoBehaviour {
 		haloGO.transform.position = this.gameObject.transform.position;
 		haloGO.transform.parent = this.gameObject.transform;
 		
-		haloSI = (statInfo) haloGO.AddComponent<statInfo>(); //do not create bar
+		haloSI = haloGO.AddComponent<statInfo>(); //do not create bar
 		haloSI.setType (1, bodyOwner);
 		haloSI.SetupHp (1000, 1000, 0f);
 		haloSI.selfDestroyable = false;
@@ -676,7 +676,7 @@ public class bodyInfo : MonoBehaviour {
 		}
 
 		if (finalRange > defenseLineGO.transform.localScale.x * scaleAmmend + 0.1f) {
-			basePS.GetComponent<ParticleSystem>().startSize = 1.2f * Mathf.Sqrt ((float) finalRange * scaleAmmend) * cam.fov / 70f;
+			basePS.GetComponent<ParticleSystem>().startSize = 1.2f * Mathf.Sqrt (finalRange * scaleAmmend) * cam.fov / 70f;
 			GameObject exp = (GameObject) Instantiate (basePS, gameObject.transform.position, gameObject.transform.rotation);
 			exp.GetComponent<ParticleSystem>().renderer.material.SetColor("_TintColor", defenseOwnerColor);
 		}

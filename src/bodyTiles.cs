@@ -30,7 +30,7 @@ public class bodyTiles : MonoBehaviour {
 		public bool addBuilding(int currentBuildingTemplateSelected,int bodyOwner){
 			if(baseGO!=null){
 				if(baseB==null){
-					baseB=(bodyBuilding)baseGO.AddComponent<bodyBuilding>();
+					baseB=baseGO.AddComponent<bodyBuilding>();
 					baseB.setup(currentBuildingTemplateSelected);
 					baseB.build(bodyOwner,baseGO,this);
 					return true;
@@ -45,7 +45,7 @@ public class bodyTiles : MonoBehaviour {
 		public bool delBuilding(){
 			int bodyOwner=0;
 			bool dispView=false;
-			bodyInfo bInf=((GameObject)this.gameObject.transform.parent.gameObject).GetComponent<bodyInfo>();
+			bodyInfo bInf=this.gameObject.transform.parent.gameObject.GetComponent<bodyInfo>();
 			bool blackHole=false;
 			if(bInf){
 				bodyOwner=bInf.bodyOwner;

@@ -181,7 +181,7 @@ public class shipInfo : MonoBehaviour
 		{
 			flag = true;
 		}
-		if ((int)sT.sType == (int)ship.light_rocket_ship || sT.sType == ship.module_carrier)
+		if (sT.sType == ship.light_rocket_ship || sT.sType == ship.module_carrier)
 		{
 			this.bWeapons = new bodyWeapon[1];
 			this.bWeapons[0] = this.gameObject.AddComponent<bodyWeapon>();
