@@ -545,8 +545,7 @@ public class bodyControl : MonoBehaviour {
 		if(cam.enabled)
 		{
 		        cam.fieldOfView=Mathf.Clamp(47.5f+currTouchZoom,25f,70f);
-		        float tmpBckColor=cam.fieldOfView/50f;
-		        lAi.setBackgroundColor(tmpBckColor);
+		        lAi.setBackgroundColor(cam.fieldOfView/50f);
 		}
 		else if(bInfo==null)
 		{
@@ -1295,8 +1294,7 @@ public class bodyControl : MonoBehaviour {
 						                lr=new LineRenderer[4];
 						                for(int i=0;i<lr.Length;i++)
 						                {
-						                        GameObject tmpA=new GameObject();
-						                        lr[i]=tmpA.AddComponent<LineRenderer>();
+						                        lr[i]=new GameObject().AddComponent<LineRenderer>();
 						                        if(i==0)
 						                        {
 						                                lr[i].material=(Material)Object.Instantiate( Resources.Load("red_trail") );

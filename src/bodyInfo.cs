@@ -1057,11 +1057,9 @@ public class bodyInfo : MonoBehaviour {
 	public string getResContent(int resIndex) { return getParsedValue (bResources[resIndex].resValue); }
 	public string getParsedValue (float val) {
 		if (val > 1000000000f) {
-			float a = val / 1000000000f;
-			return a.ToString ("#.00") + "G";
+			return (val / 1000000000f).ToString ("#.00") + "G";
 		} else if (val > 1000000f){
-			float a = val / 1000000f;
-			return a.ToString ("#.00") + "M";
+			return (val / 1000000f).ToString ("#.00") + "M";
 		} else if (val > 999.99f){
 			return (val / 1000f).ToString ("#.0") + "k";
 		} else { return val.ToString ("#0"); }

@@ -328,19 +328,16 @@ public class buildingTemplate
     {
         if (val > 1000000000)
         {
-            float valG = val / 1000000000;
-            return valG.ToString("#.00") + "G";
+            return (val / 1000000000).ToString("#.00") + "G";
         }
         if (val > 1000000)
         {
-            float valM = val / 1000000;
-            return valM.ToString("#.00") + "M";
+            return (val / 1000000).ToString("#.00") + "M";
         }
 
         if (val > 999.99f)
         {
-            float val_ = val / 1000;
-            return val_.ToString("#.0") + "k";
+            return (val / 1000).ToString("#.0") + "k";
         }
 
         return val.ToString("#0");

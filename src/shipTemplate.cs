@@ -325,18 +325,15 @@ public class shipTemplate
     {
         if (val > 999999999.99)
         {
-            float newval = val / 1000000000;
-            return newval.ToString("#.00") + "G";
+            return (val / 1000000000).ToString("#.00") + "G";
         }
         else if (val > 999999.99)
         {
-            float newval = val / 1000000;
-            return newval.ToString("#.00") + "M";
+            return (val / 1000000).ToString("#.00") + "M";
         }
         else if (val > 999.99f)
         {
-            float newval = val / 1000;
-            return newval.ToString("#.0") + "k";
+            return (val / 1000).ToString("#.0") + "k";
         }
         else
         {
