@@ -81,7 +81,7 @@ public class bodyBuilding : MonoBehaviour {
             }
             bTemplate = new buildingTemplate(id, mul1, mul2, mul3, mul4, shopBonus);
 
-            if (id == 3)
+            if (id == (int)building.ship_dock)
             {
                 sTemplates = new shipTemplate[maxNumSTemplates - 5];
                 bool isEnemy = false;
@@ -180,8 +180,8 @@ public class bodyBuilding : MonoBehaviour {
                     }
                     else
                     {
-                        if(bTemplate.buildId == 6 || bTemplate.buildId == 7
-                            || bTemplate.buildId == 8 || bTemplate.buildId == 9)
+                        if(bTemplate.buildId == (int)building.missle_turret || bTemplate.buildId == (int)building.laser_turret
+                            || bTemplate.buildId == (int)building.neutron_bomb || bTemplate.buildId == (int)building.antimatter_gun)
                         {
                             bWeapon.levelUp();
 
@@ -192,7 +192,7 @@ public class bodyBuilding : MonoBehaviour {
                         }
                     }
 
-                    if (bTemplate.buildId == 5)
+                    if (bTemplate.buildId == (int)building.outpost)
                     {
                         if (bOwner == 1)
                         {
@@ -209,7 +209,7 @@ public class bodyBuilding : MonoBehaviour {
                         }
                     }
                     //automatically upgrade the ascocia ship templates
-                    else if (bTemplate.buildId == 3 && level > 1)
+                    else if (bTemplate.buildId == (int)building.ship_dock && level > 1)
                     {
                         lAi.bc.upgradeGeneralShipTemplates(level);
 
@@ -249,7 +249,7 @@ public class bodyBuilding : MonoBehaviour {
                                     //if building update weapon, hull and shield
                                     statInfo s_i = allObjs[i].GetComponent<statInfo>();
                                     if (s_i != null && s_i.bBuilding != null 
-                                        && s_i.bBuilding.bTemplate.buildId == 3)
+                                        && s_i.bBuilding.bTemplate.buildId == (int)building.ship_dock)
                                     {
                                         if (s_i.bBuilding.status == 1)
                                         {
@@ -306,7 +306,7 @@ public class bodyBuilding : MonoBehaviour {
                         }
                     }
                     //repair hull and shield for neighbour bases
-                    else if (bTemplate.buildId == 4)
+                    else if (bTemplate.buildId == (int)building.shield_generator)
                     {
                         if (playerB)
                         {
@@ -321,7 +321,7 @@ public class bodyBuilding : MonoBehaviour {
                             }
                         }
                     }
-                    else if(bTemplate.buildId == 10)
+                    else if(bTemplate.buildId == (int)building.nano_drones)
                     {
                         if(lAi.enemySpawnPoint != null)
                         {
@@ -355,14 +355,14 @@ public class bodyBuilding : MonoBehaviour {
                     if(playerB)
                     {
                         //repair related: improve shields of neighbours
-                        if (bTemplate.buildId != 4)
+                        if (bTemplate.buildId != (int)building.shield_generator)
                         {
                             for (int i = 0; i < playerB.bTiles.Length; i++)
                             {
                                 if (playerB.bTiles[i] != null && playerB.bTiles[i].baseB != null)
                                     if (playerB.bTiles[i].baseB.stInfo != null)
                                     {
-                                        if (playerB.bTiles[i].baseB.bTemplate.buildId == 4)
+                                        if (playerB.bTiles[i].baseB.bTemplate.buildId == (int)building.shield_generator)
                                         {
                                             stInfo.SetupShieldLevel(level, 0.1f);
                                             break;
@@ -588,28 +588,28 @@ public class bodyBuilding : MonoBehaviour {
         }
 
         //check for weapons
-        if (bTemplate.buildId == 6)
+        if (bTemplate.buildId == (int)building.missle_turret)
         {
             bWeapon = bTemplate.baseGO.AddComponent<bodyWeapon>();
             weaponTemplate wt1 = new weaponTemplate(weaponPresets.heavy_rocket_turret, doEnemy);
             bWeapon.Setup(wt1, bTemplate.baseGO, bOwner);
             bWeapon.bOwner = bOwner;
         }
-        else if (bTemplate.buildId == 7)
+        else if (bTemplate.buildId == (int)building.laser_turret)
         {
             bWeapon = bTemplate.baseGO.AddComponent<bodyWeapon>();
             weaponTemplate wt1 = new weaponTemplate(weaponPresets.heavy_laser_turret, doEnemy);
             bWeapon.Setup(wt1, bTemplate.baseGO, bOwner);
             bWeapon.bOwner = bOwner;
         }
-        else if (bTemplate.buildId == 8)
+        else if (bTemplate.buildId == (int)building.neutron_bomb)
         {
             bWeapon = bTemplate.baseGO.AddComponent<bodyWeapon>();
             weaponTemplate wt1 = new weaponTemplate(weaponPresets.neutron_bomb_turret, doEnemy);
             bWeapon.Setup(wt1, bTemplate.baseGO, bOwner);
             bWeapon.bOwner = bOwner;
         }
-        else if (bTemplate.buildId == 9)
+        else if (bTemplate.buildId == (int)building.antimatter_gun)
         {
             bWeapon = bTemplate.baseGO.AddComponent<bodyWeapon>();
             weaponTemplate wt1 = new weaponTemplate(weaponPresets.positron_gun_turret, doEnemy);

@@ -681,7 +681,7 @@ public class bodyControl : MonoBehaviour {
 			                {
 			                        for(int i=0;i<bInfo.bTiles.Length;i++)
 			                        {
-			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==0 && bInfo.bTiles[i].baseB.status==2)
+			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==(int)building.steel_factory && bInfo.bTiles[i].baseB.status==2)
 			                                {
 			                                        tut.readyToProgress=true;
 			                                        break;
@@ -706,7 +706,7 @@ public class bodyControl : MonoBehaviour {
 			                {
 			                        for(int i=0;i<bInfo.bTiles.Length;i++)
 			                        {
-			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==3 && bInfo.bTiles[i].baseB.status==2)
+			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==(int)building.ship_dock && bInfo.bTiles[i].baseB.status==2)
 			                                {
 			                                        tut.readyToProgress=true;
 			                                        
@@ -1291,7 +1291,7 @@ public class bodyControl : MonoBehaviour {
 						                Vector3 tmpScrnPos=new Vector3(0.15f*scrnWidth,0.25f*scrnHeight,0f);
 						                tmpScrnPos.z=cam.nearClipPlane+1.5f;
 						                
-						                lr=new LineRenderer[4];
+						                lr=new LineRenderer[LevelB.numResTypes];
 						                for(int i=0;i<lr.Length;i++)
 						                {
 						                        lr[i]=new GameObject().AddComponent<LineRenderer>();
@@ -1729,7 +1729,7 @@ public class bodyControl : MonoBehaviour {
 					                                        if(bInfo.availabileBTemplates[i].isDiscovered)
 					                                        {
                         					                if(bInfo.isResourceProductionAllowed || 
-                        					                (bInfo.availabileBTemplates[i].buildId!=0 && bInfo.availabileBTemplates[i].buildId!=1 && bInfo.availabileBTemplates[i].buildId!=2))
+                        					                (bInfo.availabileBTemplates[i].buildId!=(int)building.steel_factory && bInfo.availabileBTemplates[i].buildId!=(int)building.hydro_plant && bInfo.availabileBTemplates[i].buildId!=(int)building.uranium_plant))
                         					                {
 						                                        if( !overGUI && 
 						                                            Event.current!=null &&
@@ -1764,11 +1764,11 @@ public class bodyControl : MonoBehaviour {
 									                //TUTO
 									                if(tut && !(tut.finished))
 									                {
-									                        if(tut.currItemInd==4 && bInfo.availabileBTemplates[i].buildId==0 && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
+									                        if(tut.currItemInd==4 && bInfo.availabileBTemplates[i].buildId==(int)building.steel_factory && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
 									                        {
 									                                GUI.DrawTexture(tmpBuild,tut.pointerTex);
 									                        }
-									                        else if(tut.currItemInd==6 && bInfo.availabileBTemplates[i].buildId==3 && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
+									                        else if(tut.currItemInd==6 && bInfo.availabileBTemplates[i].buildId==(int)building.ship_dock && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
 									                        {
 									                                GUI.DrawTexture(tmpBuild,tut.pointerTex);
 									                        }

@@ -51,7 +51,7 @@ public class bodyTiles : MonoBehaviour {
 				bodyOwner=bInf.bodyOwner;
 				dispView=bInf.viewCam.enabled;
 				if(baseB!=null){
-					if(baseB.bTemplate.buildId==5 && baseB.bOwner==1){
+					if(baseB.bTemplate.buildId==(int)building.outpost && baseB.bOwner==1){
 						blackHole=true;
 					}
 					resetTile(dispView,bodyOwner);
@@ -64,7 +64,7 @@ public class bodyTiles : MonoBehaviour {
 								for(int i=0;i<pinfo.bTiles.Length;i++){
 									if(pinfo.bTiles[i]){
 										if(pinfo.bTiles[i].baseB){
-											if(pinfo.bTiles[i].baseB.bTemplate.buildId==5 && 
+											if(pinfo.bTiles[i].baseB.bTemplate.buildId==(int)building.outpost && 
 												lvl<pinfo.bTiles[i].baseB.level){
 												lvl=pinfo.bTiles[i].baseB.level;
 										}
