@@ -271,7 +271,7 @@ public class bodyInfo : MonoBehaviour {
 			pType = planetType.Asteroid;
 		}
 		
-		if ((int) pType == 0) { 
+		if (pType == planetType.Gas_Giant) { 
 			bodyViewType = 2;
 		} else if (pType == planetType.Frozen_C) {
 			bodyViewType = 3;
@@ -313,7 +313,7 @@ public class bodyInfo : MonoBehaviour {
 			if (bw != null) {
 				float maxBodyWeaponRange = -1f;
 				for (int i = 0; i < bw.Length; i++) {
-					if (bw[i].mType != 4 && maxBodyWeaponRange < bw[i].weaponRange) {
+					if (bw[i].mType != (int)weapon.atmosphere_destroyer && maxBodyWeaponRange < bw[i].weaponRange) {
 						maxBodyWeaponRange = bw[i].weaponRange;
 					}
 				}
@@ -390,7 +390,7 @@ public class bodyInfo : MonoBehaviour {
 			}
 			
 			
-			if ((int)pType == 0) { 
+			if (pType == planetType.Gas_Giant) { 
 				if (bodyOwner != 1) {
 					bResources[0].resValue += Random.Range (200f, 1000f);	//water
 				bResources[1].resValue += Random.Range (2000f, 15000f);	//biomass
@@ -782,7 +782,7 @@ public class bodyInfo : MonoBehaviour {
 			if (bm_dp && bm) {
 				bm_dp.setAlfa (bm.getAlfa());
 				bm_dp.avgVelocity = bm.avgVelocity;
-				bm_dp.startingOrbit = (int) (bm.getAlfa() * 180f / 3.1415927f);
+				bm_dp.startingOrbit = (int) (bm.getAlfa() * 180f / Mathf.PI);
 				
 				bm_dp.isStatic = true;
 			}
@@ -1533,9 +1533,9 @@ public class bodyInfo : MonoBehaviour {
 		int matchOwner = 1; //has to be the same owner so they stay together -> so id is substained correctly
 
 		shipTemplate st = null;
-		if (iType == 0) { st = new shipTemplate(11, false); } //11 enemy bomber
-		else if (iType == 1) { st = new shipTemplate(12, false); } //12 enemy WF
-		else if (iType == 3) { st = new shipTemplate(13, false); }
+		if (iType == (int)ship.light_rocket_ship) { st = new shipTemplate((int)ship.squadron_light_rocket_ship, false); }
+		else if (iType == (int)ship.heavy_rocket_ship) { st = new shipTemplate((int)ship.squadron_heavy_rocket_ship, false); }
+		else if (iType == (int)ship.laser_ship) { st = new shipTemplate((int)ship.squadron_laser_ship, false); }
 
 		if (st != null) {
 			for (int i = 0; i < bodyDockedShips.Length; i++) { 

@@ -506,7 +506,7 @@ public class shipInfo : MonoBehaviour
 
 	public bool levelUp(int toLevel)
 	{
-		if (this.level >= 8 || this.level >= toLevel)
+		if (this.level >= maxLevel || this.level >= toLevel)
 		{
 			return false;
 		}
