@@ -176,10 +176,10 @@ public class shipInfo : MonoBehaviour
 		{
 			this.stInfo.SetupHp(sT.maxHp, sT.maxHp, 0.2f);
 		}
-		bool flag = false;
+		bool hasShieldUpgrade = false;
 		if (PlayerPrefs.GetInt("shop_8") == 1)
 		{
-			flag = true;
+			hasShieldUpgrade = true;
 		}
 		if (sT.sType == ship.light_rocket_ship || sT.sType == ship.module_carrier)
 		{
@@ -188,7 +188,7 @@ public class shipInfo : MonoBehaviour
 			this.bWeapons[0].Setup(sT.wTemplate, this.gameObject, this.shipOwner);
 			this.stInfo.setType(1, this.shipOwner);
 			this.stInfo.setDebrisSpawn(true, 0, 1);
-			if (this.shipOwner == 1 && flag)
+			if (this.shipOwner == 1 && hasShieldUpgrade)
 			{
 				this.stInfo.SetupShieldLevel(this.level, 1f);
 			}
@@ -200,7 +200,7 @@ public class shipInfo : MonoBehaviour
 			this.bWeapons[0].Setup(sT.wTemplate, this.gameObject, this.shipOwner);
 			this.stInfo.setType(1, this.shipOwner);
 			this.stInfo.setDebrisSpawn(true, 1, 5);
-			if (this.shipOwner == 1 && flag)
+			if (this.shipOwner == 1 && hasShieldUpgrade)
 			{
 				this.stInfo.SetupShieldLevel(this.level, 1.1f);
 			}
@@ -220,7 +220,7 @@ public class shipInfo : MonoBehaviour
 			this.bWeapons[0].Setup(sT.wTemplate, this.gameObject, this.shipOwner);
 			this.stInfo.setType(1, this.shipOwner);
 			this.stInfo.setDebrisSpawn(true, 1, 3);
-			if (this.shipOwner == 1 && flag)
+			if (this.shipOwner == 1 && hasShieldUpgrade)
 			{
 				this.stInfo.SetupShieldLevel(this.level, 1f);
 			}
@@ -256,7 +256,7 @@ public class shipInfo : MonoBehaviour
 			this.bWeapons[0].Setup(sT.wTemplate, this.gameObject, this.shipOwner);
 			this.stInfo.setType(1, this.shipOwner);
 			this.stInfo.setDebrisSpawn(true, 2, 4);
-			if (this.shipOwner == 1 && flag)
+			if (this.shipOwner == 1 && hasShieldUpgrade)
 			{
 				this.stInfo.SetupShieldLevel(this.level, 1.3f);
 			}
@@ -268,7 +268,7 @@ public class shipInfo : MonoBehaviour
 			this.bWeapons[0].Setup(sT.wTemplate, this.gameObject, this.shipOwner);
 			this.stInfo.setType(1, this.shipOwner);
 			this.stInfo.setDebrisSpawn(true, 1, 4);
-			if (this.shipOwner == 1 && flag)
+			if (this.shipOwner == 1 && hasShieldUpgrade)
 			{
 				this.stInfo.SetupShieldLevel(this.level, 1.4f);
 			}
@@ -280,7 +280,7 @@ public class shipInfo : MonoBehaviour
 			this.bWeapons[0].Setup(sT.wTemplate, this.gameObject, this.shipOwner);
 			this.stInfo.setType(1, this.shipOwner);
 			this.stInfo.setDebrisSpawn(true, 2, 5);
-			if (this.shipOwner == 1 && flag)
+			if (this.shipOwner == 1 && hasShieldUpgrade)
 			{
 				this.stInfo.SetupShieldLevel(this.level, 1.3f);
 			}
@@ -296,7 +296,7 @@ public class shipInfo : MonoBehaviour
 		else
 		{
 			this.stInfo.setType(1, this.shipOwner);
-			if (this.shipOwner == 1 && flag)
+			if (this.shipOwner == 1 && hasShieldUpgrade)
 			{
 				this.stInfo.SetupShieldLevel(this.level, 1f);
 			}
@@ -322,11 +322,11 @@ public class shipInfo : MonoBehaviour
 		}
 		if (this.destinationPointer != null && this.destinationPointer.enabled)
 		{
-			Vector3 vector = this.bMovement.getDestinationPos() - this.destinationPointer.gameObject.transform.position;
-			if (vector.sqrMagnitude > 0.8f)
+			Vector3 toDestination = this.bMovement.getDestinationPos() - this.destinationPointer.gameObject.transform.position;
+			if (toDestination.sqrMagnitude > 0.8f)
 			{
-				vector.Normalize();
-				this.destinationPointer.gameObject.transform.Translate(6f * Time.deltaTime * vector);
+				toDestination.Normalize();
+				this.destinationPointer.gameObject.transform.Translate(6f * Time.deltaTime * toDestination);
 			}
 			else
 			{
@@ -416,10 +416,10 @@ public class shipInfo : MonoBehaviour
 
 	private Rect getShipInfoRect(float offsetX, float offsetY)
 	{
-		Vector3 vector = this.cam.WorldToScreenPoint(this.gameObject.transform.position);
-		vector.y = this.scrnHeight - vector.y;
-		this.infoRect.x = vector.x + offsetX * this.infoRect.width;
-		this.infoRect.y = vector.y + offsetY * this.infoRect.height;
+		Vector3 scrnPos = this.cam.WorldToScreenPoint(this.gameObject.transform.position);
+		scrnPos.y = this.scrnHeight - scrnPos.y;
+		this.infoRect.x = scrnPos.x + offsetX * this.infoRect.width;
+		this.infoRect.y = scrnPos.y + offsetY * this.infoRect.height;
 		return this.infoRect;
 	}
 
@@ -428,10 +428,10 @@ public class shipInfo : MonoBehaviour
 		Rect result = this.infoRect;
 		result.width *= 35f / this.cam.fov;
 		result.height = result.width;
-		Vector3 vector = this.cam.WorldToScreenPoint(this.gameObject.transform.position);
-		vector.y = this.scrnHeight - vector.y;
-		result.x = vector.x - 0.5f * result.width;
-		result.y = vector.y - 0.5f * result.height;
+		Vector3 scrnPos = this.cam.WorldToScreenPoint(this.gameObject.transform.position);
+		scrnPos.y = this.scrnHeight - scrnPos.y;
+		result.x = scrnPos.x - 0.5f * result.width;
+		result.y = scrnPos.y - 0.5f * result.height;
 		return result;
 	}
 
@@ -444,23 +444,23 @@ public class shipInfo : MonoBehaviour
 	{
 		if (this.status == 2 && this.lAi.bc.gDebris != null && this.lAi.bc.gDebris.Length > 0)
 		{
-			int num = -1;
-			float num2 = 100000f;
+			int closest = -1;
+			float closestDist = 100000f;
 			for (int i = 0; i < this.lAi.bc.gDebris.Length; i++)
 			{
 				if (this.lAi.bc.gDebris[i] != null)
 				{
-					float sqrMagnitude = (this.lAi.bc.gDebris[i].transform.position - this.gameObject.transform.position).sqrMagnitude;
-					if (num2 > sqrMagnitude && rndChance > UnityEngine.Random.Range(0f, 1f))
+					float sqrDist = (this.lAi.bc.gDebris[i].transform.position - this.gameObject.transform.position).sqrMagnitude;
+					if (closestDist > sqrDist && rndChance > UnityEngine.Random.Range(0f, 1f))
 					{
-						num2 = sqrMagnitude;
-						num = i;
+						closestDist = sqrDist;
+						closest = i;
 					}
 				}
 			}
-			if (num >= 0)
+			if (closest >= 0)
 			{
-				this.sendShipTo(this.lAi.bc.gDebris[num]);
+				this.sendShipTo(this.lAi.bc.gDebris[closest]);
 			}
 		}
 	}
