@@ -52,16 +52,16 @@ public class statInfo : MonoBehaviour {
 		sType = type;
 	}
 
-	public void setDebrisSpawn(bool spawn, int a, int b) {
+	public void setDebrisSpawn(bool spawn, int minNum, int maxNum) {
 		debrisSpawn = spawn;
-		minDebris = a;
-		maxDebris = b;
+		minDebris = minNum;
+		maxDebris = maxNum;
 	}
 
-	public void SetupShieldLevel(int level, float f) {
+	public void SetupShieldLevel(int level, float size) {
 		hasShield = true;
 		shieldLevel = level;
-		shieldFactor = 1.0f; //f is the shield's size, not its strength
+		shieldFactor = 1.0f; //size does not change the shield's strength
 		maxShield = (shieldLevel+1)*shieldFactor*maxHp;
 		shield = maxShield;
 	}
@@ -255,9 +255,9 @@ public class statInfo : MonoBehaviour {
 		if(debrisPref == null) {
 			return;
 		}
-		int num = Random.Range(minDebris, maxDebris+1);
+		int numDebris = Random.Range(minDebris, maxDebris+1);
 		Vector3 here = gameObject.transform.position;
-		for(int i=0; i<num; i++) {
+		for(int i=0; i<numDebris; i++) {
 			Vector3 offset = new Vector3(Random.Range(-1.0f, 1.0f), Random.Range(-1.0f, 1.0f), 0.0f);
 			if(offset.sqrMagnitude < 0.0001f) {
 				offset.x = 1.0f;
