@@ -60,26 +60,26 @@ public class bodyBuilding : MonoBehaviour {
         if (bTemplate == null)
         {
             //shop bonuses
-            float mul1 = 1.0f;
-            float mul2 = 1.0f;
-            float mul3 = 1.0f;
-            float mul4 = 1.0f;
+            float mulSteelProd = 1.0f;
+            float mulHydroProd = 1.0f;
+            float mulSiliconProd = 1.0f;
+            float mulUranProd = 1.0f;
             if (PlayerPrefs.GetInt("shop_0") == 1)
             {
-                mul1 = 2.0f;
-                mul3 = 2.0f;
+                mulSteelProd = 2.0f;
+                mulSiliconProd = 2.0f;
             }
             if (PlayerPrefs.GetInt("shop_4") == 1)
             {
-                mul1 = 2.0f;
-                mul3 = 2.0f;
+                mulSteelProd = 2.0f;
+                mulSiliconProd = 2.0f;
             }
             bool shopBonus = false;
             if (PlayerPrefs.GetInt("shop_3") == 1)
             {
                 shopBonus = true;
             }
-            bTemplate = new buildingTemplate(id, mul1, mul2, mul3, mul4, shopBonus);
+            bTemplate = new buildingTemplate(id, mulSteelProd, mulHydroProd, mulSiliconProd, mulUranProd, shopBonus);
 
             if (id == (int)building.ship_dock)
             {

@@ -372,19 +372,19 @@ public class bodyControl : MonoBehaviour {
 		        generalShipTemplate[i]=new shipTemplate(i,false);
 		}
 
-		float hpUpDif=1f;
-		float speedUpDif=1f;
-		float armorUpDif=1f;
-		float cargoUpDif=1f;
+		float mulSteelProd=1f;
+		float mulHydroProd=1f;
+		float mulSiliconProd=1f;
+		float mulUranProd=1f;
 		if( PlayerPrefs.GetInt("shop_0")==1 )
 		{
-		        hpUpDif=2f;
-		        armorUpDif=2f;
+		        mulSteelProd=2f;
+		        mulSiliconProd=2f;
 		}
 		if( PlayerPrefs.GetInt("shop_4")==1 )
 		{
-		        hpUpDif=2f;
-		        armorUpDif=2f;
+		        mulSteelProd=2f;
+		        mulSiliconProd=2f;
 		}
 		bool boostAllRes=false;
 		if( PlayerPrefs.GetInt("shop_3")==1 )
@@ -395,7 +395,7 @@ public class bodyControl : MonoBehaviour {
 		generalBuildingTemplate=new buildingTemplate[maxNumBTemplates];
 		for(int i=0;i<generalBuildingTemplate.Length;i++)
 		{
-		        generalBuildingTemplate[i]=new buildingTemplate(i,hpUpDif,speedUpDif,armorUpDif,cargoUpDif,boostAllRes);
+		        generalBuildingTemplate[i]=new buildingTemplate(i,mulSteelProd,mulHydroProd,mulSiliconProd,mulUranProd,boostAllRes);
 		}
 
 		guiR=new Rect[maxRectsNum];

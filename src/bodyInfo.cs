@@ -815,21 +815,21 @@ public class bodyInfo : MonoBehaviour {
 	}
 
 	public void createAvailabileTemplates () {
-		float costMul = 1f;
-		float prodMul = 1f;
-		float healthMul = 1f;
-		float rangeMul = 1f;
+		float mulSteelProd = 1f;
+		float mulHydroProd = 1f;
+		float mulSiliconProd = 1f;
+		float mulUranProd = 1f;
 		bool paidProMode = false;
 
-		//low.avail costMul halfCost
-		if (PlayerPrefs.GetInt ("shop_0") == 1) { costMul = 2f; healthMul = 2f; }
-		if (PlayerPrefs.GetInt ("shop_4") == 1) { costMul = 2f; healthMul = 2f; }
+		//low.avail mulSteelProd halfCost
+		if (PlayerPrefs.GetInt ("shop_0") == 1) { mulSteelProd = 2f; mulSiliconProd = 2f; }
+		if (PlayerPrefs.GetInt ("shop_4") == 1) { mulSteelProd = 2f; mulSiliconProd = 2f; }
 		//high.avail PRO - recovery
 		if (PlayerPrefs.GetInt ("shop_3") == 1) { paidProMode = true;}
 
 		availabileBTemplates = new buildingTemplate[maxNumBTemplates];
 		for (int i = 0; i < availabileBTemplates.Length; i++) {
-			availabileBTemplates[i] = new buildingTemplate (i, costMul, prodMul, healthMul, rangeMul, paidProMode);
+			availabileBTemplates[i] = new buildingTemplate (i, mulSteelProd, mulHydroProd, mulSiliconProd, mulUranProd, paidProMode);
 		}
 		
 		if (lAi.discoverBuildings != null) {
