@@ -451,15 +451,15 @@ public class bodyInfo : MonoBehaviour {
 			}
 			
 			if (bodyOwner == 1) {
-				float a1 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_0"), 0, maxResourceLimit);
-				float a2 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_1"), 0, maxResourceLimit);
-				float a3 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_2"), 0, maxResourceLimit);
-				float b4 = Mathf.Clamp (PlayerPrefs.GetFloat ("res_3"), 0, maxResourceLimit);
+				float carriedSteel = Mathf.Clamp (PlayerPrefs.GetFloat ("res_0"), 0, maxResourceLimit);
+				float carriedHydrogen = Mathf.Clamp (PlayerPrefs.GetFloat ("res_1"), 0, maxResourceLimit);
+				float carriedSilicon = Mathf.Clamp (PlayerPrefs.GetFloat ("res_2"), 0, maxResourceLimit);
+				float carriedUranium = Mathf.Clamp (PlayerPrefs.GetFloat ("res_3"), 0, maxResourceLimit);
 				
-				if (bResources[0].resValue + a1 < maxResourceLimit) { bResources[0].resValue += a1; }
-				if (bResources[1].resValue + a2 < maxResourceLimit) { bResources[1].resValue += a2; }
-				if (bResources[2].resValue + a3 < maxResourceLimit) { bResources[2].resValue += a3; }
-				if (bResources[3].resValue + b4 < maxResourceLimit) { bResources[3].resValue += b4; }
+				if (bResources[0].resValue + carriedSteel < maxResourceLimit) { bResources[0].resValue += carriedSteel; }
+				if (bResources[1].resValue + carriedHydrogen < maxResourceLimit) { bResources[1].resValue += carriedHydrogen; }
+				if (bResources[2].resValue + carriedSilicon < maxResourceLimit) { bResources[2].resValue += carriedSilicon; }
+				if (bResources[3].resValue + carriedUranium < maxResourceLimit) { bResources[3].resValue += carriedUranium; }
 				
 				int shouldSpawnExtraShips = PlayerPrefs.GetInt ( "achiv_0");
 				if (shouldSpawnExtraShips == 1) {
@@ -892,9 +892,9 @@ public class bodyInfo : MonoBehaviour {
 					if (bc.guiSounds) { bc.guiSounds.PlayOneShot (bc.energySource); }
 					lLog.addToLog ("Energy source aquired!", bc.iconBonusActive, true);
 
-					int a = PlayerPrefs.GetInt ("starNum");
-					a++;
-					PlayerPrefs.SetInt ("starNum", a);
+					int stars = PlayerPrefs.GetInt ("starNum");
+					stars++;
+					PlayerPrefs.SetInt ("starNum", stars);
 					PlayerPrefs.Save ();
 				}
 
