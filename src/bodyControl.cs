@@ -724,15 +724,15 @@ public class bodyControl : MonoBehaviour {
 			        {
 			                if(bInfo && string.Compare(bInfo.gameObject.name,"Earth")==0 && bInfo.isFullScrn)
 			                {
-			                        int tmpNumm=0;
+			                        int numRocketShips=0;
 			                        for(int i=0;i<bInfo.bodyDockedShips.Length;i++)
 			                        {
 			                                if(bInfo.bodyDockedShips[i] && bInfo.bodyDockedShips[i].shipType==ship.light_rocket_ship)
 			                                {
-			                                        tmpNumm++;
+			                                        numRocketShips++;
 			                                }
 			                                
-			                                if(tmpNumm>1)
+			                                if(numRocketShips>1)
 			                                {
 			                                        tut.readyToProgress=true;
 			                                        break;
@@ -924,14 +924,14 @@ public class bodyControl : MonoBehaviour {
         					
 				        Vector3 v3Delta=new Vector3(-touch.position.x,-touch.position.y,0f);
 				        Vector3 v3Delta2=new Vector3(-touch2.position.x,-touch2.position.y,0f);
-				        float deltaSqrMag=(v3Delta-v3Delta2).magnitude;
+				        float touchDist=(v3Delta-v3Delta2).magnitude;
 				        if(touch.phase==TouchPhase.Began || touch2.phase==TouchPhase.Began)
 				        {
-				                f2GlobalStartDelta=deltaSqrMag;
+				                f2GlobalStartDelta=touchDist;
 				        }
 				        else if(touch.phase==TouchPhase.Moved || touch2.phase==TouchPhase.Moved)
 				        {
-				                currTouchZoom-=Time.deltaTime*0.35f*(deltaSqrMag-f2GlobalStartDelta);
+				                currTouchZoom-=Time.deltaTime*0.35f*(touchDist-f2GlobalStartDelta);
 				                currTouchZoom=Mathf.Clamp(currTouchZoom,-22.5f,22.5f);
 				        }
 				        if(touch.phase==TouchPhase.Ended || touch2.phase==TouchPhase.Ended)
@@ -1554,20 +1554,20 @@ public class bodyControl : MonoBehaviour {
 					hpText.y+=0.14f*infoRect.height;
 					
 					//hp
-					statInfo tmp=lAi.enemySpawnPoint[bInfo.qIndex].GetComponent<statInfo>();
-				        if(tmp)
+					statInfo baseStInfo=lAi.enemySpawnPoint[bInfo.qIndex].GetComponent<statInfo>();
+				        if(baseStInfo)
 				        {
 					        Rect tmpHpRect=hpText;
                 					
-                				if(tmp.hasShield)
+                				if(baseStInfo.hasShield)
                 				{
 						        Rect shieldFillR=hpText;
 						        shieldFillR.y+=hpText.height;
 						        GUI.DrawTexture(shieldFillR,hpBckgBigTex);
-						        shieldFillR.width*=tmp.getShield();
+						        shieldFillR.width*=baseStInfo.getShield();
 						        GUI.DrawTexture(shieldFillR,shieldFillTex);
 
-                					GUI.Box(hpText,"Shield "+bInfo.getParsedValue(tmp.getShieldF()),(GUIStyle)"plain_text");
+                					GUI.Box(hpText,"Shield "+bInfo.getParsedValue(baseStInfo.getShieldF()),(GUIStyle)"plain_text");
 
 						        tmpHpRect.y+=3f*tmpHpRect.height;
 						        hpText.y+=2f*tmpHpRect.height;
@@ -1578,10 +1578,10 @@ public class bodyControl : MonoBehaviour {
                 				}
                 					
 					        GUI.DrawTexture(tmpHpRect,hpBckgBigTex);
-					        tmpHpRect.width*=tmp.getHp();
+					        tmpHpRect.width*=baseStInfo.getHp();
 					        GUI.DrawTexture(tmpHpRect,enemyHpFillTex);
 
-					        GUI.Box(hpText,"Hp "+bInfo.getParsedValue(tmp.getHpF()),(GUIStyle)"plain_text");
+					        GUI.Box(hpText,"Hp "+bInfo.getParsedValue(baseStInfo.getHpF()),(GUIStyle)"plain_text");
 					}
 					
 					//progress
@@ -2396,10 +2396,10 @@ public class bodyControl : MonoBehaviour {
 	}
 
 	
-	private void drawUpgradeBars(float currPowerUp,float nextPowerUp,Rect e)
+	private void drawUpgradeBars(float currPowerUp,float nextPowerUp,Rect barRect)
 	{
-		Rect currPowUp=e;
-		Rect nextPowUp=e;
+		Rect currPowUp=barRect;
+		Rect nextPowUp=barRect;
 
 		if(currPowerUp>0.001f)
 		{
@@ -2842,16 +2842,16 @@ public class bodyControl : MonoBehaviour {
 					        }
 					}
 
-					bool generalCheck=false;
+					bool orbitFull=false;
 					if(checkIfAllOccupied+bInfo.bTiles[currentTileSelected].baseB.selectionCostMul>=bInfo.maxNumOfDockedShips)
 					{
 				        	pSound(guiErrorSound);
-						generalCheck=true;
+						orbitFull=true;
         					lLog.addToLog("Orbit space available: "+bInfo.maxNumOfDockedShips,iconShipsTex,true);
 					        bInfo.bTiles[currentTileSelected].baseB.selectionCostMul=Mathf.Clamp(bInfo.bTiles[currentTileSelected].baseB.selectionCostMul,0,bInfo.maxNumOfDockedShips-checkIfAllOccupied);
 					}
 
-					if( generalCheck )
+					if( orbitFull )
 					{
 						if(bInfo.bTiles[currentTileSelected].baseB.selectionCostMul>0)
 				                bInfo.spawnShip(currentTileSelected,displayShipTemplate);
@@ -2870,12 +2870,12 @@ public class bodyControl : MonoBehaviour {
 				{
 					if(bInfo.currTransferShip)
 					{
-					        bool flags=false;
+					        bool anySelected=false;
 					        for(int i=0;i<bInfo.bResources.Length;i++)
 					        {
 						        if(bInfo.resToggle[i])
 						        {
-						                flags=true;	//means that there is no need for error sound
+						                anySelected=true;	//means that there is no need for error sound
 						                float tmpResSelection=bInfo.currTransferShip.shipTempl.cargoSize;
 						                
 						                if(tmpResSelection<bInfo.bResources[i].resValue)
@@ -2890,7 +2890,7 @@ public class bodyControl : MonoBehaviour {
 						                }
 						        }
 					        }
-	        				if(flags)
+	        				if(anySelected)
 	        				{
 	        					pSound(guiClickSound);
 						        currSelectedShip=bInfo.currTransferShip;
@@ -3023,16 +3023,16 @@ public class bodyControl : MonoBehaviour {
 		{
 			bool gotShip=false;
 		
-			GameObject[] tmpA=lAi.getPlanets();
+			GameObject[] planets=lAi.getPlanets();
 			
 			if(tut && tut.currItemInd==1 )
 			{
-			        for(int i=0;i<tmpA.Length;i++)
+			        for(int i=0;i<planets.Length;i++)
 			        {
-					Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(tmpA[i].transform.position);
-			        	if(tmpSpace.sqrMagnitude<(bodyHitScreenRange*70f/cam.fieldOfView) && tmpA[i].GetComponent<bodyInfo>().bodyOwner==1)
+					Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(planets[i].transform.position);
+			        	if(tmpSpace.sqrMagnitude<(bodyHitScreenRange*70f/cam.fieldOfView) && planets[i].GetComponent<bodyInfo>().bodyOwner==1)
 		              		{
-						lastInputHit=tmpA[i];
+						lastInputHit=planets[i];
 						pSound(guiClickSound);
 						return true;
 		      			}
@@ -3041,15 +3041,15 @@ public class bodyControl : MonoBehaviour {
 			}
 			
 			int closestObj=0;
-			for(int i=0;i<tmpA.Length;i++)
+			for(int i=0;i<planets.Length;i++)
 			{
-				Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(tmpA[i].transform.position);
+				Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(planets[i].transform.position);
 				float tmpSqDist=tmpSpace.sqrMagnitude;
-		        	if(tmpSqDist<(bodyHitScreenRange*70f/cam.fieldOfView) && tmpA[i].GetComponent<bodyInfo>().bodyOwner!=-2)
+		        	if(tmpSqDist<(bodyHitScreenRange*70f/cam.fieldOfView) && planets[i].GetComponent<bodyInfo>().bodyOwner!=-2)
 		              	{
 					if(bodyInputHits.Length>closestObj)
 					{
-					        bodyInputHits[closestObj]=tmpA[i];
+					        bodyInputHits[closestObj]=planets[i];
 					        bodyInputDists[closestObj]=tmpSqDist;
 					        closestObj++;
 		      			}
