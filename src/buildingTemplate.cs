@@ -397,7 +397,7 @@ public class buildingTemplate
             }
         }
 
-        float bmt = 500000000000;
+        float maxCost = 500000000000;
 
         for (int i = 0; i < cost.Length; i++)
         {
@@ -410,9 +410,9 @@ public class buildingTemplate
             {
                 cost[i].resValue *= 0.05f;
             }
-            if (cost[i].resValue > bmt)
+            if (cost[i].resValue > maxCost)
             {
-                cost[i].resValue = bmt - 1000;
+                cost[i].resValue = maxCost - 1000;
             }
         }
 
