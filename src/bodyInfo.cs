@@ -62,7 +62,7 @@ public class bodyInfo : MonoBehaviour {
 
 	//resources
 	public bodyResource[] bResources;
-	int maxNumOfResources = 4;
+	int maxNumOfResources = LevelB.numResTypes;
 	int[] bResPlanetBonus;
 	public bool[] resToggle;
 	public Rect slotResRect;
