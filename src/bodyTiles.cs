@@ -46,17 +46,17 @@ public class bodyTiles : MonoBehaviour {
 			int bodyOwner=0;
 			bool dispView=false;
 			bodyInfo bInf=this.gameObject.transform.parent.gameObject.GetComponent<bodyInfo>();
-			bool blackHole=false;
+			bool isPlayerOutpost=false;
 			if(bInf){
 				bodyOwner=bInf.bodyOwner;
 				dispView=bInf.viewCam.enabled;
 				if(baseB!=null){
 					if(baseB.bTemplate.buildId==(int)building.outpost && baseB.bOwner==1){
-						blackHole=true;
+						isPlayerOutpost=true;
 					}
 					resetTile(dispView,bodyOwner);
 					int lvl=0;
-					if(blackHole){
+					if(isPlayerOutpost){
 						GameObject[] pl=lAi.getPlanets();
 						foreach(GameObject p in pl){
 							bodyInfo pinfo=p.GetComponent<bodyInfo>();
