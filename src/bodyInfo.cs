@@ -368,18 +368,18 @@ public class bodyInfo : MonoBehaviour {
 			resWarnTime = new float[maxNumOfResources];
 			resProdTime = new float[maxNumOfResources];
 			
-			float scoreMultiplier = 1f;
-			if (PlayerPrefs.GetInt ("shop_1") == 1) { scoreMultiplier = 2f; }
+			float resMultiplier = 1f;
+			if (PlayerPrefs.GetInt ("shop_1") == 1) { resMultiplier = 2f; }
 			for (int i = 0; i < maxNumOfResources; i++) {
-				float b = 0f;
-				if (basicType > 1) { b = scoreMultiplier * Random.Range ((int) (100.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 100.0), (int) (500.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 500.0)); }
+				float amount = 0f;
+				if (basicType > 1) { amount = resMultiplier * Random.Range ((int) (100.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 100.0), (int) (500.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 500.0)); }
 				else {
-					if (i == 1 || i == 3) { b = 0f; }
-					else { b = Random.Range ((int) (100 + bodyMass * 0.1), (int) (100 + bodyMass * 0.5)); }
+					if (i == 1 || i == 3) { amount = 0f; }
+					else { amount = Random.Range ((int) (100 + bodyMass * 0.1), (int) (100 + bodyMass * 0.5)); }
 				}
 				
-				b = Mathf.Clamp (b, 0f, maxResourceLimit);
-				bResources[i] = new bodyResource(i, b );
+				amount = Mathf.Clamp (amount, 0f, maxResourceLimit);
+				bResources[i] = new bodyResource(i, amount );
 				bResPlanetBonus[i] = 0;
 				resToggle[i] = true;
 				resWarnTime[i] = 0f;
@@ -963,12 +963,12 @@ public class bodyInfo : MonoBehaviour {
 	public bool undockShip (shipInfo si) {
 		if (si != null) {
 			//// transerResourcesAvailabile - count transports; do only if none left
-			int tTComplete = 0;
+			int numTransports = 0;
 			for(int i = 0; i < maxNumOfDockedShips; i++) {
 				if (bodyDockedShips[i])	{
 					if (bodyDockedShips[i].shipType == ship.transporter || bodyDockedShips[i].shipType == ship.module_carrier) {
 						if (bodyOwner == bodyDockedShips[i].shipOwner) {
-							tTComplete++;
+							numTransports++;
 							currTransferShip = bodyDockedShips[i];
 						}
 					}
@@ -979,9 +979,9 @@ public class bodyInfo : MonoBehaviour {
 				if (bodyDockedShips[i] && bodyDockedShips[i].GetInstanceID() == si.GetInstanceID()) {
 					//// transerResourcesAvailabile - count transports; do only if none left
 					if (bodyDockedShips[i].shipType == ship.transporter || bodyDockedShips[i].shipType == ship.module_carrier) { 
-						tTComplete--; 
+						numTransports--; 
 					}
-					if (tTComplete < 1) { 
+					if (numTransports < 1) { 
 						transferResourcesAvailabile = false;
 						currTransferShip = null;
 					}
@@ -1024,7 +1024,7 @@ public class bodyInfo : MonoBehaviour {
 		}
 	}
 	public bool setResourcesToShip (shipInfo si, float maxQuantity) {
-		int isEmpty = 0;
+		int numEmpty = 0;
 		for (int i = 0; i < bResources.Length; i++) {
 			if (bResources[i].resValue > maxQuantity) {
 				si.shipTempl.cargo[i].resValue += maxQuantity;
@@ -1032,11 +1032,11 @@ public class bodyInfo : MonoBehaviour {
 			} else {
 				si.shipTempl.cargo[i].resValue += bResources[i].resValue;
 				bResources[i].resValue = 0;
-				isEmpty++;
+				numEmpty++;
 			}
 		}
 
-		if (isEmpty == bResources.Length) { return false; }
+		if (numEmpty == bResources.Length) { return false; }
 		return true;
 	}
 
