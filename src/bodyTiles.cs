@@ -30,7 +30,7 @@ public class bodyTiles : MonoBehaviour {
 		public bool addBuilding(int currentBuildingTemplateSelected,int bodyOwner){
 			if(baseGO!=null){
 				if(baseB==null){
-					baseB=(bodyBuilding)baseGO.AddComponent<bodyBuilding>();
+					baseB=baseGO.AddComponent<bodyBuilding>();
 					baseB.setup(currentBuildingTemplateSelected);
 					baseB.build(bodyOwner,baseGO,this);
 					return true;
@@ -45,18 +45,18 @@ public class bodyTiles : MonoBehaviour {
 		public bool delBuilding(){
 			int bodyOwner=0;
 			bool dispView=false;
-			bodyInfo bInf=((GameObject)this.gameObject.transform.parent.gameObject).GetComponent<bodyInfo>();
-			bool blackHole=false;
+			bodyInfo bInf=this.gameObject.transform.parent.gameObject.GetComponent<bodyInfo>();
+			bool isPlayerOutpost=false;
 			if(bInf){
 				bodyOwner=bInf.bodyOwner;
 				dispView=bInf.viewCam.enabled;
 				if(baseB!=null){
-					if(baseB.bTemplate.buildId==5 && baseB.bOwner==1){
-						blackHole=true;
+					if(baseB.bTemplate.buildId==(int)building.outpost && baseB.bOwner==1){
+						isPlayerOutpost=true;
 					}
 					resetTile(dispView,bodyOwner);
 					int lvl=0;
-					if(blackHole){
+					if(isPlayerOutpost){
 						GameObject[] pl=lAi.getPlanets();
 						foreach(GameObject p in pl){
 							bodyInfo pinfo=p.GetComponent<bodyInfo>();
@@ -64,7 +64,7 @@ public class bodyTiles : MonoBehaviour {
 								for(int i=0;i<pinfo.bTiles.Length;i++){
 									if(pinfo.bTiles[i]){
 										if(pinfo.bTiles[i].baseB){
-											if(pinfo.bTiles[i].baseB.bTemplate.buildId==5 && 
+											if(pinfo.bTiles[i].baseB.bTemplate.buildId==(int)building.outpost && 
 												lvl<pinfo.bTiles[i].baseB.level){
 												lvl=pinfo.bTiles[i].baseB.level;
 										}

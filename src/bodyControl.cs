@@ -157,7 +157,7 @@ public class bodyControl : MonoBehaviour {
 	void Start () {
 		tut=GetComponent<tutorial>();
 		cam=Camera.mainCamera;
-		viewCam=(Camera)GameObject.Find("viewCamera").GetComponent<Camera>();
+		viewCam=GameObject.Find("viewCamera").GetComponent<Camera>();
 		cFade=cam.gameObject.AddComponent<cameraFade>();
 		cFade.SetScreenOverlayColor(Color.black);
 		transparentFade=new Color(0f,0f,0f,0f);
@@ -350,14 +350,14 @@ public class bodyControl : MonoBehaviour {
 		iconResourcesTex=(Texture)Resources.Load("icon_resources",typeof(Texture));
 
 
-		lAi=(levelAi)GameObject.Find("AI").GetComponent<levelAi>();
-		lLog=(levelLog)GameObject.Find("AI").GetComponent<levelLog>();
+		lAi=GameObject.Find("AI").GetComponent<levelAi>();
+		lLog=GameObject.Find("AI").GetComponent<levelLog>();
 		lLog.isVisible=true;
 
 		GameObject[] p=lAi.getPlanets();
 		for(int i=0;i<p.Length;i++)
 		{
-			bodyInfo tmpBinfo=(bodyInfo)p[i].GetComponent<bodyInfo>();
+			bodyInfo tmpBinfo=p[i].GetComponent<bodyInfo>();
 			if(tmpBinfo && tmpBinfo.bodyOwner==1)
 			{
 				camTarget=p[i];
@@ -372,19 +372,19 @@ public class bodyControl : MonoBehaviour {
 		        generalShipTemplate[i]=new shipTemplate(i,false);
 		}
 
-		float hpUpDif=1f;
-		float speedUpDif=1f;
-		float armorUpDif=1f;
-		float cargoUpDif=1f;
+		float mulSteelProd=1f;
+		float mulHydroProd=1f;
+		float mulSiliconProd=1f;
+		float mulUranProd=1f;
 		if( PlayerPrefs.GetInt("shop_0")==1 )
 		{
-		        hpUpDif=2f;
-		        armorUpDif=2f;
+		        mulSteelProd=2f;
+		        mulSiliconProd=2f;
 		}
 		if( PlayerPrefs.GetInt("shop_4")==1 )
 		{
-		        hpUpDif=2f;
-		        armorUpDif=2f;
+		        mulSteelProd=2f;
+		        mulSiliconProd=2f;
 		}
 		bool boostAllRes=false;
 		if( PlayerPrefs.GetInt("shop_3")==1 )
@@ -395,7 +395,7 @@ public class bodyControl : MonoBehaviour {
 		generalBuildingTemplate=new buildingTemplate[maxNumBTemplates];
 		for(int i=0;i<generalBuildingTemplate.Length;i++)
 		{
-		        generalBuildingTemplate[i]=new buildingTemplate(i,hpUpDif,speedUpDif,armorUpDif,cargoUpDif,boostAllRes);
+		        generalBuildingTemplate[i]=new buildingTemplate(i,mulSteelProd,mulHydroProd,mulSiliconProd,mulUranProd,boostAllRes);
 		}
 
 		guiR=new Rect[maxRectsNum];
@@ -545,8 +545,7 @@ public class bodyControl : MonoBehaviour {
 		if(cam.enabled)
 		{
 		        cam.fieldOfView=Mathf.Clamp(47.5f+currTouchZoom,25f,70f);
-		        float tmpBckColor=cam.fieldOfView/50f;
-		        lAi.setBackgroundColor(tmpBckColor);
+		        lAi.setBackgroundColor(cam.fieldOfView/50f);
 		}
 		else if(bInfo==null)
 		{
@@ -645,7 +644,7 @@ public class bodyControl : MonoBehaviour {
 			        {
 			                if(lastInputHit)
 			                {
-			                        bodyInfo tmpCheck=(bodyInfo)lastInputHit.GetComponent<bodyInfo>();
+			                        bodyInfo tmpCheck=lastInputHit.GetComponent<bodyInfo>();
 			                        if(tmpCheck && string.Compare(tmpCheck.gameObject.name,"Earth")==0)
 			                        {
 			                                tut.readyToProgress=true;
@@ -682,7 +681,7 @@ public class bodyControl : MonoBehaviour {
 			                {
 			                        for(int i=0;i<bInfo.bTiles.Length;i++)
 			                        {
-			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==0 && bInfo.bTiles[i].baseB.status==2)
+			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==(int)building.steel_factory && bInfo.bTiles[i].baseB.status==2)
 			                                {
 			                                        tut.readyToProgress=true;
 			                                        break;
@@ -707,7 +706,7 @@ public class bodyControl : MonoBehaviour {
 			                {
 			                        for(int i=0;i<bInfo.bTiles.Length;i++)
 			                        {
-			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==3 && bInfo.bTiles[i].baseB.status==2)
+			                                if(bInfo.bTiles[i].baseB && bInfo.bTiles[i].baseB.bTemplate.buildId==(int)building.ship_dock && bInfo.bTiles[i].baseB.status==2)
 			                                {
 			                                        tut.readyToProgress=true;
 			                                        
@@ -725,15 +724,15 @@ public class bodyControl : MonoBehaviour {
 			        {
 			                if(bInfo && string.Compare(bInfo.gameObject.name,"Earth")==0 && bInfo.isFullScrn)
 			                {
-			                        int tmpNumm=0;
+			                        int numRocketShips=0;
 			                        for(int i=0;i<bInfo.bodyDockedShips.Length;i++)
 			                        {
 			                                if(bInfo.bodyDockedShips[i] && bInfo.bodyDockedShips[i].shipType==ship.light_rocket_ship)
 			                                {
-			                                        tmpNumm++;
+			                                        numRocketShips++;
 			                                }
 			                                
-			                                if(tmpNumm>1)
+			                                if(numRocketShips>1)
 			                                {
 			                                        tut.readyToProgress=true;
 			                                        break;
@@ -806,7 +805,7 @@ public class bodyControl : MonoBehaviour {
 		lastSelectionId=-1;
 		lAi.cleanShipsData();
 		
-		Camera viewCam=(Camera)GameObject.Find("viewCamera").GetComponent<Camera>();
+		Camera viewCam=GameObject.Find("viewCamera").GetComponent<Camera>();
 		if(viewCam)
 		{
 		        viewCam.enabled=false;
@@ -925,14 +924,14 @@ public class bodyControl : MonoBehaviour {
         					
 				        Vector3 v3Delta=new Vector3(-touch.position.x,-touch.position.y,0f);
 				        Vector3 v3Delta2=new Vector3(-touch2.position.x,-touch2.position.y,0f);
-				        float deltaSqrMag=(v3Delta-v3Delta2).magnitude;
+				        float touchDist=(v3Delta-v3Delta2).magnitude;
 				        if(touch.phase==TouchPhase.Began || touch2.phase==TouchPhase.Began)
 				        {
-				                f2GlobalStartDelta=deltaSqrMag;
+				                f2GlobalStartDelta=touchDist;
 				        }
 				        else if(touch.phase==TouchPhase.Moved || touch2.phase==TouchPhase.Moved)
 				        {
-				                currTouchZoom-=Time.deltaTime*0.35f*(deltaSqrMag-f2GlobalStartDelta);
+				                currTouchZoom-=Time.deltaTime*0.35f*(touchDist-f2GlobalStartDelta);
 				                currTouchZoom=Mathf.Clamp(currTouchZoom,-22.5f,22.5f);
 				        }
 				        if(touch.phase==TouchPhase.Ended || touch2.phase==TouchPhase.Ended)
@@ -1132,7 +1131,7 @@ public class bodyControl : MonoBehaviour {
 
 					if(lAi.waitingForFinalScoreCount==4)	//resources_0
 					{
-					        tempScoreRes_0=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_0)/((float)lAi.prev_res_0);
+					        tempScoreRes_0=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_0/lAi.prev_res_0;
 					        drawResourcesScoreProgressBar(tempScoreRes_0,smallBarRect);
 					}
 					else if(lAi.waitingForFinalScoreCount==3)		//resource_1
@@ -1140,7 +1139,7 @@ public class bodyControl : MonoBehaviour {
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=1.15f*resTmp.height;
 					       
-					        tempScoreRes_1=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_1)/((float)lAi.prev_res_1);
+					        tempScoreRes_1=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_1/lAi.prev_res_1;
 					        drawResourcesScoreProgressBar(tempScoreRes_1,resTmp);
 					
 					}
@@ -1149,7 +1148,7 @@ public class bodyControl : MonoBehaviour {
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=2.3f*resTmp.height;
 					        
-					        tempScoreRes_2=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_2)/((float)lAi.prev_res_2);
+					        tempScoreRes_2=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_2/lAi.prev_res_2;
 					        drawResourcesScoreProgressBar(tempScoreRes_2,resTmp);
 
 					}
@@ -1158,7 +1157,7 @@ public class bodyControl : MonoBehaviour {
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=3.45f*resTmp.height;
 					        
-					        tempScoreRes_3=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*((float)lAi.res_3)/((float)lAi.prev_res_3);
+					        tempScoreRes_3=Mathf.Clamp(1/lAi.waitingForFinalScoreTime*(lAi.waitingForFinalScoreTime-lAi.waitingForFinalScore),0f,1f)*lAi.res_3/lAi.prev_res_3;
 					        drawResourcesScoreProgressBar(tempScoreRes_3,resTmp);
 					
 					}
@@ -1166,7 +1165,7 @@ public class bodyControl : MonoBehaviour {
 					{
 					        GUI.DrawTexture(currIconRect,lAi.getFinalResourcesTransferCount(1).image);
 					        currIconRect.y+=1.15f*currIconRect.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_0/(float)lAi.prev_res_0,smallBarRect);
+					        drawResourcesScoreProgressBar(lAi.res_0/lAi.prev_res_0,smallBarRect);
 					}
 					if(lAi.waitingForFinalScoreCount<3)
 					{
@@ -1174,7 +1173,7 @@ public class bodyControl : MonoBehaviour {
 					        currIconRect.y+=1.15f*currIconRect.height;
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=1.15f*resTmp.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_1/(float)lAi.prev_res_1,resTmp);
+					        drawResourcesScoreProgressBar(lAi.res_1/lAi.prev_res_1,resTmp);
 
 					}
 					if(lAi.waitingForFinalScoreCount<2)
@@ -1184,13 +1183,13 @@ public class bodyControl : MonoBehaviour {
 					        currIconRect.y+=1.15f*currIconRect.height;
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=2.3f*resTmp.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_2/(float)lAi.prev_res_2,resTmp);
+					        drawResourcesScoreProgressBar(lAi.res_2/lAi.prev_res_2,resTmp);
 					}
 					if(lAi.waitingForFinalScoreCount<1)
 					{
 					        Rect resTmp=smallBarRect;
 					        resTmp.y+=3.45f*resTmp.height;
-					        drawResourcesScoreProgressBar((float)lAi.res_3/(float)lAi.prev_res_3,resTmp);
+					        drawResourcesScoreProgressBar(lAi.res_3/lAi.prev_res_3,resTmp);
 					}
 
 					if(lAi.waitingForFinalScoreCount==0)
@@ -1292,11 +1291,10 @@ public class bodyControl : MonoBehaviour {
 						                Vector3 tmpScrnPos=new Vector3(0.15f*scrnWidth,0.25f*scrnHeight,0f);
 						                tmpScrnPos.z=cam.nearClipPlane+1.5f;
 						                
-						                lr=new LineRenderer[4];
+						                lr=new LineRenderer[LevelB.numResTypes];
 						                for(int i=0;i<lr.Length;i++)
 						                {
-						                        GameObject tmpA=new GameObject();
-						                        lr[i]=tmpA.AddComponent<LineRenderer>();
+						                        lr[i]=new GameObject().AddComponent<LineRenderer>();
 						                        if(i==0)
 						                        {
 						                                lr[i].material=(Material)Object.Instantiate( Resources.Load("red_trail") );
@@ -1556,20 +1554,20 @@ public class bodyControl : MonoBehaviour {
 					hpText.y+=0.14f*infoRect.height;
 					
 					//hp
-					statInfo tmp=(statInfo)lAi.enemySpawnPoint[bInfo.qIndex].GetComponent<statInfo>();
-				        if(tmp)
+					statInfo baseStInfo=lAi.enemySpawnPoint[bInfo.qIndex].GetComponent<statInfo>();
+				        if(baseStInfo)
 				        {
 					        Rect tmpHpRect=hpText;
                 					
-                				if(tmp.hasShield)
+                				if(baseStInfo.hasShield)
                 				{
 						        Rect shieldFillR=hpText;
 						        shieldFillR.y+=hpText.height;
 						        GUI.DrawTexture(shieldFillR,hpBckgBigTex);
-						        shieldFillR.width*=tmp.getShield();
+						        shieldFillR.width*=baseStInfo.getShield();
 						        GUI.DrawTexture(shieldFillR,shieldFillTex);
 
-                					GUI.Box(hpText,"Shield "+bInfo.getParsedValue(tmp.getShieldF()),(GUIStyle)"plain_text");
+                					GUI.Box(hpText,"Shield "+bInfo.getParsedValue(baseStInfo.getShieldF()),(GUIStyle)"plain_text");
 
 						        tmpHpRect.y+=3f*tmpHpRect.height;
 						        hpText.y+=2f*tmpHpRect.height;
@@ -1580,10 +1578,10 @@ public class bodyControl : MonoBehaviour {
                 				}
                 					
 					        GUI.DrawTexture(tmpHpRect,hpBckgBigTex);
-					        tmpHpRect.width*=tmp.getHp();
+					        tmpHpRect.width*=baseStInfo.getHp();
 					        GUI.DrawTexture(tmpHpRect,enemyHpFillTex);
 
-					        GUI.Box(hpText,"Hp "+bInfo.getParsedValue(tmp.getHpF()),(GUIStyle)"plain_text");
+					        GUI.Box(hpText,"Hp "+bInfo.getParsedValue(baseStInfo.getHpF()),(GUIStyle)"plain_text");
 					}
 					
 					//progress
@@ -1731,7 +1729,7 @@ public class bodyControl : MonoBehaviour {
 					                                        if(bInfo.availabileBTemplates[i].isDiscovered)
 					                                        {
                         					                if(bInfo.isResourceProductionAllowed || 
-                        					                (bInfo.availabileBTemplates[i].buildId!=0 && bInfo.availabileBTemplates[i].buildId!=1 && bInfo.availabileBTemplates[i].buildId!=2))
+                        					                (bInfo.availabileBTemplates[i].buildId!=(int)building.steel_factory && bInfo.availabileBTemplates[i].buildId!=(int)building.hydro_plant && bInfo.availabileBTemplates[i].buildId!=(int)building.uranium_plant))
                         					                {
 						                                        if( !overGUI && 
 						                                            Event.current!=null &&
@@ -1766,11 +1764,11 @@ public class bodyControl : MonoBehaviour {
 									                //TUTO
 									                if(tut && !(tut.finished))
 									                {
-									                        if(tut.currItemInd==4 && bInfo.availabileBTemplates[i].buildId==0 && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
+									                        if(tut.currItemInd==4 && bInfo.availabileBTemplates[i].buildId==(int)building.steel_factory && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
 									                        {
 									                                GUI.DrawTexture(tmpBuild,tut.pointerTex);
 									                        }
-									                        else if(tut.currItemInd==6 && bInfo.availabileBTemplates[i].buildId==3 && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
+									                        else if(tut.currItemInd==6 && bInfo.availabileBTemplates[i].buildId==(int)building.ship_dock && Mathf.Sin(Time.realtimeSinceStartup*5)>-0.3f)
 									                        {
 									                                GUI.DrawTexture(tmpBuild,tut.pointerTex);
 									                        }
@@ -2082,11 +2080,11 @@ public class bodyControl : MonoBehaviour {
 				{
 					if(gHp_and_shield && bInfo)
 					{
-						statInfo tmpEnemyStat=(statInfo)bInfo.gameObject.GetComponent<statInfo>();
+						statInfo tmpEnemyStat=bInfo.gameObject.GetComponent<statInfo>();
 						if(tmpEnemyStat && !tmpEnemyStat.isDead)
 						{
-							float tmpEnemyStatHp=(float)tmpEnemyStat.getHp();
-							float tmpEnemyStatSh=(float)tmpEnemyStat.getShield();
+							float tmpEnemyStatHp=tmpEnemyStat.getHp();
+							float tmpEnemyStatSh=tmpEnemyStat.getShield();
 							Rect tmpEnemyHpRect=lAi.getEnemySpawnPointRect(tmpEnemyStat.gameObject.transform.position);
 							drawProgressBar(tmpEnemyHpRect,tmpEnemyStatHp,enemyHpFillTex,hpBckgTex);
 					
@@ -2210,7 +2208,7 @@ public class bodyControl : MonoBehaviour {
 						{
 			                                if(bInfo.bodyDockedShips[j])
 			                                {
-			                        	        shipInfo tmpShip=(shipInfo)bInfo.bodyDockedShips[j].GetComponent<shipInfo>();
+			                        	        shipInfo tmpShip=bInfo.bodyDockedShips[j].GetComponent<shipInfo>();
 			                	                if(tmpShip && (int)tmpShip.shipType==i)
 		        	        	                {
 	        	        		                        currSelectedShip=tmpShip;
@@ -2258,7 +2256,7 @@ public class bodyControl : MonoBehaviour {
 			prev_bInfo=bInfo;
 			bInfo.setHaloColor(false);
 		}
-		bInfo=(bodyInfo)lastInputHit.GetComponent<bodyInfo>();
+		bInfo=lastInputHit.GetComponent<bodyInfo>();
 		if(bInfo)
 		{
 			bInfo.setHaloColor(true);
@@ -2398,10 +2396,10 @@ public class bodyControl : MonoBehaviour {
 	}
 
 	
-	private void drawUpgradeBars(float currPowerUp,float nextPowerUp,Rect e)
+	private void drawUpgradeBars(float currPowerUp,float nextPowerUp,Rect barRect)
 	{
-		Rect currPowUp=e;
-		Rect nextPowUp=e;
+		Rect currPowUp=barRect;
+		Rect nextPowUp=barRect;
 
 		if(currPowerUp>0.001f)
 		{
@@ -2844,16 +2842,16 @@ public class bodyControl : MonoBehaviour {
 					        }
 					}
 
-					bool generalCheck=false;
+					bool orbitFull=false;
 					if(checkIfAllOccupied+bInfo.bTiles[currentTileSelected].baseB.selectionCostMul>=bInfo.maxNumOfDockedShips)
 					{
 				        	pSound(guiErrorSound);
-						generalCheck=true;
+						orbitFull=true;
         					lLog.addToLog("Orbit space available: "+bInfo.maxNumOfDockedShips,iconShipsTex,true);
 					        bInfo.bTiles[currentTileSelected].baseB.selectionCostMul=Mathf.Clamp(bInfo.bTiles[currentTileSelected].baseB.selectionCostMul,0,bInfo.maxNumOfDockedShips-checkIfAllOccupied);
 					}
 
-					if( generalCheck )
+					if( orbitFull )
 					{
 						if(bInfo.bTiles[currentTileSelected].baseB.selectionCostMul>0)
 				                bInfo.spawnShip(currentTileSelected,displayShipTemplate);
@@ -2872,12 +2870,12 @@ public class bodyControl : MonoBehaviour {
 				{
 					if(bInfo.currTransferShip)
 					{
-					        bool flags=false;
+					        bool anySelected=false;
 					        for(int i=0;i<bInfo.bResources.Length;i++)
 					        {
 						        if(bInfo.resToggle[i])
 						        {
-						                flags=true;	//means that there is no need for error sound
+						                anySelected=true;	//means that there is no need for error sound
 						                float tmpResSelection=bInfo.currTransferShip.shipTempl.cargoSize;
 						                
 						                if(tmpResSelection<bInfo.bResources[i].resValue)
@@ -2892,7 +2890,7 @@ public class bodyControl : MonoBehaviour {
 						                }
 						        }
 					        }
-	        				if(flags)
+	        				if(anySelected)
 	        				{
 	        					pSound(guiClickSound);
 						        currSelectedShip=bInfo.currTransferShip;
@@ -3025,16 +3023,16 @@ public class bodyControl : MonoBehaviour {
 		{
 			bool gotShip=false;
 		
-			GameObject[] tmpA=lAi.getPlanets();
+			GameObject[] planets=lAi.getPlanets();
 			
 			if(tut && tut.currItemInd==1 )
 			{
-			        for(int i=0;i<tmpA.Length;i++)
+			        for(int i=0;i<planets.Length;i++)
 			        {
-					Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(tmpA[i].transform.position);
-			        	if(tmpSpace.sqrMagnitude<(bodyHitScreenRange*70f/cam.fieldOfView) && tmpA[i].GetComponent<bodyInfo>().bodyOwner==1)
+					Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(planets[i].transform.position);
+			        	if(tmpSpace.sqrMagnitude<(bodyHitScreenRange*70f/cam.fieldOfView) && planets[i].GetComponent<bodyInfo>().bodyOwner==1)
 		              		{
-						lastInputHit=tmpA[i];
+						lastInputHit=planets[i];
 						pSound(guiClickSound);
 						return true;
 		      			}
@@ -3043,15 +3041,15 @@ public class bodyControl : MonoBehaviour {
 			}
 			
 			int closestObj=0;
-			for(int i=0;i<tmpA.Length;i++)
+			for(int i=0;i<planets.Length;i++)
 			{
-				Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(tmpA[i].transform.position);
+				Vector3 tmpSpace=lastInputScreenHit-cam.WorldToScreenPoint(planets[i].transform.position);
 				float tmpSqDist=tmpSpace.sqrMagnitude;
-		        	if(tmpSqDist<(bodyHitScreenRange*70f/cam.fieldOfView) && tmpA[i].GetComponent<bodyInfo>().bodyOwner!=-2)
+		        	if(tmpSqDist<(bodyHitScreenRange*70f/cam.fieldOfView) && planets[i].GetComponent<bodyInfo>().bodyOwner!=-2)
 		              	{
 					if(bodyInputHits.Length>closestObj)
 					{
-					        bodyInputHits[closestObj]=tmpA[i];
+					        bodyInputHits[closestObj]=planets[i];
 					        bodyInputDists[closestObj]=tmpSqDist;
 					        closestObj++;
 		      			}
@@ -3152,7 +3150,7 @@ public class bodyControl : MonoBehaviour {
 			{
 				if(gotShip && bodyInputHits[closestObj].GetComponent<shipInfo>())
 				{
-					currSelectedFreeSpaceShip=bodyInputHits[closestObj].GetComponent<shipInfo>() as shipInfo;
+					currSelectedFreeSpaceShip=bodyInputHits[closestObj].GetComponent<shipInfo>();
 				}
 				else
 				{
@@ -3187,7 +3185,7 @@ public class bodyControl : MonoBehaviour {
 			{
 				if(!bInfo.bTiles[i].isFrozen)
 				{
-					Vector3 tileCenterScreen=lastInputScreenHit-viewCam.WorldToScreenPoint((Vector3)bInfo.bTiles[i].baseGO.transform.position);
+					Vector3 tileCenterScreen=lastInputScreenHit-viewCam.WorldToScreenPoint(bInfo.bTiles[i].baseGO.transform.position);
 					if(tileCenterScreen.sqrMagnitude<buildingHitScreenRange)	//just some simple distance check
 					{
 						lastInputHit=bInfo.bTiles[i].baseGO;

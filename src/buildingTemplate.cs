@@ -328,19 +328,16 @@ public class buildingTemplate
     {
         if (val > 1000000000)
         {
-            float valG = val / 1000000000;
-            return valG.ToString("#.00") + "G";
+            return (val / 1000000000).ToString("#.00") + "G";
         }
         if (val > 1000000)
         {
-            float valM = val / 1000000;
-            return valM.ToString("#.00") + "M";
+            return (val / 1000000).ToString("#.00") + "M";
         }
 
         if (val > 999.99f)
         {
-            float val_ = val / 1000;
-            return val_.ToString("#.0") + "k";
+            return (val / 1000).ToString("#.0") + "k";
         }
 
         return val.ToString("#0");
@@ -400,7 +397,7 @@ public class buildingTemplate
             }
         }
 
-        float bmt = 500000000000;
+        float maxCost = 500000000000;
 
         for (int i = 0; i < cost.Length; i++)
         {
@@ -413,9 +410,9 @@ public class buildingTemplate
             {
                 cost[i].resValue *= 0.05f;
             }
-            if (cost[i].resValue > bmt)
+            if (cost[i].resValue > maxCost)
             {
-                cost[i].resValue = bmt - 1000;
+                cost[i].resValue = maxCost - 1000;
             }
         }
 

@@ -62,7 +62,7 @@ public class bodyInfo : MonoBehaviour {
 
 	//resources
 	public bodyResource[] bResources;
-	int maxNumOfResources = 4;
+	int maxNumOfResources = LevelB.numResTypes;
 	int[] bResPlanetBonus;
 	public bool[] resToggle;
 	public Rect slotResRect;
@@ -271,7 +271,7 @@ public class bodyInfo : MonoBehaviour {
 			pType = planetType.Asteroid;
 		}
 		
-		if ((int) pType == 0) { 
+		if (pType == planetType.Gas_Giant) { 
 			bodyViewType = 2;
 		} else if (pType == planetType.Frozen_C) {
 			bodyViewType = 3;
@@ -313,7 +313,7 @@ public class bodyInfo : MonoBehaviour {
 			if (bw != null) {
 				float maxBodyWeaponRange = -1f;
 				for (int i = 0; i < bw.Length; i++) {
-					if (bw[i].mType != 4 && maxBodyWeaponRange < bw[i].weaponRange) {
+					if (bw[i].mType != (int)weapon.atmosphere_destroyer && maxBodyWeaponRange < bw[i].weaponRange) {
 						maxBodyWeaponRange = bw[i].weaponRange;
 					}
 				}
@@ -368,18 +368,18 @@ public class bodyInfo : MonoBehaviour {
 			resWarnTime = new float[maxNumOfResources];
 			resProdTime = new float[maxNumOfResources];
 			
-			float scoreMultiplier = 1f;
-			if (PlayerPrefs.GetInt ("shop_1") == 1) { scoreMultiplier = 2f; }
+			float resMultiplier = 1f;
+			if (PlayerPrefs.GetInt ("shop_1") == 1) { resMultiplier = 2f; }
 			for (int i = 0; i < maxNumOfResources; i++) {
-				float b = 0f;
-				if (basicType > 1) { b = scoreMultiplier * Random.Range ((int) (100.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 100.0), (int) (500.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 500.0)); }
+				float amount = 0f;
+				if (basicType > 1) { amount = resMultiplier * Random.Range ((int) (100.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 100.0), (int) (500.0 + (maxNumOfResources -i) * Random.Range (0.05f, 0.25f) * bodyMass * 500.0)); }
 				else {
-					if (i == 1 || i == 3) { b = 0f; }
-					else { b = Random.Range ((int) (100 + bodyMass * 0.1), (int) (100 + bodyMass * 0.5)); }
+					if (i == 1 || i == 3) { amount = 0f; }
+					else { amount = Random.Range ((int) (100 + bodyMass * 0.1), (int) (100 + bodyMass * 0.5)); }
 				}
 				
-				b = Mathf.Clamp (b, 0f, maxResourceLimit);
-				bResources[i] = new bodyResource(i, b );
+				amount = Mathf.Clamp (amount, 0f, maxResourceLimit);
+				bResources[i] = new bodyResource(i, amount );
 				bResPlanetBonus[i] = 0;
 				resToggle[i] = true;
 				resWarnTime[i] = 0f;
@@ -390,7 +390,7 @@ public class bodyInfo : MonoBehaviour {
 			}
 			
 			
-			if ((int)pType == 0) { 
+			if (pType == planetType.Gas_Giant) { 
 				if (bodyOwner != 1) {
 					bResources[0].resValue += Random.Range (200f, 1000f);	//water
 				bResources[1].resValue += Random.Range (2000f, 15000f);	//biomass
@@ -451,15 +451,15 @@ public class bodyInfo : MonoBehaviour {
 			}
 			
 			if (bodyOwner == 1) {
-				float a1 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_0"), 0, maxResourceLimit);
-				float a2 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_1"), 0, maxResourceLimit);
-				float a3 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_2"), 0, maxResourceLimit);
-				float b4 = Mathf.Clamp ((float)PlayerPrefs.GetFloat ("res_3"), 0, maxResourceLimit);
+				float carriedSteel = Mathf.Clamp (PlayerPrefs.GetFloat ("res_0"), 0, maxResourceLimit);
+				float carriedHydrogen = Mathf.Clamp (PlayerPrefs.GetFloat ("res_1"), 0, maxResourceLimit);
+				float carriedSilicon = Mathf.Clamp (PlayerPrefs.GetFloat ("res_2"), 0, maxResourceLimit);
+				float carriedUranium = Mathf.Clamp (PlayerPrefs.GetFloat ("res_3"), 0, maxResourceLimit);
 				
-				if (bResources[0].resValue + a1 < maxResourceLimit) { bResources[0].resValue += a1; }
-				if (bResources[1].resValue + a2 < maxResourceLimit) { bResources[1].resValue += a2; }
-				if (bResources[2].resValue + a3 < maxResourceLimit) { bResources[2].resValue += a3; }
-				if (bResources[3].resValue + b4 < maxResourceLimit) { bResources[3].resValue += b4; }
+				if (bResources[0].resValue + carriedSteel < maxResourceLimit) { bResources[0].resValue += carriedSteel; }
+				if (bResources[1].resValue + carriedHydrogen < maxResourceLimit) { bResources[1].resValue += carriedHydrogen; }
+				if (bResources[2].resValue + carriedSilicon < maxResourceLimit) { bResources[2].resValue += carriedSilicon; }
+				if (bResources[3].resValue + carriedUranium < maxResourceLimit) { bResources[3].resValue += carriedUranium; }
 				
 				int shouldSpawnExtraShips = PlayerPrefs.GetInt ( "achiv_0");
 				if (shouldSpawnExtraShips == 1) {
@@ -502,7 +502,7 @@ public class bodyInfo : MonoBehaviour {
 		haloGO.transform.position = this.gameObject.transform.position;
 		haloGO.transform.parent = this.gameObject.transform;
 		
-		haloSI = (statInfo) haloGO.AddComponent<statInfo>(); //do not create bar
+		haloSI = haloGO.AddComponent<statInfo>(); //do not create bar
 		haloSI.setType (1, bodyOwner);
 		haloSI.SetupHp (1000, 1000, 0f);
 		haloSI.selfDestroyable = false;
@@ -676,7 +676,7 @@ public class bodyInfo : MonoBehaviour {
 		}
 
 		if (finalRange > defenseLineGO.transform.localScale.x * scaleAmmend + 0.1f) {
-			basePS.GetComponent<ParticleSystem>().startSize = 1.2f * Mathf.Sqrt ((float) finalRange * scaleAmmend) * cam.fov / 70f;
+			basePS.GetComponent<ParticleSystem>().startSize = 1.2f * Mathf.Sqrt (finalRange * scaleAmmend) * cam.fov / 70f;
 			GameObject exp = (GameObject) Instantiate (basePS, gameObject.transform.position, gameObject.transform.rotation);
 			exp.GetComponent<ParticleSystem>().renderer.material.SetColor("_TintColor", defenseOwnerColor);
 		}
@@ -782,7 +782,7 @@ public class bodyInfo : MonoBehaviour {
 			if (bm_dp && bm) {
 				bm_dp.setAlfa (bm.getAlfa());
 				bm_dp.avgVelocity = bm.avgVelocity;
-				bm_dp.startingOrbit = (int) (bm.getAlfa() * 180f / 3.1415927f);
+				bm_dp.startingOrbit = (int) (bm.getAlfa() * 180f / Mathf.PI);
 				
 				bm_dp.isStatic = true;
 			}
@@ -815,21 +815,21 @@ public class bodyInfo : MonoBehaviour {
 	}
 
 	public void createAvailabileTemplates () {
-		float costMul = 1f;
-		float prodMul = 1f;
-		float healthMul = 1f;
-		float rangeMul = 1f;
+		float mulSteelProd = 1f;
+		float mulHydroProd = 1f;
+		float mulSiliconProd = 1f;
+		float mulUranProd = 1f;
 		bool paidProMode = false;
 
-		//low.avail costMul halfCost
-		if (PlayerPrefs.GetInt ("shop_0") == 1) { costMul = 2f; healthMul = 2f; }
-		if (PlayerPrefs.GetInt ("shop_4") == 1) { costMul = 2f; healthMul = 2f; }
+		//low.avail mulSteelProd halfCost
+		if (PlayerPrefs.GetInt ("shop_0") == 1) { mulSteelProd = 2f; mulSiliconProd = 2f; }
+		if (PlayerPrefs.GetInt ("shop_4") == 1) { mulSteelProd = 2f; mulSiliconProd = 2f; }
 		//high.avail PRO - recovery
 		if (PlayerPrefs.GetInt ("shop_3") == 1) { paidProMode = true;}
 
 		availabileBTemplates = new buildingTemplate[maxNumBTemplates];
 		for (int i = 0; i < availabileBTemplates.Length; i++) {
-			availabileBTemplates[i] = new buildingTemplate (i, costMul, prodMul, healthMul, rangeMul, paidProMode);
+			availabileBTemplates[i] = new buildingTemplate (i, mulSteelProd, mulHydroProd, mulSiliconProd, mulUranProd, paidProMode);
 		}
 		
 		if (lAi.discoverBuildings != null) {
@@ -892,9 +892,9 @@ public class bodyInfo : MonoBehaviour {
 					if (bc.guiSounds) { bc.guiSounds.PlayOneShot (bc.energySource); }
 					lLog.addToLog ("Energy source aquired!", bc.iconBonusActive, true);
 
-					int a = PlayerPrefs.GetInt ("starNum");
-					a++;
-					PlayerPrefs.SetInt ("starNum", a);
+					int stars = PlayerPrefs.GetInt ("starNum");
+					stars++;
+					PlayerPrefs.SetInt ("starNum", stars);
 					PlayerPrefs.Save ();
 				}
 
@@ -963,12 +963,12 @@ public class bodyInfo : MonoBehaviour {
 	public bool undockShip (shipInfo si) {
 		if (si != null) {
 			//// transerResourcesAvailabile - count transports; do only if none left
-			int tTComplete = 0;
+			int numTransports = 0;
 			for(int i = 0; i < maxNumOfDockedShips; i++) {
 				if (bodyDockedShips[i])	{
 					if (bodyDockedShips[i].shipType == ship.transporter || bodyDockedShips[i].shipType == ship.module_carrier) {
 						if (bodyOwner == bodyDockedShips[i].shipOwner) {
-							tTComplete++;
+							numTransports++;
 							currTransferShip = bodyDockedShips[i];
 						}
 					}
@@ -979,9 +979,9 @@ public class bodyInfo : MonoBehaviour {
 				if (bodyDockedShips[i] && bodyDockedShips[i].GetInstanceID() == si.GetInstanceID()) {
 					//// transerResourcesAvailabile - count transports; do only if none left
 					if (bodyDockedShips[i].shipType == ship.transporter || bodyDockedShips[i].shipType == ship.module_carrier) { 
-						tTComplete--; 
+						numTransports--; 
 					}
-					if (tTComplete < 1) { 
+					if (numTransports < 1) { 
 						transferResourcesAvailabile = false;
 						currTransferShip = null;
 					}
@@ -1024,7 +1024,7 @@ public class bodyInfo : MonoBehaviour {
 		}
 	}
 	public bool setResourcesToShip (shipInfo si, float maxQuantity) {
-		int isEmpty = 0;
+		int numEmpty = 0;
 		for (int i = 0; i < bResources.Length; i++) {
 			if (bResources[i].resValue > maxQuantity) {
 				si.shipTempl.cargo[i].resValue += maxQuantity;
@@ -1032,11 +1032,11 @@ public class bodyInfo : MonoBehaviour {
 			} else {
 				si.shipTempl.cargo[i].resValue += bResources[i].resValue;
 				bResources[i].resValue = 0;
-				isEmpty++;
+				numEmpty++;
 			}
 		}
 
-		if (isEmpty == bResources.Length) { return false; }
+		if (numEmpty == bResources.Length) { return false; }
 		return true;
 	}
 
@@ -1057,11 +1057,9 @@ public class bodyInfo : MonoBehaviour {
 	public string getResContent(int resIndex) { return getParsedValue (bResources[resIndex].resValue); }
 	public string getParsedValue (float val) {
 		if (val > 1000000000f) {
-			float a = val / 1000000000f;
-			return a.ToString ("#.00") + "G";
+			return (val / 1000000000f).ToString ("#.00") + "G";
 		} else if (val > 1000000f){
-			float a = val / 1000000f;
-			return a.ToString ("#.00") + "M";
+			return (val / 1000000f).ToString ("#.00") + "M";
 		} else if (val > 999.99f){
 			return (val / 1000f).ToString ("#.0") + "k";
 		} else { return val.ToString ("#0"); }
@@ -1535,9 +1533,9 @@ public class bodyInfo : MonoBehaviour {
 		int matchOwner = 1; //has to be the same owner so they stay together -> so id is substained correctly
 
 		shipTemplate st = null;
-		if (iType == 0) { st = new shipTemplate(11, false); } //11 enemy bomber
-		else if (iType == 1) { st = new shipTemplate(12, false); } //12 enemy WF
-		else if (iType == 3) { st = new shipTemplate(13, false); }
+		if (iType == (int)ship.light_rocket_ship) { st = new shipTemplate((int)ship.squadron_light_rocket_ship, false); }
+		else if (iType == (int)ship.heavy_rocket_ship) { st = new shipTemplate((int)ship.squadron_heavy_rocket_ship, false); }
+		else if (iType == (int)ship.laser_ship) { st = new shipTemplate((int)ship.squadron_laser_ship, false); }
 
 		if (st != null) {
 			for (int i = 0; i < bodyDockedShips.Length; i++) { 
