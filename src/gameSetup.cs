@@ -31,7 +31,7 @@ public class gameSetup : MonoBehaviour {
 	private float bestPlayerScore2=60f;
 
 	private bool savedProgressFound=false;
-	private int gameStatusScreen = 10,nextStatusScreen=10;
+	private int gameStatusScreen = (int)gameStatusScreens.cp_logo,nextStatusScreen=(int)gameStatusScreens.cp_logo;
 	
 	// level selection
 	private int mapProgressReplayIndex=-1;
@@ -466,8 +466,8 @@ public class gameSetup : MonoBehaviour {
 				setEnemyGameProgress();
 				setupSelectableNeighbours(true);
 				
-				gameStatusScreen = 0;
-				nextStatusScreen = 0;
+				gameStatusScreen = (int)gameStatusScreens.main_menu;
+				nextStatusScreen = (int)gameStatusScreens.main_menu;
 				
 				
 			}else if(exitedFromLevelIndex==21) // the very very end of the game
@@ -480,15 +480,15 @@ public class gameSetup : MonoBehaviour {
 
 				
 				
-				nextStatusScreen = 7;
-				gameStatusScreen = 7;
+				nextStatusScreen = (int)gameStatusScreens.completed_game;
+				gameStatusScreen = (int)gameStatusScreens.completed_game;
 				
 			
 			}else // comming from some level
 			{
 				savedProgressFound = true;
-				gameStatusScreen = 2;
-				nextStatusScreen = 2;
+				gameStatusScreen = (int)gameStatusScreens.show_map;
+				nextStatusScreen = (int)gameStatusScreens.show_map;
 				setupSelectableNeighbours(false);
 				dontFadePlanetsForArrival=true;
 				
@@ -782,26 +782,26 @@ public class gameSetup : MonoBehaviour {
 		
 		if(cFade.finishedFade)  // game status is changed only when full status changing transition was executed
 		{
-			if(gameStatusScreen == 10 && nextStatusScreen == 10)
+			if(gameStatusScreen == (int)gameStatusScreens.cp_logo && nextStatusScreen == (int)gameStatusScreens.cp_logo)
 			{
-				nextStatusScreen = -1;
+				nextStatusScreen = (int)gameStatusScreens.starting_screen;
 				cFade.StartFade(new Color(0f,0f,0f,1f),2f);
 				
 				
-			}else if(gameStatusScreen == 10 && nextStatusScreen == -1)
+			}else if(gameStatusScreen == (int)gameStatusScreens.cp_logo && nextStatusScreen == (int)gameStatusScreens.starting_screen)
 			{
 				cFade.SetScreenOverlayColor(Color.black);
 				cFade.StartFade(new Color(0f,0f,0f,0f),2f);
 				
 				
 				gameStatusScreen = nextStatusScreen;
-				nextStatusScreen = 0;
+				nextStatusScreen = (int)gameStatusScreens.main_menu;
 				
 				startScreen.enabled=true;
 				startScreenOverlay.enabled=true;
 				gameStartingScreenTimer = 5.0f;
 				
-			}else if(gameStatusScreen == -1 && nextStatusScreen == 0)
+			}else if(gameStatusScreen == (int)gameStatusScreens.starting_screen && nextStatusScreen == (int)gameStatusScreens.main_menu)
 			{
 				if(gameStartingScreenTimer < 0)
 				{
@@ -821,29 +821,29 @@ public class gameSetup : MonoBehaviour {
 				
 			}else if(gameStatusScreen != nextStatusScreen)
 			{
-				if(gameStatusScreen == 8  && nextStatusScreen == 0 && bakeHall)
+				if(gameStatusScreen == (int)gameStatusScreens.enter_hall_of_fame  && nextStatusScreen == (int)gameStatusScreens.main_menu && bakeHall)
 				{
 					bakeScoreIntoHall();
 					bakeHall = false;
 				}
 				
 				
-				if(nextStatusScreen == 11)
+				if(nextStatusScreen == (int)gameStatusScreens.research_summary)
 				{
 					addFxResearchProgression();
 				}
 				
-				if(gameStatusScreen == 11)
+				if(gameStatusScreen == (int)gameStatusScreens.research_summary)
 				{
 					hideResearchProgression();
 				}
 			
-			if(nextStatusScreen == 12)
+			if(nextStatusScreen == (int)gameStatusScreens.shop_summary)
 				{
 					addFxShopProgression();
 				}
 			
-				if(gameStatusScreen == 12)
+				if(gameStatusScreen == (int)gameStatusScreens.shop_summary)
 				{
 					hideShopProgression();
 				}
@@ -853,7 +853,7 @@ public class gameSetup : MonoBehaviour {
 				
 			
 			
-				if(gameStatusScreen == 2)
+				if(gameStatusScreen == (int)gameStatusScreens.show_map)
 				{
 					menuBackgroundScreen.enabled=false;
 					menuBackgroundScreenOverlay.enabled=false;
@@ -863,14 +863,14 @@ public class gameSetup : MonoBehaviour {
 					
 					addFxMapProgression();
 					
-				}else if(gameStatusScreen == 0) // main menu
+				}else if(gameStatusScreen == (int)gameStatusScreens.main_menu) // main menu
 				{
 					menuBackgroundScreen.enabled=true;
 					menuBackgroundScreenOverlay.enabled=true;
 					showMap(false);
 					
 				
-				}else if(gameStatusScreen == 5)
+				}else if(gameStatusScreen == (int)gameStatusScreens.level_started)
 				{
 					
 					string levelName = "level";
@@ -885,14 +885,14 @@ public class gameSetup : MonoBehaviour {
 					cFade.SetScreenOverlayColor(new Color(0f,0f,0f,0f));
 					
 					Application.LoadLevel(levelName);
-				}else if(gameStatusScreen == -2) // quit game
+				}else if(gameStatusScreen == (int)gameStatusScreens.quit) // quit game
 				{
 					Application.Quit();
 				}
 				
 				
 				// '5' is a special one, because this younger level is already loading at the background, and we fade it when level is loaded completely.
-				if(gameStatusScreen != 5)
+				if(gameStatusScreen != (int)gameStatusScreens.level_started)
 				{
 					cFade.SetScreenOverlayColor(Color.black);
 					cFade.StartFade(new Color(0f,0f,0f,0f),stdFadeTime);
@@ -903,18 +903,18 @@ public class gameSetup : MonoBehaviour {
 			}
 		}
 		
-		if(gameStatusScreen==10)
+		if(gameStatusScreen==(int)gameStatusScreens.cp_logo)
 		{
 			GUI.DrawTexture(fullScrnRect,blackTex);
 			GUI.DrawTexture(cpRect,cp_logo);
 			
 		// MAIN MENU	
-		}else if(gameStatusScreen == -1)
+		}else if(gameStatusScreen == (int)gameStatusScreens.starting_screen)
 		{
 					
 			// 		nothing to display here, just a flat background
 			
-		}else if (gameStatusScreen == 0)
+		}else if (gameStatusScreen == (int)gameStatusScreens.main_menu)
 		{
 			Rect buttonRectT = mainMenuRect;
 			buttonRectT.height *= 0.16f;
@@ -933,14 +933,14 @@ public class gameSetup : MonoBehaviour {
 				
 				if(savedProgressFound)
 				{
-					nextStatusScreen = 1;
+					nextStatusScreen = (int)gameStatusScreens.are_you_sure_to_start_new_game;
 					
 				}else {
 					clearGameProgress();
 					setEnemyGameProgress();
 					
 					setupSelectableNeighbours(true);	
-					nextStatusScreen = 2;
+					nextStatusScreen = (int)gameStatusScreens.show_map;
 					
 					
 				}
@@ -954,7 +954,7 @@ public class gameSetup : MonoBehaviour {
 			if(savedProgressFound && GUI.Button(buttonRectT, "Resume game","menu_horiz") && cFade.finishedFade && selectionCooldown <0)
 			{
 					pSound(guiSelectSound);
-					nextStatusScreen = 2;
+					nextStatusScreen = (int)gameStatusScreens.show_map;
 					
 					cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 					
@@ -967,7 +967,7 @@ public class gameSetup : MonoBehaviour {
 				selectionCooldown = 0.3f;
 				pSound(guiConfirmSound);
 				
-				nextStatusScreen = 8;
+				nextStatusScreen = (int)gameStatusScreens.enter_hall_of_fame;
 				
 				cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 					
@@ -983,7 +983,7 @@ public class gameSetup : MonoBehaviour {
 			{
 				selectionCooldown = 0.3f;
 				pSound(guiSelectSound);
-				nextStatusScreen = 4;
+				nextStatusScreen = (int)gameStatusScreens.show_settings;
 				
 				cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);	
 					
@@ -995,7 +995,7 @@ public class gameSetup : MonoBehaviour {
 				
 				selectionCooldown = 0.3f;
 				pSound(guiSelectSound);
-				nextStatusScreen = 9;
+				nextStatusScreen = (int)gameStatusScreens.show_credits;
 				
 				
 				cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
@@ -1011,7 +1011,7 @@ public class gameSetup : MonoBehaviour {
 				if(selectionCooldown <0 && cFade.finishedFade)
 				{
 					pSound(guiCancelSound);
-					nextStatusScreen = -2;
+					nextStatusScreen = (int)gameStatusScreens.quit;
 					
 					cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 					
@@ -1054,12 +1054,12 @@ public class gameSetup : MonoBehaviour {
 			
 			GUI.DrawTextureWithTexCoords(buttonRectT,buttonActive,buttonRectTex);
 			
-		}else if(gameStatusScreen == 1)
+		}else if(gameStatusScreen == (int)gameStatusScreens.are_you_sure_to_start_new_game)
 		{
 			if(Input.GetKey(KeyCode.Escape) && selectionCooldown <0 && cFade.finishedFade)
 			{
 				
-				nextStatusScreen = 0;
+				nextStatusScreen = (int)gameStatusScreens.main_menu;
 				
 				cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 				
@@ -1088,7 +1088,7 @@ public class gameSetup : MonoBehaviour {
 			if(GUI.Button(buttonRectT,"no") && selectionCooldown <0 && cFade.finishedFade)
 			{
 				pSound(guiCancelSound);
-				nextStatusScreen = 0;
+				nextStatusScreen = (int)gameStatusScreens.main_menu;
 				cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 				
 				selectionCooldown = 0.3f;
@@ -1105,7 +1105,7 @@ public class gameSetup : MonoBehaviour {
 				setEnemyGameProgress();
 				
 				setupSelectableNeighbours(true);
-				nextStatusScreen = 2;
+				nextStatusScreen = (int)gameStatusScreens.show_map;
 				cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 			}
 			
@@ -1113,7 +1113,7 @@ public class gameSetup : MonoBehaviour {
 			
 		}else{
 	
-			if(gameStatusScreen == 2)
+			if(gameStatusScreen == (int)gameStatusScreens.show_map)
 			{
 				GUI.DrawTexture(mainESPRect,mainESPTex);
 				GUI.DrawTexture(mainPlayerRect,mainPlayerTex);
@@ -1261,8 +1261,8 @@ public class gameSetup : MonoBehaviour {
 						{
 							selectionCooldown = 0.3f;
 							pSound(guiConfirmSound);
-							gameStatusScreen = 3;
-							nextStatusScreen = 5;
+							gameStatusScreen = (int)gameStatusScreens.entering_level;
+							nextStatusScreen = (int)gameStatusScreens.level_started;
 							
 							cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime+1f);
 							startFadeOutAmbient = true;
@@ -1365,7 +1365,7 @@ public class gameSetup : MonoBehaviour {
 								
 							}
 					
-							nextStatusScreen = 0;
+							nextStatusScreen = (int)gameStatusScreens.main_menu;
 							cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 							selectionCooldown = 0.3f;
 						}
@@ -1380,7 +1380,7 @@ public class gameSetup : MonoBehaviour {
 					{
 						selectionCooldown = 0.3f;
 						pSound(guiConfirmSound);
-						nextStatusScreen = 11;
+						nextStatusScreen = (int)gameStatusScreens.research_summary;
 						
 						cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 						
@@ -1393,7 +1393,7 @@ public class gameSetup : MonoBehaviour {
 					{
 						selectionCooldown = 0.3f;
 						pSound(guiConfirmSound);
-						nextStatusScreen = 12;
+						nextStatusScreen = (int)gameStatusScreens.shop_summary;
 						
 						cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 						
@@ -1404,7 +1404,7 @@ public class gameSetup : MonoBehaviour {
 				}//level desc
 			
 			//  RESEARCH  //
-			}else if(gameStatusScreen == 11)
+			}else if(gameStatusScreen == (int)gameStatusScreens.research_summary)
 			{
 				if(displayConfirmation == 4)
 				{
@@ -1448,7 +1448,7 @@ public class gameSetup : MonoBehaviour {
 						if(selectionCooldown <0 && cFade.finishedFade)
 						{
 							pSound(guiCancelSound);
-							nextStatusScreen = 2;
+							nextStatusScreen = (int)gameStatusScreens.show_map;
 							cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 							
 						}
@@ -1464,7 +1464,7 @@ public class gameSetup : MonoBehaviour {
 					
 					
 				}
-			}else if(gameStatusScreen == 12)
+			}else if(gameStatusScreen == (int)gameStatusScreens.shop_summary)
 			{
 				
 				
@@ -1596,7 +1596,7 @@ public class gameSetup : MonoBehaviour {
 						if(selectionCooldown <0 && cFade.finishedFade)
 						{
 							pSound(guiCancelSound);
-							nextStatusScreen = 2;
+							nextStatusScreen = (int)gameStatusScreens.show_map;
 							cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 							
 						}
@@ -1612,7 +1612,7 @@ public class gameSetup : MonoBehaviour {
 				
 			
 				
-			}else if( (gameStatusScreen == 3) || (gameStatusScreen == 5)  )
+			}else if( (gameStatusScreen == (int)gameStatusScreens.entering_level) || (gameStatusScreen == (int)gameStatusScreens.level_started)  )
 			{
 				Rect  loadingLabelRect = mainMenuRect;
 				loadingLabelRect.width = 0.6f*scrnWidth;
@@ -1624,7 +1624,7 @@ public class gameSetup : MonoBehaviour {
 				GUI.Box(loadingLabelRect,string.Empty,"log_label");
 				GUI.Box(loadingLabelRect,"Deploying to system...","plain_bold");
 				
-			}else if(gameStatusScreen == 6)
+			}else if(gameStatusScreen == (int)gameStatusScreens.are_you_sure_to_replay_level)
 			{
 				
 				GUI.DrawTexture(mainESPRect,mainESPTex);
@@ -1635,8 +1635,8 @@ public class gameSetup : MonoBehaviour {
 				
 				if(Input.GetKey(KeyCode.Escape) && selectionCooldown <0 && cFade.finishedFade)
 				{
-					gameStatusScreen = 2;
-					nextStatusScreen = 2;
+					gameStatusScreen = (int)gameStatusScreens.show_map;
+					nextStatusScreen = (int)gameStatusScreens.show_map;
 					selectionCooldown = 0.3f;
 					
 					deselectMap();
@@ -1672,8 +1672,8 @@ public class gameSetup : MonoBehaviour {
 				{
 					pSound(guiCancelSound);
 					
-					gameStatusScreen = 2;
-					nextStatusScreen = 2;
+					gameStatusScreen = (int)gameStatusScreens.show_map;
+					nextStatusScreen = (int)gameStatusScreens.show_map;
 					selectionCooldown = 0.3f;
 					deselectMap();
 					
@@ -1701,14 +1701,14 @@ public class gameSetup : MonoBehaviour {
 					selectionCooldown = 0.3f;
 					pSound(guiSelectSound);
 					
-					gameStatusScreen = 2;
-					nextStatusScreen = 2;
+					gameStatusScreen = (int)gameStatusScreens.show_map;
+					nextStatusScreen = (int)gameStatusScreens.show_map;
 				}
 				
 			
 				
 				
-			}else if(gameStatusScreen == 4) // settings screen
+			}else if(gameStatusScreen == (int)gameStatusScreens.show_settings) // settings screen
 			{
 				// difficulty
 				Rect buttonRectT = mainMenuRect;
@@ -1853,7 +1853,7 @@ public class gameSetup : MonoBehaviour {
 				{
 					selectionCooldown = 0.3f;
 					pSound(guiConfirmSound);
-					nextStatusScreen = 0;
+					nextStatusScreen = (int)gameStatusScreens.main_menu;
 					
 					cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 					
@@ -1865,7 +1865,7 @@ public class gameSetup : MonoBehaviour {
 				if(Input.GetKey(KeyCode.Escape) && selectionCooldown <0&& cFade.finishedFade)
 				{
 					pSound(guiConfirmSound);
-					nextStatusScreen = 0;
+					nextStatusScreen = (int)gameStatusScreens.main_menu;
 					
 					cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 
@@ -1877,7 +1877,7 @@ public class gameSetup : MonoBehaviour {
 				}
 				
 				
-			}else if(gameStatusScreen == 7) // end of game screen
+			}else if(gameStatusScreen == (int)gameStatusScreens.completed_game) // end of game screen
 			{
 				
 				// get texts to display
@@ -1929,7 +1929,7 @@ public class gameSetup : MonoBehaviour {
 				
 						pSound(guiConfirmSound);
 						bakeHall = true;
-						nextStatusScreen = 8;
+						nextStatusScreen = (int)gameStatusScreens.enter_hall_of_fame;
 					
 						cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
 						
@@ -1939,7 +1939,7 @@ public class gameSetup : MonoBehaviour {
 				
 				
 				
-			}else if(gameStatusScreen == 8) // hall of fame
+			}else if(gameStatusScreen == (int)gameStatusScreens.enter_hall_of_fame) // hall of fame
 			{
 				GUI.DrawTexture(backgroundsRect,finishedNormalBackgroundScreen);
 				
@@ -2068,7 +2068,7 @@ public class gameSetup : MonoBehaviour {
 					{
 						selectionCooldown = 0.3f;
 						pSound(guiConfirmSound);
-						nextStatusScreen = 0;
+						nextStatusScreen = (int)gameStatusScreens.main_menu;
 					
 					
 						cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
@@ -2077,7 +2077,7 @@ public class gameSetup : MonoBehaviour {
 					
 				}
 
-			}else if(gameStatusScreen == 9) // credits
+			}else if(gameStatusScreen == (int)gameStatusScreens.show_credits) // credits
 			{
 				
 				GUI.DrawTexture(baseCreditsRect,gameFinishedBackgroundScreen);
@@ -2098,7 +2098,7 @@ public class gameSetup : MonoBehaviour {
 					{
 						selectionCooldown = 0.3f;
 						pSound(guiConfirmSound);
-						nextStatusScreen = 0;
+						nextStatusScreen = (int)gameStatusScreens.main_menu;
 					
 					
 						cFade.StartFade(new Color(0f,0f,0f,1f),stdFadeTime);
@@ -2583,7 +2583,7 @@ public class gameSetup : MonoBehaviour {
 		}
 		
 		// REASEARCH
-		if(gameStatusScreen == 11)
+		if(gameStatusScreen == (int)gameStatusScreens.research_summary)
 		{
 			for (int i = 0;i<researchFxTriggers.Length;i++)
 			{
@@ -2598,7 +2598,7 @@ public class gameSetup : MonoBehaviour {
 					researchIconTex[i].color = c;
 				}
 			}
-		}else if(gameStatusScreen == 12)
+		}else if(gameStatusScreen == (int)gameStatusScreens.shop_summary)
 		{
 			for (int i = 0;i<shopFxTriggers.Length;i++)
 			{
@@ -2696,7 +2696,7 @@ public class gameSetup : MonoBehaviour {
 			selectionCooldown-=Time.deltaTime;
 		}
 		
-		if(gameStatusScreen == 2 || gameStatusScreen == 6) // level selection
+		if(gameStatusScreen == (int)gameStatusScreens.show_map || gameStatusScreen == (int)gameStatusScreens.are_you_sure_to_replay_level) // level selection
 		{
 			for (int i = 0;i<activeMapNeighborhsProgress.Length;i++)
 			{
@@ -3070,14 +3070,14 @@ public class gameSetup : MonoBehaviour {
 						selectionCooldown = 0.3f;
 						pSound(guiSelectSound);
 						
-					}else if(canRevealLevel && gameStatusScreen != 6) // level re-run information.
+					}else if(canRevealLevel && gameStatusScreen != (int)gameStatusScreens.are_you_sure_to_replay_level) // level re-run information.
 					{
 						
 				
 
-						gameStatusScreen = 6;
+						gameStatusScreen = (int)gameStatusScreens.are_you_sure_to_replay_level;
 						
-						nextStatusScreen = 6;
+						nextStatusScreen = (int)gameStatusScreens.are_you_sure_to_replay_level;
 						selectionCooldown = 0.3f;
 						pSound(guiSelectSound);
 						
