@@ -1409,9 +1409,7 @@ public class gameSetup : MonoBehaviour {
 				if(displayConfirmation == 4)
 				{
 					// conformation rect
-					Rect  cancelDescRect = confirmationRect;
-					
-					Rect  iconRect = cancelDescRect;
+					Rect  iconRect = confirmationRect;
 					iconRect.width *= 0.07f;
 					iconRect.height = iconRect.width;
                     iconRect.x+=0.05f*confirmationRect.width;
@@ -1471,9 +1469,7 @@ public class gameSetup : MonoBehaviour {
 				if(displayConfirmation == 1)
 				{
 					// conformation rect
-					Rect  cancelDescRect = confirmationRect;
-					
-					Rect  iconRect = cancelDescRect;
+					Rect  iconRect = confirmationRect;
 					iconRect.width *= 0.1f;
 					iconRect.height = iconRect.width;
                     iconRect.x+=0.05f*confirmationRect.width;
@@ -1530,9 +1526,7 @@ public class gameSetup : MonoBehaviour {
 				}else if(displayConfirmation == 2)
 				{
 					// conformation rect
-					Rect  cancelDescRect = confirmationRect;
-					
-					Rect  iconRect = cancelDescRect;
+					Rect  iconRect = confirmationRect;
 					iconRect.width *= 0.07f;
 					iconRect.height = iconRect.width;
                     iconRect.x+=0.05f*confirmationRect.width;
@@ -1832,8 +1826,7 @@ public class gameSetup : MonoBehaviour {
 				// drag speed
 				buttonRectT.y += 1.2f*buttonRectT.height+ 0.02f*mainMenuRect.height;
 				
-				Rect labelRectS = buttonRectT;
-				GUI.Box(labelRectS,"View pan speed: "+panSensitivity.ToString("#0.0"),"plain_middle_up_text");
+				GUI.Box(buttonRectT,"View pan speed: "+panSensitivity.ToString("#0.0"),"plain_middle_up_text");
 				
 				buttonRectGfx.width = 1.25f*buttonRectT.width;
 				
@@ -2451,20 +2444,15 @@ public class gameSetup : MonoBehaviour {
 		if(val > 1000000000)
 		{
 		
-			float valT =val/1000000000f;
-			
-			return valT.ToString("#.00")+"G";
+			return (val/1000000000f).ToString("#.00")+"G";
 			
 		}else	if(val >1000000)
 		{
 		
-			float valT =val/1000000f;
-		
-			return valT.ToString("#.00")+"M";
+			return (val/1000000f).ToString("#.00")+"M";
 		}else if(val >999.99f)
 		{
-			float valT = val/1000f;
-			return valT.ToString("#.0")+"k";
+			return (val/1000f).ToString("#.0")+"k";
 		}
 		
 		return val.ToString("#0");

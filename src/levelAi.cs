@@ -253,8 +253,7 @@ public class levelAi : MonoBehaviour {
 				if (enemySpawnPoint[i].renderer) {
 					maxS = 2.8f * enemySpawnPoint[i].renderer.bounds.max.x;
 				} else {
-					SkinnedMeshRenderer SkinnedMeshRenderer = enemySpawnPoint[i].GetComponent<SkinnedMeshRenderer>();
-					if (SkinnedMeshRenderer) {
+					if (enemySpawnPoint[i].GetComponent<SkinnedMeshRenderer>()) {
 						maxS = 2.8f * enemySpawnPoint[i].renderer.bounds.max.x;
 					}
 				}
@@ -1043,8 +1042,7 @@ public class levelAi : MonoBehaviour {
 	
 	public void finishLevel () {
 		PlayerPrefs.SetInt("exitedFromLevel", levelId);
-		string s = "galaxy_map" + levelId.ToString();
-		PlayerPrefs.SetInt(s, levelStatus);
+		PlayerPrefs.SetInt("galaxy_map" + levelId.ToString(), levelStatus);
 		if (levelStatus > 0) {
 			
 			string s2 = string.Empty;
@@ -1143,11 +1141,9 @@ public class levelAi : MonoBehaviour {
 	
 	private string getParsedValue (float val) {
 		if (val > 1000000000) {
-			float temp = val/1000000000;
-			return temp.ToString("#.0")+"G";
+			return (val/1000000000).ToString("#.0")+"G";
 		} else if (val > 1000000) {
-			float temp = val/1000000;
-			return temp.ToString("#.0")+"M";
+			return (val/1000000).ToString("#.0")+"M";
 		} else if (val > 999.99f) {
 			return (val/1000.0f).ToString("#.0")+"k";
 		} else {
