@@ -840,7 +840,7 @@ public class levelAi : MonoBehaviour {
 	}
 	
 	private bool buildBuilding(bodyInfo bi) {
-		bool rr = false;
+		bool spawned = false;
 		int freeSlot = -1;
 		for (int i = 0; i < bi.bTiles.Length; i++) {
 			if (!bi.bTiles[i].isFrozen) {
@@ -852,11 +852,11 @@ public class levelAi : MonoBehaviour {
 		}
 		
 		if (freeSlot > -1) {
-			float rr3 = Random.Range (0, 1.0f);
+			float buildRoll = Random.Range (0, 1.0f);
 			int toBuild = 6; //generalsector sens tower
-			if (rr3 > 0.3f) {
-				if (rr3 > 0.5f) {
-					if (rr3 > 0.8f) {
+			if (buildRoll > 0.3f) {
+				if (buildRoll > 0.5f) {
+					if (buildRoll > 0.8f) {
 						toBuild = 3; //robofactory
 					} else {
 						toBuild = 7; //gengin
@@ -867,11 +867,11 @@ public class levelAi : MonoBehaviour {
 			}
 			if (bi.spawnBuilding (toBuild, freeSlot, -1)) {
 				enemyBuildingCooldown = 180 - Mathf.Clamp(levelDifficulty, 0, 120);
-				rr = true;
+				spawned = true;
 			}
 		}
 		
-		return rr;
+		return spawned;
 	}
 	
 	private void setPrevScore () {
