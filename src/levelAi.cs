@@ -581,7 +581,7 @@ public class levelAi : MonoBehaviour {
 										if (allBodyInfo[i].bTiles[g] != null) {
 											if (allBodyInfo[i].bTiles[g].baseB) {
 												if (allBodyInfo[i].bTiles[g].baseB.bTemplate != null) {
-													if (allBodyInfo[i].bTiles[g].baseB.bTemplate.buildId == 3) {
+													if (allBodyInfo[i].bTiles[g].baseB.bTemplate.buildId == (int)building.ship_dock) {
 														//robot factory
 														int shipType = 0;
 														if (levelDifficulty > 20) {
@@ -1104,7 +1104,7 @@ public class levelAi : MonoBehaviour {
 		}
 		if (toPlanetInd > -1) {
 			for (int i = 0; i < Mathf.Clamp(0.25f * levelDifficulty+1, 1, 5); i++) {
-				shipTemplate sT = new shipTemplate (0, false);
+				shipTemplate sT = new shipTemplate ((int)ship.light_rocket_ship, false);
 				Vector3 sPos = allPlanetsGO [toPlanetInd].transform.position;
 				sPos += new Vector3 (Random.Range (-2f, 2f), Random.Range (-2f, 2f), Random.Range (-2f, 2f));
 				spawnShip(1, sT, allPlanetsGO[toPlanetInd], sPos, 0);

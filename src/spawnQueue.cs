@@ -39,17 +39,17 @@ public class spawnQueue
 			
 			if (i != 0 && i % 3 == 0) {
 					if (qNum[i] < 5) {
-						qType[i] = 9;	
+						qType[i] = (int)ship.enemy_bomber;	
 					} else {
 						bigger = true;
-						qType[i] = 15;
+						qType[i] = (int)ship.squadron_enemy_bomber;
 					}
 			} else {
 					if (qNum[i] < 5) {
-						qType[i] = 8;		
+						qType[i] = (int)ship.enemy_warfighter;		
 					} else {
 						bigger = true;	
-						qType[i] = 14;
+						qType[i] = (int)ship.squadron_enemy_warfighter;
 					}
 			}	
 			if (bigger) {
