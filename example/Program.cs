@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace PlanetsDefense
 {
-	// The start: plays the host's part for Planets Defense on the console.
+	// The console program: plays the host's part for Planets Defense.
 	// dotnet run --project example [-- --prefs FILE] [--seed N] [--platform NAME]; then one command a line on stdin.
 	public static class Program
 	{

@@ -270,7 +270,7 @@ namespace UnityEngine
 			if ((object)b != null) behaviours.Remove(b);
 		}
 
-		// Keyed by the type itself: a key string built for every call of every message was most of a frame's cost.
+		// The message methods looked up so far, by script type and message name (null: the script has none).
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		// Calls a parameterless message method by name, public or private, declared anywhere up the class chain.
