@@ -253,8 +253,7 @@ public class levelAi : MonoBehaviour {
 				if (enemySpawnPoint[i].renderer) {
 					maxS = 2.8f * enemySpawnPoint[i].renderer.bounds.max.x;
 				} else {
-					SkinnedMeshRenderer SkinnedMeshRenderer = enemySpawnPoint[i].GetComponent<SkinnedMeshRenderer>();
-					if (SkinnedMeshRenderer) {
+					if (enemySpawnPoint[i].GetComponent<SkinnedMeshRenderer>()) {
 						maxS = 2.8f * enemySpawnPoint[i].renderer.bounds.max.x;
 					}
 				}
@@ -582,7 +581,7 @@ public class levelAi : MonoBehaviour {
 										if (allBodyInfo[i].bTiles[g] != null) {
 											if (allBodyInfo[i].bTiles[g].baseB) {
 												if (allBodyInfo[i].bTiles[g].baseB.bTemplate != null) {
-													if (allBodyInfo[i].bTiles[g].baseB.bTemplate.buildId == 3) {
+													if (allBodyInfo[i].bTiles[g].baseB.bTemplate.buildId == (int)building.ship_dock) {
 														//robot factory
 														int shipType = 0;
 														if (levelDifficulty > 20) {
@@ -841,7 +840,7 @@ public class levelAi : MonoBehaviour {
 	}
 	
 	private bool buildBuilding(bodyInfo bi) {
-		bool rr = false;
+		bool spawned = false;
 		int freeSlot = -1;
 		for (int i = 0; i < bi.bTiles.Length; i++) {
 			if (!bi.bTiles[i].isFrozen) {
@@ -853,11 +852,11 @@ public class levelAi : MonoBehaviour {
 		}
 		
 		if (freeSlot > -1) {
-			float rr3 = Random.Range (0, 1.0f);
+			float buildRoll = Random.Range (0, 1.0f);
 			int toBuild = 6; //generalsector sens tower
-			if (rr3 > 0.3f) {
-				if (rr3 > 0.5f) {
-					if (rr3 > 0.8f) {
+			if (buildRoll > 0.3f) {
+				if (buildRoll > 0.5f) {
+					if (buildRoll > 0.8f) {
 						toBuild = 3; //robofactory
 					} else {
 						toBuild = 7; //gengin
@@ -868,11 +867,11 @@ public class levelAi : MonoBehaviour {
 			}
 			if (bi.spawnBuilding (toBuild, freeSlot, -1)) {
 				enemyBuildingCooldown = 180 - Mathf.Clamp(levelDifficulty, 0, 120);
-				rr = true;
+				spawned = true;
 			}
 		}
 		
-		return rr;
+		return spawned;
 	}
 	
 	private void setPrevScore () {
@@ -1043,8 +1042,7 @@ public class levelAi : MonoBehaviour {
 	
 	public void finishLevel () {
 		PlayerPrefs.SetInt("exitedFromLevel", levelId);
-		string s = "galaxy_map" + levelId.ToString();
-		PlayerPrefs.SetInt(s, levelStatus);
+		PlayerPrefs.SetInt("galaxy_map" + levelId.ToString(), levelStatus);
 		if (levelStatus > 0) {
 			
 			string s2 = string.Empty;
@@ -1106,7 +1104,7 @@ public class levelAi : MonoBehaviour {
 		}
 		if (toPlanetInd > -1) {
 			for (int i = 0; i < Mathf.Clamp(0.25f * levelDifficulty+1, 1, 5); i++) {
-				shipTemplate sT = new shipTemplate (0, false);
+				shipTemplate sT = new shipTemplate ((int)ship.light_rocket_ship, false);
 				Vector3 sPos = allPlanetsGO [toPlanetInd].transform.position;
 				sPos += new Vector3 (Random.Range (-2f, 2f), Random.Range (-2f, 2f), Random.Range (-2f, 2f));
 				spawnShip(1, sT, allPlanetsGO[toPlanetInd], sPos, 0);
@@ -1143,11 +1141,9 @@ public class levelAi : MonoBehaviour {
 	
 	private string getParsedValue (float val) {
 		if (val > 1000000000) {
-			float temp = val/1000000000;
-			return temp.ToString("#.0")+"G";
+			return (val/1000000000).ToString("#.0")+"G";
 		} else if (val > 1000000) {
-			float temp = val/1000000;
-			return temp.ToString("#.0")+"M";
+			return (val/1000000).ToString("#.0")+"M";
 		} else if (val > 999.99f) {
 			return (val/1000.0f).ToString("#.0")+"k";
 		} else {
