@@ -168,7 +168,7 @@ public class ion_pulsar : MonoBehaviour {
 						targetDir.Normalize();
 						//apply impact force
 						bodyMovement bMov = targetGO.GetComponent("bodyMovement") as bodyMovement;
-						if(bMov != null && bMov.parentStatus == buildStatus.built){
+						if(bMov != null && bMov.parentStatus == 1){
 							bMov.addFakeForce(Random.Range(0.2f, 0.4f), targetDir);
 						}
 						//impact
